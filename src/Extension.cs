@@ -1,0 +1,19 @@
+using System;
+
+public static class Extension
+{
+    /// <summary>
+    /// Shallow copy, except that Role elements are replaced by their Clone().
+    /// </summary>
+    public static Array DeepClone(this Array array)
+    {
+        Array copy = (Array)array.Clone();
+        for (int i = 0; i < copy.Length; i++)
+        {
+            object item = copy.GetValue(i);
+            if (item is Role)
+                copy.SetValue(((Role)item).Clone(), i);
+        }
+        return copy;
+    }
+}

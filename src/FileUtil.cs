@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+class FileUtil: Singleton<FileUtil>
+{
+    public bool IsFileExist(string filePath)
+    {
+        // filePath is appended as is, so it must start with a path separator.
+        FileInfo fi = new FileInfo(Application.persistentDataPath + filePath);
+        return fi.Exists;
+    }
+    /// <summary>
+    /// With backUp the text goes to the .bak file first and is then copied over the main file, so a
+    /// failed write leaves the main file as it was. With encryptKey both names gain ".e", e.g.
+    /// "/save" writes "/save.bak.e", then "/save.e".
+    /// </summary>
+    public void SaveText(string filePath, string text, bool backUp, string encryptKey, ResultDelegate resultDelegate = null)
+    {
+        string saveFilePath = Application.persistentDataPath + filePath;
+        string file = saveFilePath;
+        if (backUp)
+        {
+            file += ".bak";
+        }
+        if (encryptKey != null)
+        {
+            text = GZipUtil.Compress(text, encryptKey);
+            saveFilePath += ".e";
+            file += ".e";
+        }
+        try
+        {
+            Debug.Log("Save " + file);
+            FileInfo theSourceFile = new FileInfo(file);
+            if (!theSourceFile.Directory.Exists)
+                theSourceFile.Directory.Create();
+            StreamWriter sw = theSourceFile.CreateText();
+            // WriteLine adds a trailing newline; base64 decoding skips whitespace, but plain text
+            // loads back with it.
+            sw.WriteLine(text);
+            sw.Close();
+            sw.Dispose();
+            if (backUp)
+                theSourceFile.CopyTo(saveFilePath, true);
+            if (resultDelegate != null)
+                resultDelegate(true, "");
+        }
+        catch (Exception err)
+        {
+            if (resultDelegate != null)
+                resultDelegate(false, "保存游戏失败，请检查设备空间是否充足！" + err.Message);
+        }
+    }
+
+    /// <summary>
+    /// Looks for ".e" (only with decryptKey), then ".g" (gzip and base64, not encrypted), then the
+    /// plain file; returns null if none exists or reading fails. The callback only reports
+    /// failures.
+    /// </summary>
+    public string LoadText(string filePath, bool findCompress, string decryptKey, ResultDelegate resultDelegate = null)
+    {
+        string text = null;
+        string loadFilePath = Application.persistentDataPath + filePath;
+        FileInfo theSourceFile = null;
+        try
+        {
+            if (decryptKey != null)
+            {
+                //先搜索已压缩的存档，防止存档丢失
+                theSourceFile = new FileInfo(loadFilePath + ".e");
+                if (theSourceFile.Exists)
+                {
+                    Debug.Log("LoadText " + theSourceFile.FullName);
+                    text = LoadText(theSourceFile);
+                    text = GZipUtil.Decompress(text, decryptKey);
+                    return text;
+                }
+            }
+            if (findCompress)
+            {
+                //先搜索已压缩的存档，防止存档丢失
+                theSourceFile = new FileInfo(loadFilePath + ".g");
+                if (theSourceFile.Exists)
+                {
+                    Debug.Log("LoadText " + theSourceFile.FullName);
+                    text = LoadText(theSourceFile);
+                    text = GZipUtil.Decompress(text, null);
+                    return text;
+                }
+            }
+            theSourceFile = new FileInfo(loadFilePath);
+            if (theSourceFile.Exists)
+            {
+                Debug.Log("LoadText " + theSourceFile.FullName);
+                text = LoadText(theSourceFile);
+                return text;
+            }
+        }
+        catch (Exception err)
+        {
+            if (resultDelegate != null)
+                resultDelegate(false, "读取存档失败！" + err.Message);
+        }
+
+
+        return text;
+    }
+
+    public string LoadText(FileInfo file)
+    {
+        StreamReader readText = file.OpenText();
+        string text = readText.ReadToEnd();
+        readText.Close();
+        readText.Dispose();
+        return text;
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+
+/// <summary>
+/// Permanent stacking boost to HP and attack, as percentages.
+/// </summary>
+internal class ZhenZuoBuff : Buff
+{
+    public override string Name()
+    {
+        return "振作";
+    }
+
+    public override string Desc()
+    {
+        return String.Format("增加{0}%生命值及{1}%攻击力", hpPer, apPer);
+    }
+
+    public override string GetEffectId()
+    {
+        return "";
+    }
+
+    public ZhenZuoBuff(Role owner, int hpPer, int apPer)
+    {
+        this.owner = owner;
+        this.hpPer = hpPer;
+        this.apPer = apPer;
+        type = AddType.Overlap;
+        round = -1;
+    }
+
+    public override void Action(Skill.ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target)
+    {
+        if (!isActive)
+        {
+            return;
+        }
+    }
+}
