@@ -25,7 +25,7 @@ class AlertInputVC : MonoBehaviour
     public static AlertInputVC Create(Transform parent, string title, string msg, bool onlyOk = false)
     {
         Transform panel = AlertsVC.Create(parent);
-        GameObject pObj = TransformUtil.BuildPrefab(panel, "Prefab/AlertInputPanel", false);
+        Transform pObj = TransformUtil.BuildPrefab(panel, "Prefab/AlertInputPanel", false);
         AlertInputVC inputVC = pObj.GetComponent<AlertInputVC>();
         inputVC.title = title;
         inputVC.msg = msg;

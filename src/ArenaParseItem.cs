@@ -228,7 +228,7 @@ class ArenaParseItem
     /// Updates the existing row when avObjId is set and creates a new one otherwise. avObjId is not
     /// filled in after the first save, so calling this again on a new item creates another row.
     /// </summary>
-    public async Task SaveAsync(ResultDelegate resultDelegate)
+    public async Task SaveAsync(OnlineModel.ResultDelegate resultDelegate)
     {
         ParseObject avObj;
         if (!string.IsNullOrEmpty(avObjId))

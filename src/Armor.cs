@@ -171,7 +171,7 @@ public class Armor : Product {
         return this.level >= skillIndex * Armor.SkillActiveLevel;
     }
 
-    public int GetForgeCoin(int addLevel) {
+    public int GetForgeCoin(int addLevel = 1) {
         return this.GetForgeCoin(this.level, addLevel);
     }
 

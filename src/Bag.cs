@@ -203,7 +203,7 @@ public class Bag
         });
     }
 
-    public int GetNum(string id, int level)
+    public int GetNum(string id, int level = 1)
     {
         int num = 0;
         foreach (Product item in items)
@@ -216,7 +216,7 @@ public class Bag
         return num;
     }
 
-    public bool Use(Transform trans, Product product, Role role)
+    public bool Use(Transform trans, Product product, Role role = null)
     {
         bool flag = false;
         int num = 1;

@@ -1,4 +1,3 @@
-using EasyMobile;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,7 +14,7 @@ class BagVC : MonoBehaviour {
         GameData.Save();
     }
 
-    public void Init(BagFilterVC.Filter filter, ProductInfoVC.Action showAction, ProductInfoVC.ActionDelegate actionDelegate) {
+    public void Init(BagFilterVC.Filter filter, ProductInfoVC.Action showAction = ProductInfoVC.Action.Use, ProductInfoVC.ActionDelegate actionDelegate = null) {
         var bagFilterVC = this.transform.Find("BagFilterPanel").GetComponent<BagFilterVC>();
         bagFilterVC.filter = filter;
         // Wraps the caller's callback so that equipping or replacing a non-stackable item also

@@ -545,7 +545,7 @@ public class CityModel
         board.Init(this);
     }
 
-    public void Refresh(bool checkDate)
+    public void Refresh(bool checkDate = true)
     {
         tavern.Refresh(checkDate);
         board.Refresh(checkDate);
@@ -625,7 +625,7 @@ public class Tavern
             this.city = city;
         }
 
-        public void Refresh(bool checkDate)
+        public void Refresh(bool checkDate = false)
         {
             if (checkDate && GameData.Shared.curDate < refreshDate)
             {
@@ -688,7 +688,7 @@ public class Tavern
             this.city = city;
         }
 
-        public void Refresh(bool checkDate)
+        public void Refresh(bool checkDate = false)
         {
             if (checkDate && GameData.Shared.curDate < refreshDate )
             {

@@ -15,6 +15,8 @@ public class Buff
         Replace,
         Overlap,
         With,
+        Update = Replace,
+        Multiple = With,
     }
     public int round = 1, layerNum = 1;
     public Role owner = null;

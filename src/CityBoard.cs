@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataModel;
-using Game;
-using UIKit;
 using UnityEngine;
 
 public class CityBoard
@@ -32,7 +29,7 @@ public class CityBoard
     this.city = city;
   }
 
-  public void Refresh(bool checkDate)
+  public void Refresh(bool checkDate = false)
   {
     // With checkDate false the board is rebuilt at once and refreshDate is left as it was, so the
     // next dated refresh keeps its schedule.

@@ -15,6 +15,18 @@ public class DamageTarget
         Desc = 0x020,
         Tip = 0x40,//给beCaster显示提示信息
         Hudun = 0x080,
+        Attack = Physic | Magic,//直接攻击
+        Crit = Attack,
+        FanJi = Attack,
+        Gedang = Physic | Magic | Truth,
+        All = Physic | Magic | Truth | DOT,//任何伤害
+        ChaoDu = All,
+        HudunAbsorb = All,
+        YiLi = All,
+        Xuruo = All,
+        Weak = Xuruo,
+        Ranged = Physic,//远程攻击另看effect是否为Shoot
+        Shoot = Ranged,
     }
     public bool isCrit = false;//暴击
     public Skill deriveFrom;
@@ -35,10 +47,10 @@ public class DamageTarget
         value = value * percent / 100;
     }
     //是否满足条件
-    public bool canTriggerSkill(Role owner, bool isCaster, Type triggerType)
+    public bool canTriggerSkill(Role owner, bool roundCheck, Type triggerType)
     {
         bool b = false;
-        if(isCaster)
+        if(roundCheck)
         {
             b = caster == owner;
         }

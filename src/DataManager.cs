@@ -456,7 +456,7 @@ class DataManager : Singleton<DataManager>
     }
 
     // 通过数据创建Product
-    public Product CreateProduct(string id, int level, int num = 1)
+    public Product CreateProduct(string id, int level = 1, int num = 1)
     {
         Product product = null;
         foreach (var item in productData.list)

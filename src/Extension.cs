@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 public static class Extension
 {
@@ -15,5 +16,15 @@ public static class Extension
                 copy.SetValue(((Role)item).Clone(), i);
         }
         return copy;
+    }
+
+    public static string ColorStr(this string text, Color color)
+    {
+        return StringUtil.ColorStr(text, color);
+    }
+
+    public static Color HexToColor(this string hex)
+    {
+        return ColorUtil.HexToColor(hex);
     }
 }

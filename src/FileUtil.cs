@@ -16,7 +16,7 @@ class FileUtil: Singleton<FileUtil>
     /// failed write leaves the main file as it was. With encryptKey both names gain ".e", e.g.
     /// "/save" writes "/save.bak.e", then "/save.e".
     /// </summary>
-    public void SaveText(string filePath, string text, bool backUp, string encryptKey, ResultDelegate resultDelegate = null)
+    public void SaveText(string filePath, string text, bool backUp = false, string encryptKey = null, OnlineModel.ResultDelegate resultDelegate = null)
     {
         string saveFilePath = Application.persistentDataPath + filePath;
         string file = saveFilePath;
@@ -59,7 +59,7 @@ class FileUtil: Singleton<FileUtil>
     /// plain file; returns null if none exists or reading fails. The callback only reports
     /// failures.
     /// </summary>
-    public string LoadText(string filePath, bool findCompress, string decryptKey, ResultDelegate resultDelegate = null)
+    public string LoadText(string filePath, bool findCompress, string decryptKey = null, OnlineModel.ResultDelegate resultDelegate = null)
     {
         string text = null;
         string loadFilePath = Application.persistentDataPath + filePath;
@@ -100,6 +100,8 @@ class FileUtil: Singleton<FileUtil>
         }
         catch (Exception err)
         {
+            // Reading failed part way (a wrong key fails on decrypting), so no text is returned.
+            text = null;
             if (resultDelegate != null)
                 resultDelegate(false, "读取存档失败！" + err.Message);
         }

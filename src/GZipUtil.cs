@@ -43,7 +43,7 @@ class GZipUtil
     /// Order is gzip, then AES, then base64; Decompress(string, string) undoes it in reverse and
     /// must use the same key and Encoding.Default.
     /// </summary>
-    public static string Compress(string input, string encryptKey)
+    public static string Compress(string input, string encryptKey = null)
     {
         byte[] bytes = Compress(System.Text.Encoding.Default.GetBytes(input));
         if (encryptKey != null)
@@ -54,7 +54,7 @@ class GZipUtil
         return Convert.ToBase64String(bytes);
     }
 
-    public static string Decompress(string input, string decryptKey)
+    public static string Decompress(string input, string decryptKey = null)
     {
         byte[] bytes = Convert.FromBase64String(input);
 

@@ -22,7 +22,7 @@ internal class HudunBuff : Buff
         return "";
     }
 
-    public HudunBuff(Role owner, int value, int round, AddType type)
+    public HudunBuff(Role owner, int value, int round, AddType type = AddType.Replace)
     {
         this.owner = owner;
         this.value = value;

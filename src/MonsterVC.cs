@@ -150,7 +150,7 @@ public class MonsterVC : MonoBehaviour
             {
                 // The battle gets a deep copy of the team, so damage in the fight does not change
                 // the saved team.
-                var friends = Extension.DeepClone(GameData.Shared.teams);
+                var friends = (Role[])Extension.DeepClone(GameData.Shared.teams);
                 OpenBattle(friends, enemys);
             }
             else

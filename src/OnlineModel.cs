@@ -494,7 +494,7 @@ public class OnlineModel
 		}
 	}
 
-	public static async void CheckGiftAll(string objId, ResultDelegate resultDelegate)
+	public static async void CheckGiftAll(string objId = null, ResultDelegate resultDelegate = null)
 	{
 		//先从服务器上获取一下时间
 		DateTime date = await GetServerTimeAsync();

@@ -3,7 +3,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using static LevelBattleModel;
 using static CityItem;
 
 /// <summary>

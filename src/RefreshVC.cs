@@ -18,7 +18,7 @@ public class RefreshVC : MonoBehaviour
     /// state through readyDelegate. Real-time mode uses server time; otherwise it uses the in-game
     /// date.
     /// </summary>
-    public void RefreshView(DateTime refreshDate, bool isRealTime, string readyStr = "", ReadyDelegate readyDelegate = null)
+    public void RefreshView(DateTime refreshDate, bool isRealTime = false, string readyStr = "", ReadyDelegate readyDelegate = null)
     {
         if (isRealTime)
         {

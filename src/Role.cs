@@ -386,7 +386,7 @@ public class Role
         return text;
     }
 
-    public void ArmorAction(Skill.ActionTime actionTime, BattleModel battle, DamageTarget target)
+    public void ArmorAction(Skill.ActionTime actionTime, BattleModel battle, DamageTarget target = null)
     {
         mpSkill.Action(actionTime, this, battle, target);
         foreach (Skill relateSkill in relateSkills)
@@ -509,7 +509,7 @@ public class Role
         return null;
     }
 
-    public void BuffAction(Skill.ActionTime actionTime, BattleModel battle, DamageTarget target)
+    public void BuffAction(Skill.ActionTime actionTime, BattleModel battle, DamageTarget target = null)
     {
         foreach (Buff buff in buffs)
         {

@@ -21,6 +21,7 @@ class RoleInfoVC: MonoBehaviour
         None = 0,
         Dissolve = 1 << 0, // dissolve
         ChuanGong = 1 << 1, // power
+        SellRole = ChuanGong,
     }
     public Action showAction;
     public delegate void ActionDelegate(Action targetAction, Role role);

@@ -65,7 +65,7 @@ class ZhanYiBuff : Buff
         return string.Format("累积增加{0}点及{1}%攻击力", this.ap * this.layerNum, this.apPer * this.layerNum);
     }
 
-    public ZhanYiBuff(Role owner, int ap, int apPer):base()
+    public ZhanYiBuff(Role owner, int ap, int apPer = 0):base()
     {
         this.owner = owner;
         this.ap = ap;
@@ -99,7 +99,7 @@ class ShengNuBuff : Buff
         return string.Format("累积增加{0}点及{1}%攻击力", this.ap * this.layerNum, this.apPer * this.layerNum);
     }
 
-    public ShengNuBuff(Role owner, int ap, int apPer):base()
+    public ShengNuBuff(Role owner, int ap, int apPer = 0):base()
     {
         this.owner = owner;
         this.ap = ap;

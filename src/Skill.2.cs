@@ -26,6 +26,8 @@ public class Skill {
 
     public enum ActionTime {
         BattleStart,//战斗开始
+        Init = BattleStart,
+        YeZhan = BattleStart,
         RoundStart,//回合开始
         FindAttacker,//确认我方出手武将
         HunmiEnd,//迷惑结束

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DesignPatterns;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
-using DesignPatterns;
 
 /// <summary>
 /// 怒技技能 c60 倾鼎

@@ -305,7 +305,7 @@ public class TowerVC : MonoBehaviour
     // 打开战斗页面
     void OpenBattle(Role friend, Role enemy)
     {
-        GameObject battlePrefab = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel", true);
+        Transform battlePrefab = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel", true);
         BattleVC battleVC = battlePrefab.GetComponent<BattleVC>();
         // Both teams use six slots, with the single fighter placed in slot 1.
         Role[] myTeam = new Role[] { null, friend, null, null, null, null };

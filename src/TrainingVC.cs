@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Gcp;
 using System.Linq;
 using System.Collections.Generic;
 
@@ -218,7 +217,7 @@ internal class TrainQuality
 
     private void OpenBattle(Role friend, Role enemy)
     {
-        GameObject battlePrefab = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel", true);
+        Transform battlePrefab = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel", true);
         BattleVC battleVC = battlePrefab.GetComponent<BattleVC>();
         // The player fights with a clone, so battle damage never reaches the real member.
         Role[] myTeam = new Role[] { null, friend.Clone(), null, null, null, null };

@@ -1,0 +1,8 @@
+//新闻类型
+public enum NewsType
+{
+    NoLimt,
+    CurCity,
+    CityBefore,
+    Monster,
+}

@@ -1,0 +1,20 @@
+//消息类型
+public enum NotifyType
+{
+    ChangeMusic,
+    GotoPlace,
+    HeroUpgrade,
+    PlaySound,
+    Purchase,
+    RefreshBag,
+    RefreshCity,
+    RefreshEnergy,
+    RefreshMap,
+    RefreshMoney,
+    RefreshPower,
+    RefreshSpecial,
+    RefreshTask,
+    RefreshTime,
+    SwitchWorld,
+    WatchTV,
+}

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class SaveFileTests
+{
+    // A hero id is a 32-digit Guid; its last 24 characters are the save's key.
+    static readonly string heroId = Guid.NewGuid().ToString("N");
+
+    public SaveFileTests()
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "SaveFileTests-" + Guid.NewGuid().ToString("N"));
+    }
+
+    [Fact]
+    public void SaveWithKeyLoadsBackThroughGzipAndAes()
+    {
+        string path = "/Save/" + heroId + "/GameData.json";
+        bool saved = false;
+        Singleton<FileUtil>.Shared.SaveText(path, "{\"hero\":\"李白\"}", true, heroId.Substring(8), (result, msg) => saved = result);
+
+        Assert.True(saved);
+        string file = Application.persistentDataPath + path + ".e";
+        Assert.DoesNotContain("李白", File.ReadAllText(file));
+        Assert.Equal("{\"hero\":\"李白\"}", Singleton<FileUtil>.Shared.LoadText(path, true, heroId.Substring(8)));
+    }
+
+    [Fact]
+    public void WrongKeyReportsFailureAndMissingFileGivesNull()
+    {
+        string path = "/Save/" + heroId + "/GameData.json";
+        Singleton<FileUtil>.Shared.SaveText(path, "{}", true, heroId.Substring(8));
+
+        string failure = null;
+        string text = Singleton<FileUtil>.Shared.LoadText(path, true, Guid.NewGuid().ToString("N").Substring(8), (result, msg) => failure = msg);
+        Assert.Null(text);
+        Assert.StartsWith("读取存档失败！", failure);
+
+        failure = null;
+        Assert.Null(Singleton<FileUtil>.Shared.LoadText("/Save/none/GameData.json", true, heroId.Substring(8), (result, msg) => failure = msg));
+        Assert.Null(failure);
+    }
+}
