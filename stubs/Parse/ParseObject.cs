@@ -78,14 +78,16 @@ namespace Parse
         public async Task SaveAsync()
         {
             ParseClient.EnsureReachable();
-            Commit(await Task.Run(() => Save(new[] { this })));
+            await Task.Yield();
+            Commit(Save(new[] { this }));
         }
 
         public static async Task SaveAllAsync(IEnumerable<ParseObject> objects)
         {
             ParseClient.EnsureReachable();
             List<ParseObject> list = objects.ToList();
-            Commit(await Task.Run(() => Save(list)));
+            await Task.Yield();
+            Commit(Save(list));
         }
 
         /// <summary>Back on the caller's context, the saved objects take their ids and dates.</summary>

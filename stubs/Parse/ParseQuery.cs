@@ -102,7 +102,9 @@ namespace Parse
         public async Task<IEnumerable<T>> FindAsync()
         {
             ParseClient.EnsureReachable();
-            return await Task.Run(() => Find());
+            // The answer comes back on a later frame, as a server's would.
+            await Task.Yield();
+            return Find();
         }
 
         IEnumerable<T> Find()

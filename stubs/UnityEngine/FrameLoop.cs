@@ -54,6 +54,8 @@ namespace UnityEngine
             if (ticking) throw new InvalidOperationException("FrameLoop.Tick called from inside a frame");
             if (context == null || SynchronizationContext.Current != context || context.threadId != Environment.CurrentManagedThreadId) Install();
             ticking = true;
+            // Continuations posted during this frame (a server's answer among them) run next frame.
+            int ready = context.Count;
             try
             {
                 Frame++;
@@ -74,7 +76,7 @@ namespace UnityEngine
                 foreach (var co in coroutines.ToArray()) if (!co.done && co.steppedFrame != Frame) Step(co);
                 coroutines.RemoveAll(c => c.done);
 
-                context.Pump();
+                context.Pump(ready);
 
                 ProcessDestroys(true);
             }
@@ -263,9 +265,10 @@ namespace UnityEngine
             }
             public override SynchronizationContext CreateCopy() => this;
 
-            internal void Pump()
+            internal int Count => queue.Count;
+            internal void Pump(int n)
             {
-                for (int n = queue.Count; n > 0 && queue.TryDequeue(out var item); n--)
+                for (; n > 0 && queue.TryDequeue(out var item); n--)
                 {
                     try { item.Item1(item.Item2); }
                     catch (Exception e) { Debug.LogError(e); }

@@ -240,7 +240,8 @@ namespace UnityEngine
         internal static void Dispatch(string className, string methodName, object[] args)
         {
             Action<string, object[]> h;
-            lock (handlers) handlers.TryGetValue(className, out h);
+            // "*" is a plugin that answers for any class name.
+            lock (handlers) if (!handlers.TryGetValue(className, out h)) handlers.TryGetValue("*", out h);
             if (h != null) h(methodName, args);
             else Debug.Log("AndroidJavaClass " + className + "." + methodName + ": no native plugin registered");
         }
