@@ -10,14 +10,32 @@ using UnityEngine;
 public class Play
 {
     public readonly Player player = new Player(TextWriter.Null);
-    public readonly string saves = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+    public readonly string saves;
+    public const string Create = "Canvas/CreateRolePanel(Clone)";
+    public const string Alert = "Canvas/AlertsPanel(Clone)/AlertPanel(Clone)";
 
-    public Play(string store = null)
+    // A new start of the program; the scene before it is closed as a quit closes it.
+    public Play(string store = null, string saves = null)
     {
         FrameLoop.Clear(true);
-        Application.persistentDataPath = saves;
-        ParseClient.StorePath = store ?? saves + "-store";
+        this.saves = saves ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = this.saves;
+        ParseClient.StorePath = store ?? this.saves + "-store";
         player.Start();
+    }
+
+    // Job 1 up to the create screen: Start, the first server, Start in the prelude.
+    public Play ToCreateRole()
+    {
+        Run("wait 1\nclick Canvas/Start\nwait 1\nclick Canvas/ServersPanel(Clone)/List/Content/Item(Clone)\nwait 1\nclick Canvas/PreludePanel(Clone)/Panel/Start\nwait 1");
+        return this;
+    }
+
+    // Job 1 to the first city, with the hero of that name.
+    public Play NewGame(string name)
+    {
+        ToCreateRole().Run($"type {Create}/RoleInfo/Name/Input {name}\nclick {Create}/Create\nwait 2");
+        return this;
     }
 
     // Runs the commands, one a line, then answers what show prints.

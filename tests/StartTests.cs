@@ -4,20 +4,12 @@ using Xunit;
 
 public class StartTests
 {
-    const string Create = "Canvas/CreateRolePanel(Clone)";
-
-    // Job 1 up to the create screen: Start, the first server, Start in the prelude.
-    static Play ToCreateRole(string store = null)
-    {
-        Play play = new Play(store);
-        play.Run("wait 1\nclick Canvas/Start\nwait 1\nclick Canvas/ServersPanel(Clone)/List/Content/Item(Clone)\nwait 1\nclick Canvas/PreludePanel(Clone)/Panel/Start\nwait 1");
-        return play;
-    }
+    const string Create = Play.Create;
 
     [Fact]
     public void NewGameCreatesTheHeroAndEntersTheFirstCity()
     {
-        Play play = ToCreateRole();
+        Play play = new Play().ToCreateRole();
         string created = play.Run($"click {Create}/RoleInfo/Role/Random\nclick {Create}/RoleInfo/Sex/FeMale\nset {Create}/RoleInfo/Birthday/Month 3\n" +
             $"type {Create}/RoleInfo/Name/Input 张三丰\nclick {Create}/RoleInfo/Att/Random", Create);
         Assert.Contains("FeMale [on]", created);
@@ -45,12 +37,12 @@ public class StartTests
         Play early = new Play();
         Assert.Contains("正在加载配置，请稍候……", early.Run("click Canvas/Start"));
 
-        Play play = ToCreateRole(early.saves + "-store");
+        Play play = new Play(early.saves + "-store").ToCreateRole();
         Assert.Contains("角色名称不能为空!", play.Run($"type {Create}/RoleInfo/Name/Input"));
 
         // The name is taken once a hero of that name is on the server.
-        play.Run($"click Canvas/AlertsPanel(Clone)/AlertPanel(Clone)/Action/Ok\ntype {Create}/RoleInfo/Name/Input 李四\nclick {Create}/Create\nwait 2");
-        Play again = ToCreateRole(early.saves + "-store");
+        play.Run($"click {Play.Alert}/Action/Ok\ntype {Create}/RoleInfo/Name/Input 李四\nclick {Create}/Create\nwait 2");
+        Play again = new Play(early.saves + "-store").ToCreateRole();
         string taken = again.Run($"type {Create}/RoleInfo/Name/Input 李四\nclick {Create}/Create\nwait 2");
         Assert.Contains("角色名重复，请修改后再试！", taken);
         Assert.NotNull(Player.Node(Create));
