@@ -19,6 +19,7 @@ public class Issue11Tests
     const string Set = City + "/SetPanel(Clone)";
     const string Map = "Canvas/MapPanel(Clone)";
     const string Reward = "Canvas/AlertsPanel(Clone)/RewardPanel(Clone)";
+    const string Input = "Canvas/AlertsPanel(Clone)/AlertInputPanel(Clone)";
     const string Reopen = "click " + Phone + "/Close\nwait 1\nclick " + City + "/TaskBtn\nwait 1";
 
     static string Text(string path) => Player.Node(path).GetComponent<Text>().text;
@@ -35,6 +36,14 @@ public class Issue11Tests
         Play play = new Play().NewGame(name);
         play.Run($"click {Play.Alert}/Action/Ok\nwait 1");
         return play;
+    }
+
+    // What the server's operator enters: a gift code of that id paying Gold, and the commands that enter it.
+    static string GiftCode(string id, int gold)
+    {
+        File.WriteAllText(Path.Combine(ParseClient.StorePath, "GiftAll.json"), $"[{{\"objectId\":\"{id}\",\"Title\":\"礼包\",\"Msg\":\"恭喜获得礼包\"," +
+            $"\"Id\":\"Gold\",\"Level\":1,\"Num\":{gold},\"Auto\":false,\"EndDate\":{{\"__type\":\"Date\",\"iso\":\"2099-01-01T00:00:00.000Z\"}}}}]");
+        return $"click {Set}/Gift\ntype {Input}/Bg/Input {id}\nclick {Input}/Action/Ok\nwait 1";
     }
 
     // A companion of that quality and career in the roster, as a save holds it.
@@ -127,9 +136,6 @@ public class Issue11Tests
     public void SettingsGiftCodeRatingDebugToolsAndYiJie()
     {
         Play play = Start("设置");
-        File.WriteAllText(Path.Combine(ParseClient.StorePath, "GiftAll.json"),
-            "[{\"objectId\":\"GIFT100\",\"Title\":\"礼包\",\"Msg\":\"恭喜获得礼包\",\"Id\":\"Gold\",\"Level\":1,\"Num\":100,\"Auto\":false," +
-            "\"EndDate\":{\"__type\":\"Date\",\"iso\":\"2099-01-01T00:00:00.000Z\"}}]");
         string set = play.Run($"click {City}/SetBtn\nwait 1", Set);
         Assert.Contains("PlayTime \"已游戏时间：0天0小时0分", set);
         Assert.DoesNotContain("Log", set);
@@ -139,8 +145,7 @@ public class Issue11Tests
         Assert.False(GameData.Shared.isPlaySound);
         Assert.False(Player.Node(City).GetComponent<AudioSource>().isPlaying);
 
-        const string Input = "Canvas/AlertsPanel(Clone)/AlertInputPanel(Clone)";
-        play.Run($"click {Set}/Gift\ntype {Input}/Bg/Input GIFT100\nclick {Input}/Action/Ok\nwait 1");
+        play.Run(GiftCode("GIFT100", 100));
         Assert.Contains("恭喜获得礼包", play.Run("", Reward));
         Assert.Equal(100, GameData.Shared.hero.Gold);
         Assert.Contains("GIFT100", GameData.Shared.gotGifts);
@@ -202,11 +207,7 @@ public class Issue11Tests
         Assert.False(GameData.Shared.wantedModel.questItems[0].isAccept);
 
         // A gift code pays once.
-        File.WriteAllText(Path.Combine(ParseClient.StorePath, "GiftAll.json"),
-            "[{\"objectId\":\"ONCE\",\"Title\":\"礼包\",\"Msg\":\"\",\"Id\":\"Gold\",\"Level\":1,\"Num\":10,\"Auto\":false," +
-            "\"EndDate\":{\"__type\":\"Date\",\"iso\":\"2099-01-01T00:00:00.000Z\"}}]");
-        const string Input = "Canvas/AlertsPanel(Clone)/AlertInputPanel(Clone)";
-        string gift = $"click {Set}/Gift\ntype {Input}/Bg/Input ONCE\nclick {Input}/Action/Ok\nwait 1";
+        string gift = GiftCode("ONCE", 10);
         play.Run($"click {Pick}/Cancel\nclick {Phone}/Close\nwait 1\nclick {City}/SetBtn\nwait 1\n{gift}\nclick {Reward}/Action/Ok\nwait 1");
         string used = play.Run(gift, Play.Alert);
         Assert.Contains("获取礼包失败！该礼包已领取过了。", used);
