@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Parse;
 using UnityEngine;
 
@@ -17,6 +18,8 @@ public class Play
     // A new start of the program; the scene before it is closed as a quit closes it.
     public Play(string store = null, string saves = null)
     {
+        // The closing scene's server calls belong to this frame loop, which Clear ends with it.
+        FrameLoop.Install();
         FrameLoop.Clear(true);
         this.saves = saves ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = this.saves;
@@ -31,18 +34,45 @@ public class Play
         return this;
     }
 
-    // Job 1 to the first city, with the hero of that name.
+    // Job 1 to the first city, with the hero of that name; the server's notice is read and closed.
     public Play NewGame(string name)
     {
-        ToCreateRole().Run($"type {Create}/RoleInfo/Name/Input {name}\nclick {Create}/Create\nwait 2");
+        ToCreateRole().Run($"type {Create}/RoleInfo/Name/Input {name}\nclick {Create}/Create\nwait 2\nshow Canvas/CityPanel(Clone)\nclick {Alert}/Action/Ok");
         return this;
+    }
+
+    // What the server's operator enters: a field on the rows of a table whose key has the value.
+    public static void Operator(string table, string key, string value, string field, JToken to)
+    {
+        Rows(table, rows =>
+        {
+            foreach (JObject row in rows)
+                if ((string)row[key] == value)
+                    row[field] = to;
+        });
+    }
+
+    // A row the server's operator adds to a table.
+    public static void Operator(string table, JObject row)
+    {
+        row["objectId"] = Guid.NewGuid().ToString("N").Substring(0, 10);
+        Rows(table, rows => rows.Add(row));
+    }
+
+    static void Rows(string table, Action<JArray> edit)
+    {
+        string file = Path.Combine(ParseClient.StorePath, table + ".json");
+        JArray rows = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+        edit(rows);
+        File.WriteAllText(file, rows.ToString());
     }
 
     // Runs the commands, one a line, then answers what show prints.
     public string Run(string commands, string show = null)
     {
         foreach (string line in commands.Split('\n'))
-            player.Run(line);
+            try { player.Run(line); }
+            catch (ArgumentException ex) { throw new ArgumentException(ex.Message + " on this screen:\n" + Player.Show(), ex); }
         return Player.Show(show);
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using Newtonsoft.Json.Linq;
+using static Play;
 using Parse;
 using Xunit;
 
@@ -16,17 +17,6 @@ public class SaveTests
         Play play = new Play(first.saves + "-store", first.saves);
         play.Run("wait 1\nclick Canvas/Load\nwait 1");
         return play;
-    }
-
-    // What the server's operator enters: a field on the rows of a table whose key has the value.
-    static void Operator(string table, string key, string value, string field, JToken to)
-    {
-        string file = Path.Combine(ParseClient.StorePath, table + ".json");
-        JArray rows = JArray.Parse(File.ReadAllText(file));
-        foreach (JObject row in rows)
-            if ((string)row[key] == value)
-                row[field] = to;
-        File.WriteAllText(file, rows.ToString());
     }
 
     [Fact]
