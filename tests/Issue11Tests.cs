@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Parse;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -30,21 +30,15 @@ public class Issue11Tests
     static string Travel(string cityId, bool same = false) =>
         $"click {City}/LeaveCity\nwait 1\nclick {Map}/Map/Content/Citys/{cityId}/Image\nwait 1\nclick {Map}/WayInfo/Action/{(same ? "Back" : "Start")}\nwait 5";
 
-    // Job 1 to the first city, the server's notice read.
-    static Play Start(string name)
+    // What the server's operator enters: a gift code paying Gold; answers its code.
+    static string GiftCode(int gold)
     {
-        Play play = new Play().NewGame(name);
-        play.Run($"click {Play.Alert}/Action/Ok\nwait 1");
-        return play;
+        var row = new JObject { ["Title"] = "礼包", ["Msg"] = "恭喜获得礼包", ["Id"] = "Gold", ["Level"] = 1, ["Num"] = gold, ["Auto"] = false,
+            ["EndDate"] = new JObject { ["__type"] = "Date", ["iso"] = "2099-01-01T00:00:00.000Z" } };
+        Play.Operator("GiftAll", row);
+        return (string)row["objectId"];
     }
-
-    // What the server's operator enters: a gift code of that id paying Gold, and the commands that enter it.
-    static string GiftCode(string id, int gold)
-    {
-        File.WriteAllText(Path.Combine(ParseClient.StorePath, "GiftAll.json"), $"[{{\"objectId\":\"{id}\",\"Title\":\"礼包\",\"Msg\":\"恭喜获得礼包\"," +
-            $"\"Id\":\"Gold\",\"Level\":1,\"Num\":{gold},\"Auto\":false,\"EndDate\":{{\"__type\":\"Date\",\"iso\":\"2099-01-01T00:00:00.000Z\"}}}}]");
-        return $"click {Set}/Gift\ntype {Input}/Bg/Input {id}\nclick {Input}/Action/Ok\nwait 1";
-    }
+    static string EnterCode(string code) => $"click {Set}/Gift\ntype {Input}/Bg/Input {code}\nclick {Input}/Action/Ok\nwait 1";
 
     // A companion of that quality and career in the roster, as a save holds it.
     static void Companion(int quality, string career)
@@ -57,7 +51,7 @@ public class Issue11Tests
     [Fact]
     public void TaskBoardAcceptsEachKindHandsInGivesUpAndRefreshes()
     {
-        Play play = Start("任务");
+        Play play = new Play().NewGame("任务");
         Hero hero = GameData.Shared.hero;
         hero.curFightCityIndex = 1;   // 武当派 cleared, as its save holds: 少林寺 offers all five kinds
         play.Run(Travel("ShaoLinSi") + $"\nclick {City}/TaskBtn\nwait 1");
@@ -100,7 +94,7 @@ public class Issue11Tests
     [Fact]
     public void BountySendsCompanionsThenPaysAfterTheHours()
     {
-        Play play = Start("悬赏");
+        Play play = new Play().NewGame("悬赏");
         Companion(1, "Taoist");
         Companion(1, "Warrior");
         play.Run($"click {City}/TaskBtn\nwait 1\nclick {Phone}/TabPanel/Wanted\nclick {Quest}/Action/Send\nwait 1");
@@ -135,7 +129,7 @@ public class Issue11Tests
     [Fact]
     public void SettingsGiftCodeRatingDebugToolsAndYiJie()
     {
-        Play play = Start("设置");
+        Play play = new Play().NewGame("设置");
         string set = play.Run($"click {City}/SetBtn\nwait 1", Set);
         Assert.Contains("PlayTime \"已游戏时间：0天0小时0分", set);
         Assert.DoesNotContain("Log", set);
@@ -145,10 +139,11 @@ public class Issue11Tests
         Assert.False(GameData.Shared.isPlaySound);
         Assert.False(Player.Node(City).GetComponent<AudioSource>().isPlaying);
 
-        play.Run(GiftCode("GIFT100", 100));
+        string code = GiftCode(100);
+        play.Run(EnterCode(code));
         Assert.Contains("恭喜获得礼包", play.Run("", Reward));
         Assert.Equal(100, GameData.Shared.hero.Gold);
-        Assert.Contains("GIFT100", GameData.Shared.gotGifts);
+        Assert.Contains(code, GameData.Shared.gotGifts);
 
         // The rating page answers as not rated: no reward.
         string rated = play.Run($"click {Reward}/Action/Ok\nclick {Set}/Appraise\nclick {Play.Alert}/Action/Ok\nwait 1");
@@ -183,7 +178,7 @@ public class Issue11Tests
     [Fact]
     public void RefusalsAnswerAsCoded()
     {
-        Play play = Start("拒绝");
+        Play play = new Play().NewGame("拒绝");
         Hero hero = GameData.Shared.hero;
         play.Run($"click {City}/TaskBtn\nwait 1");
         // Ten tasks at most (at the first battle 武当派 offers deliveries only).
@@ -207,7 +202,7 @@ public class Issue11Tests
         Assert.False(GameData.Shared.wantedModel.questItems[0].isAccept);
 
         // A gift code pays once.
-        string gift = GiftCode("ONCE", 10);
+        string gift = EnterCode(GiftCode(10));
         play.Run($"click {Pick}/Cancel\nclick {Phone}/Close\nwait 1\nclick {City}/SetBtn\nwait 1\n{gift}\nclick {Reward}/Action/Ok\nwait 1");
         string used = play.Run(gift, Play.Alert);
         Assert.Contains("获取礼包失败！该礼包已领取过了。", used);
