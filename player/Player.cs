@@ -69,14 +69,23 @@ public class Player
         return true;
     }
 
-    // A path from the scene root, as Transform.Find takes it: "Canvas/MapPanel(Clone)/WayInfo".
+    // A path from the scene root, as Transform.Find takes it: "Canvas/MapPanel(Clone)/WayInfo"; a step
+    // NAME#n takes the n-th child of that name (#1 the first), as rows built from one template share a name.
     public static Transform Node(string path)
     {
         if (path == null)
             throw new ArgumentException("a path is needed");
-        string[] parts = path.Split('/', 2);
+        string[] parts = path.Split('/');
         GameObject root = FrameLoop.Roots.FirstOrDefault(g => g.name == parts[0]);
-        Transform node = root == null ? null : parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+        Transform node = root?.transform;
+        foreach (string step in parts.Skip(1))
+        {
+            int hash = step.LastIndexOf('#');
+            if (node == null || hash < 0 || !int.TryParse(step.Substring(hash + 1), out int n))
+                node = node?.Find(step);
+            else
+                node = Enumerable.Range(0, node.childCount).Select(node.GetChild).Where(c => c.name == step.Substring(0, hash)).ElementAtOrDefault(n - 1);
+        }
         if (node == null)
             throw new ArgumentException("no such node: " + path);
         if (!node.gameObject.activeInHierarchy)

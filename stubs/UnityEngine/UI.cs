@@ -38,7 +38,8 @@ namespace UnityEngine.UI
     }
 
     // Toggles whose parent carries a ToggleGroup (or whose group field points at one) form one group:
-    // turning one on turns the others off; unless allowSwitchOff, the last one on cannot be turned off.
+    // turning one on turns the others off; unless allowSwitchOff, the last one on cannot be turned off
+    // (a tap on it sends onValueChanged(true) again, as in Unity).
     public class ToggleGroup : Behaviour
     {
         public bool allowSwitchOff;
@@ -80,7 +81,8 @@ namespace UnityEngine.UI
                 {
                     bool othersOn = false;
                     foreach (var t in g.Members()) if (t != this && t.on) othersOn = true;
-                    if (!othersOn) return;
+                    // As Unity's Toggle: a tap on the one toggle on stays on and still sends onValueChanged(true).
+                    if (!othersOn) { onValueChanged.Invoke(true); return; }
                 }
                 on = value;
                 if (g != null && value)
