@@ -99,8 +99,6 @@ namespace UnityEngine
         // Destroys every scene object at once and resets the loop (for tests). OnDestroy runs only if asked.
         public static void Clear(bool runOnDestroy = false)
         {
-            // Continuations the OnDestroys start are posted to the loop (and dropped below), not to the caller's context.
-            Install();
             foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g, runOnDestroy, false);
             roots.Clear(); behaviours.Clear(); animators.Clear(); coroutines.Clear();
             pendingDestroy.Clear(); pendingComponentDestroy.Clear();
