@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Parse;
@@ -22,11 +21,10 @@ public class Issue10Tests
     static CityModel city => MapVC.shared.citys["WuDangPai"];
     static Product Make(string id, int num = 1) => DataManager.Shared.CreateProduct(id, 1, num);
 
-    // A new game whose hero has the level and money given; the server's notice closed.
+    // A new game whose hero has the level and money given.
     static Play NewHero(int level = 12, int gold = 1000, int coin = 10000)
     {
         Play play = new Play().NewGame("甲");
-        play.Run($"click {Play.Alert}/Action/Ok");
         hero.level = level;
         hero.Gold = gold;
         hero.Coin = coin;
@@ -231,8 +229,7 @@ public class Issue10Tests
         Assert.Null(GameData.Shared.vip.monthCard);
 
         // A gift the server's operator enters for the hero arrives when the save is continued.
-        string row = new JObject { ["objectId"] = "g1", ["HeroId"] = hero.id, ["HadGot"] = false, ["Title"] = "补偿", ["Msg"] = "VIP经验", ["Id"] = "Vip", ["Level"] = 1, ["Num"] = 300 }.ToString();
-        File.WriteAllText(Path.Combine(ParseClient.StorePath, "Gift.json"), "[" + row + "]");
+        Play.Operator("Gift", new JObject { ["HeroId"] = hero.id, ["HadGot"] = false, ["Title"] = "补偿", ["Msg"] = "VIP经验", ["Id"] = "Vip", ["Level"] = 1, ["Num"] = 300 });
         play = new Play(ParseClient.StorePath, play.saves);
         play.Run("wait 1\nclick Canvas/Load\nwait 1\nclick Canvas/SavePanel(Clone)/List/Content/Item(Clone)/Enter\nwait 2");
         Assert.Equal(2, GameData.Shared.vip.level);
