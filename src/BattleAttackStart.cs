@@ -6,8 +6,8 @@ public class BattleAttackStart : Action {
     BattleVC vc = gameObject.GetComponent<BattleVC>();
     BattleModel battle = vc.battle;
     battle.damages.Clear();
-    // Hp exactly 0 still proceeds here.
-    if (battle.attacker.Hp < 0) return;
+    // Mended (C1): was Hp < 0, so an attacker left at exactly 0 Hp by its own round start (a bleed) still attacked.
+    if (battle.attacker.Hp <= 0) return;
     // 昏迷
     if (battle.attacker.GetActiveBuff(typeof(HunmiBuff)) != null) {
       // A stunned attacker spends the turn ending the stun instead of attacking.

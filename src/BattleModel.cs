@@ -208,8 +208,10 @@ public class BattleModel
     //十字范围攻击
     public List<Role> GetCrossEnemys(Role role)
     {
-        // Callers assume the default list is not empty; with no live enemy list[0] throws.
         List<Role> list = GetDefaultEnemys(role);
+        // Mended (C6): with no live enemy the list is empty and list[0] below threw.
+        if (list.Count == 0)
+            return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
         int index = 0;
         for (int j = 0; j < enemyList.Length; j++)
@@ -242,6 +244,9 @@ public class BattleModel
     public List<Role> GetConeEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
+        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        if (list.Count == 0)
+            return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
         int index = 0;
         for (int j = 0; j < enemyList.Length; j++)
@@ -274,6 +279,9 @@ public class BattleModel
     public List<Role> GetRowEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
+        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        if (list.Count == 0)
+            return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
         int index = 0;
         for (int j = 0; j < enemyList.Length; j++)
@@ -304,6 +312,9 @@ public class BattleModel
     public List<Role> GetColEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
+        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        if (list.Count == 0)
+            return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
         int index = 0;
         for (int j = 0; j < enemyList.Length; j++)
@@ -384,7 +395,7 @@ public class BattleModel
         return list;
     }
     /// <summary>
-    /// Ties keep the earliest slot. If no enemy is alive, the list holds one null.
+    /// Ties keep the earliest slot. If no enemy is alive, the list is empty.
     /// </summary>
     public List<Role> GetMinHpEnemys(Role role)
     {
@@ -401,7 +412,8 @@ public class BattleModel
                     target = r;
             }
         }
-        return new List<Role>() { target};
+        // Mended (C6): with no live enemy this was a list holding null, and the caller's target hit null.
+        return target == null ? new List<Role>() : new List<Role>() { target};
     }
     /// <summary>
     /// Same as above for the caster's own side, caster included; may return a list holding null.

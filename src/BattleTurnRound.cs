@@ -39,14 +39,14 @@ public class BattleTurnRound : Action {
   }
   void BattleRoundEnd() {
     foreach (Role f in battle.friends) {
-      // Hp 0 still counts here, unlike the Hp > 0 checks elsewhere.
-      if (f != null && f.Hp >= 0) {
+      // Mended (C2): was Hp >= 0, so the dead left at exactly 0 Hp still took the round end.
+      if (f != null && f.Hp > 0) {
         f.ArmorAction(Skill.ActionTime.BattleRoundEnd, battle);
         f.BuffAction(Skill.ActionTime.BattleRoundEnd, battle);
       }
     }
     foreach (Role enemy in battle.enemys) {
-      if (enemy != null && enemy.Hp >= 0) {
+      if (enemy != null && enemy.Hp > 0) {
         enemy.ArmorAction(Skill.ActionTime.BattleRoundEnd, battle);
         enemy.BuffAction(Skill.ActionTime.BattleRoundEnd, battle);
       }

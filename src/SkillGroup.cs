@@ -633,15 +633,14 @@ public class YanMieSkill : NuJiSkill
 		}
 		else if (actionTime == ActionTime.ACrit)
 		{
-			if (target.canTriggerSkill(owner, true, DamageTarget.Type.Attack))
-			{
-				// Every qualifying attack gains the target's full max health as extra damage,
-				// whether or not rage is full.
-				target.value += target.beCaster.GetTotalHpMax(true);
-			}
-
 			if (owner.GetActiveBuff(typeof(ChenMoBuff)) == null && owner.GetActiveBuff(typeof(HunmiBuff)) == null && owner.Mp >= requestMp)
 			{
+				// Mended (C4): this bonus of the target's max health stood outside the rage check,
+				// so every attack of YanMie's owner was lethal.
+				if (target.canTriggerSkill(owner, true, DamageTarget.Type.Attack))
+				{
+					target.value += target.beCaster.GetTotalHpMax(true);
+				}
 				owner.Mp = 0;
 				List<Role> targets = battle.GetAllEnemys(owner);
 				DamageModel dm = battle.GetDamage(owner);
