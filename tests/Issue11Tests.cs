@@ -26,6 +26,24 @@ public class Issue11Tests
     static bool BoardEmpty() => Player.Node(Phone).Find("UnacceptedPanel/Task/Content/Item(Clone)") == null;
     const string AdRefresh = "click " + Phone + "/UnacceptedPanel/RefreshPanel/Refresh\nwait 1";
 
+    // The first alert or reward shown, if any (each is built in an AlertsPanel).
+    static Transform Popup() => Enumerable.Range(0, Player.Node("Canvas").childCount).Select(Player.Node("Canvas").GetChild)
+        .Where(c => c.name == "AlertsPanel(Clone)").SelectMany(c => Enumerable.Range(0, c.childCount).Select(c.GetChild)).FirstOrDefault(p => p.gameObject.activeSelf);
+
+    // Waits for the alerts and rewards (a battle's end), then closes each with its Ok; answers what they said.
+    static string ClosePopups(Play play)
+    {
+        for (int i = 0; i < 600 && Popup() == null; i++) play.Run("wait 0.5");
+        string said = "";
+        for (Transform p; (p = Popup()) != null; play.Run("wait 0.1"))
+        {
+            said += Player.Show(PathOf(p));
+            p.Find("Action/Ok").GetComponent<Button>().onClick.Invoke();
+        }
+        return said;
+    }
+    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
     // Leaves the city and goes to the city of that id on the map (or back into the same one).
     static string Travel(string cityId, bool same = false) =>
         $"click {City}/LeaveCity\nwait 1\nclick {Map}/Map/Content/Citys/{cityId}/Image\nwait 1\nclick {Map}/WayInfo/Action/{(same ? "Back" : "Start")}\nwait 5";
@@ -63,11 +81,21 @@ public class Issue11Tests
         Assert.Equal(5, hero.tasks.Count);
         Assert.Contains("Title \"少林寺 - ", play.Run("", Phone + "/AcceptedPanel"));
 
+        // The crusade is handed in on the battlefield: winning 少林寺's first battle kills its 山贼.
+        TaskModel crusade = hero.tasks.First(t => t.title.EndsWith("讨伐"));
+        (hero.HpMax, hero.Ap) = (5000, 500);   // a hero strong enough for 少林寺, as a later save holds it
+        play.Run($"click {Phone}/Close\nwait 1\nclick {City}/Adventure\nwait 1\nclick {City}/AdventurePanel(Clone)/List/Content/Item(Clone)/Action/Fight");
+        string said = ClosePopups(play);
+        Assert.Contains("战斗胜利！", said);
+        Assert.Contains("完成任务《少林寺 - 讨伐》", said);
+        Assert.DoesNotContain(crusade, hero.tasks);
+        play.Run($"click {City}/AdventurePanel(Clone)/Close\nwait 1\nclick {City}/TaskBtn\nwait 1");
+
         // Give up the first accepted task.
         TaskModel first = hero.tasks[0];
         play.Run($"click {Taken}/Action/GiveUp\nclick {Play.Alert}/Action/Ok\nwait 1");
         Assert.DoesNotContain(first, hero.tasks);
-        Assert.Equal(4, hero.tasks.Count);
+        Assert.Equal(3, hero.tasks.Count);
 
         // With the goods in the bag, Finish hands the first in here and its reward arrives.
         hero.tasks.ForEach(t => t.products.ForEach(p => hero.bag.Add(p.Clone())));
@@ -79,7 +107,7 @@ public class Issue11Tests
         Assert.Contains($"完成任务《{done.title}》", reward);
         Assert.Contains(done.rewards.Last().name, reward);
         Assert.DoesNotContain(done, hero.tasks);
-        Assert.Equal(3, hero.tasks.Count);
+        Assert.Equal(2, hero.tasks.Count);
         Assert.Equal(coin + done.rewards.Where(r => r.id == "Coin").Sum(r => r.attValue * r.Num), hero.Coin);
 
         // Five game days on, the board rolls anew when the time next moves (closing the phone).
