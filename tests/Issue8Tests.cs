@@ -14,13 +14,12 @@ public class Issue8Tests
     const string Tabs = City + "/ArenaPanel(Clone)/TabPanel";
     const string Rank = City + "/ArenaPanel(Clone)/RankPanel(Clone)";
 
-    // A new game on the store's server (one of its own when store is null), the notice closed, the
+    // A new game on the store's server (one of its own when store is null), the
     // hero (the team's only member) raised to the level as a save would hold it, staying in the city
     // (its place on the map) entered anew, so the server has the hero as it is.
     static Play Hero(string name, int level, string store = null, int city = 0)
     {
         Play play = new Play(store).NewGame(name);
-        play.Run($"click {Play.Alert}/Action/Ok");
         Hero hero = GameData.Shared.hero;
         hero.UpgradeTo(level);
         hero.curFightCityIndex = city;
