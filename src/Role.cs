@@ -654,8 +654,7 @@ public class Role
         }
         if (result)
         {
-            // A new hero starts at curTrialLevel 1 and the tower's last floor adds one: past the table the last limit holds (was an index past TrialLimit).
-            result = (level < GameData.TrialLimit[Math.Min(GameData.Shared.hero.curTrialLevel, GameData.TrialLimit.Length - 1)]);
+            result = (level < GameData.TrialLimit[GameData.Shared.hero.curTrialLevel]);
             if (!result)
             {
                 msg = StringUtil.ColorStr(name, Color.green) + "的队伍已达到等级上限，需要通过" + StringUtil.ColorStr("天师塔试炼", Color.green) + "才可继续提升，快去龙虎山的" + StringUtil.ColorStr(CityModel.PlaceNameById("Tower", null), Color.green) + "挑战吧！\n";
