@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Parse;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -51,6 +52,94 @@ public class Issue8Tests
         play.Run($"click {Tabs}/Top\nwait 1");
     }
 
+    // Clicks what opens a fight and plays it out; answers the result (an alert or a reward).
+    static string Fight(Play play, string commands)
+    {
+        play.Run(commands);
+        for (int i = 0; i < 300 && Player.Node("Canvas").Find("AlertsPanel(Clone)") == null; i++)
+            play.Run("wait 1");
+        return play.Run("", "Canvas/AlertsPanel(Clone)");
+    }
+
+    static CityModel Town => Player.Node(City).GetComponent<CityVC>().city;
+
+    [Fact]
+    public void Job13_TowerTrialFloorsWonOnceRefoughtAndAllNineLiftTheCap()
+    {
+        Play play = Hero("甲", 30, city: 9);
+        Hero hero = GameData.Shared.hero;
+        (hero.HpMax, hero.Ap) = (20000, 2000);
+        play.Run($"click {City}/Places/Tower\nwait 1\nclick {Tower}/Team/Item(Clone)\nclick {Tower}/Action/Fight");
+        Assert.Contains("Tip \"请选择武器\"", play.Run($"click {Tower}/ArmorSelect/Armors/Item(Clone)#2", Tower + "/ArmorSelect"));
+        string said = Fight(play, $"click {Tower}/ArmorSelect/Ok\nclick {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok");
+        Assert.Contains("首次挑战成功！\\n获得100水晶\\n已自动进入天师塔高一层！", said);
+        Assert.Equal((100, 110), (hero.Gold, hero.Energy));
+        string second = play.Run($"click {Play.Alert}/Action/Ok\nwait 1", Tower);
+        Assert.Contains("Name \"第2层：天师二\"", second);
+        Assert.Contains("  Tower\n    0\n  Up", second);
+
+        // Down to the won floor: a re-fight with its gear pays nothing.
+        Assert.Contains("ReFight [button]", play.Run($"click {Tower}/Down", Tower + "/Action"));
+        Assert.Contains("挑战成功！", Fight(play, $"click {Tower}/Action/ReFight"));
+        Assert.Equal((100, 100), (hero.Gold, hero.Energy));
+
+        // The last floor, with the eight below won (as a save holds them): all nine lift the trial level.
+        play.Run($"click {Play.Alert}/Action/Ok\nclick {Tower}/Close\nwait 1");
+        foreach (Tower.TowerLayer layer in Town.tower.layers.Take(8)) layer.hadWin = true;
+        Town.tower.curStayLayer = 8;
+        play.Run($"click {City}/Places/Tower\nwait 1\nclick {Tower}/Team/Item(Clone)\nclick {Tower}/Action/Fight\nclick {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok");
+        Assert.Contains("恭喜！已完成天师塔所有试炼", Fight(play, $"click {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok"));
+        Assert.Equal(1, hero.curTrialLevel);
+        Assert.Contains("  8\n", play.Run($"click {Play.Alert}/Action/Ok", Tower + "/Tower"));
+    }
+
+    [Fact]
+    public void Job14_BabelTowerWinPaysRecordsTheFloorAndResetsByServerTime()
+    {
+        Play play = Hero("甲", 10);
+        Hero hero = GameData.Shared.hero;
+        (hero.HpMax, hero.Ap) = (20000, 2000);
+        const string Babel = City + "/BabelPanel(Clone)";
+        Assert.Contains("通天塔 第1层", play.Run($"click {City}/Places/Babel\nwait 1", Babel + "/Title"));
+        Assert.Contains("战斗胜利！成功挑战通天塔第1层！", Fight(play, $"click {Babel}/Fight"));
+        Assert.Equal((10, 113), (hero.Gold, hero.Energy));
+        Assert.Contains("通天塔 第2层", play.Run($"click Canvas/AlertsPanel(Clone)/RewardPanel(Clone)/Action/Ok\nwait 1", Babel + "/Title"));
+        Assert.Equal(2, (int)Rows("GameData").Single(r => (string)r["Name"] == "甲")["WuDangPaiBabel"]);
+        Assert.Contains("Text \"71小时", play.Run("", Babel + "/RefreshPanel"));
+
+        // Past its reset time by the server's clock, the tower starts again at the first floor.
+        Town.babel.refreshTime = System.DateTime.Now.AddMinutes(-1);
+        Assert.Contains("通天塔 第1层", play.Run($"click {Babel}/Close\nwait 1\nclick {City}/Places/Babel\nwait 1", Babel + "/Title"));
+    }
+
+    [Fact]
+    public void Job15_ArenaJoinRivalsAndAFightThatMovesPointsOnTheServer()
+    {
+        Play rival = Hero("乙", 15);
+        Join(rival);
+        Play play = Hero("甲", 15, rival.saves + "-store");
+        Hero hero = GameData.Shared.hero;
+        (hero.HpMax, hero.Ap) = (20000, 2000);
+        hero.bag.Add("ArenaTicket", 1, 1);
+        string list = Join(play);
+        Assert.True(list.IndexOf("Name \"乙\"") < list.IndexOf("Self"));
+
+        string info = play.Run($"click {Arena}/List/Content/Item(Clone)", Arena + "/Info");
+        Assert.Contains("挑战【乙】的队伍", info);
+        Assert.Contains("挑战成功！\\n获得胜点15。", Fight(play, $"click {Arena}/Info/Fight"));
+        JObject row = (JObject)Rows("ArenaTop_3_0").Single(r => (string)r["heroName"] == "甲");
+        Assert.Equal(new[] { 0, 15, 1, 1, 1 }, new[] { "grade", "score", "winTimes", "streakWinTimes", "totalTimes" }.Select(k => (int)row[k]));
+        Assert.Equal((0, 114), (hero.bag.GetNum("ArenaTicket"), hero.Energy));
+
+        // 乙's score is now below 甲's: the rivals are the NPC rows at or above 甲, nearest five, strongest first.
+        play.Run($"click {Play.Alert}/Action/Ok\nwait 1");
+        AddNpcs(play);
+        string[] names = Rows("ArenaTop_3_0").Where(r => (bool)r["isNpc"] && ((int)r["grade"] > 0 || (int)r["score"] >= 15))
+            .OrderBy(r => (int)r["grade"]).ThenBy(r => (int)r["score"]).Take(5).Reverse().Select(r => (string)r["heroName"]).Append("甲").ToArray();
+        Transform content = Player.Node(Arena + "/List/Content");
+        Assert.Equal(names, Enumerable.Range(1, content.childCount - 1).Select(i => content.GetChild(i).Find("Name").GetComponent<Text>().text));
+    }
+
     [Fact]
     public void RankingsShowTheServersTopRowsForEachTab()
     {
@@ -65,9 +154,12 @@ public class Issue8Tests
         int[] best = Rows("ArenaTop_3_0").Select(r => (int)r["grade"]).OrderByDescending(g => g).Take(10).ToArray();
         Assert.Equal(best, grades);
 
-        string level = play.Run($"click {Rank}/Tab/Item(Clone)#4\nwait 1", Rank + "/Teams/Content2");
-        Assert.True(level.IndexOf("\"甲\"") < level.IndexOf("\"乙\""));
-        Assert.Contains("等级：Lv20", level);
+        // The level and power tabs read GameData: 甲 (Lv20) above 乙 (Lv15).
+        foreach (string tab in new[] { "#4", "#5" })
+        {
+            string rows = play.Run($"click {Rank}/Tab/Item(Clone){tab}\nwait 1", Rank + "/Teams/Content2");
+            Assert.True(rows.IndexOf("\"甲\"") < rows.IndexOf("\"乙\"") && rows.Contains("等级：Lv20"), rows);
+        }
         Assert.DoesNotContain("Content\n", play.Run("", Rank + "/Teams"));
     }
 
