@@ -61,6 +61,37 @@ public class MapTests
     }
 
     [Fact]
+    public void ASiegeBlocksTheGateUntilEscapedOrFought()
+    {
+        Play play = new Play().NewGame("行者");
+        GameData.Shared.hero.curFightCityIndex = 1;
+        play.Run($"click {City}/LeaveCity");
+        // The siege MonsterModel raised on that hour falls on the first city, and comes now.
+        MonsterModel.MonsterItem siege = Assert.Single(GameData.Shared.monsterSiege.nextItems);
+        (siege.cityIndex, siege.happenDate) = (0, GameData.Shared.curDate);
+        play.Run($"click {Way}/Action/Back\nwait 1");
+        Assert.Same(siege, GameData.Shared.monsterSiege.GetNowMonster(0));
+
+        // Leaving is blocked; Escape watches an ad to its end and lets the hero pass.
+        Assert.Contains("正在被", play.Run($"click {City}/LeaveCity", City + "/MonsterPanel(Clone)/Desc"));
+        play.Run($"click {City}/MonsterPanel(Clone)/Escape\nwait 1");
+        Assert.Throws<ArgumentException>(() => Player.Node(City));
+
+        // Entering is blocked too; a won fight lifts the siege and pays its reward.
+        Hero hero = GameData.Shared.hero;
+        (hero.Ap, hero.HpMax) = (5000, 50000);
+        int coin = hero.Coin;
+        hero.Energy = 9;
+        play.Run($"click {Map}/Map/Content/Citys/WuDangPai/Image\nclick {Way}/Action/Back\nclick {Map}/MonsterPanel(Clone)/Fight");
+        Assert.Contains("体力不足", Player.Show());
+        hero.Energy = 10;
+        play.Run($"click {Map}/MonsterPanel(Clone)/Fight\nwait 60");
+        Assert.Contains("驱逐奖励", Player.Show());
+        Assert.True(hero.Coin > coin);
+        Assert.Null(GameData.Shared.monsterSiege.GetNowMonster(0));
+    }
+
+    [Fact]
     public void TimeBringsEnergyGiftsBirthdaysAndLevelRewards()
     {
         Play play = new Play().NewGame("行者");
