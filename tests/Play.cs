@@ -17,9 +17,6 @@ public class Play
     // A new start of the program; the scene before it is closed as a quit closes it.
     public Play(string store = null, string saves = null)
     {
-        // The old scene's OnDestroy starts server calls (UploadGameData); with the loop's context in place
-        // their continuations are dropped by Clear, else they run on the thread pool into the new store.
-        FrameLoop.Install();
         FrameLoop.Clear(true);
         this.saves = saves ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = this.saves;
