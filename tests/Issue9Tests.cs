@@ -14,14 +14,7 @@ public class Issue9Tests
     static GameData Data => GameData.Shared;
     static Hero Hero => GameData.Shared.hero;
 
-    // A new game in the first city, with the server's notice closed.
-    static Play Game()
-    {
-        Play play = new Play().NewGame("甲");
-        if (play.Run("").Contains("AlertPanel(Clone)"))
-            play.Run("click " + Ok);
-        return play;
-    }
+    static Play Game() => new Play().NewGame("甲");
 
     static Role Mate(string career = "Taoist")
     {
