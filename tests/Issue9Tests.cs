@@ -118,6 +118,32 @@ public class Issue9Tests
     }
 
     [Fact]
+    public void QualityRisesAfterAWonChallengeForThePrice()
+    {
+        UnityEngine.Random.InitState(4);
+        Play play = Game();
+        Hero.UpgradeTo(15);
+        Hero.Coin = 10000;
+        // A 兵书 in use (job 24) gives the hero's side 暴击3 against its stronger copy.
+        Hero.special = (Special)DataManager.Shared.CreateProduct("BingShu", 1, 1);
+        Hero.specialEndDate = Data.curDate.AddHours(24);
+
+        string quality = play.Run($"click {City}/Places/Training\nwait 1", Train + "/Quality");
+        Assert.Contains("Fight [button]\n    Text \"开始挑战\"", quality);
+        int price = int.Parse(quality.Split("Cost2")[1].Split('"')[1]);
+        // A lost challenge costs nothing and may be fought again.
+        for (int i = 0; i < 10 && !play.Run("", Train + "/Quality/Fight").Contains("升级品质"); i++)
+        {
+            Assert.Contains("训练结束", play.Run($"click {Train}/Quality/Fight\nwait 10", Play.Alert));
+            play.Run($"click {Ok}\nwait 1");
+        }
+        Assert.True(Hero.Energy < 120);
+        Assert.Contains("品质成功升级到<color=#EAD7B0>出众</color>！", play.Run($"click {Train}/Quality/Fight", Play.Alert));
+        Assert.Equal(1, Hero.quality);
+        Assert.Equal(10000 - price, Hero.Coin);
+    }
+
+    [Fact]
     public void RealmTakesTheBenchCultivationBreaksThroughAndComprehends()
     {
         Play play = Game();
@@ -171,6 +197,11 @@ public class Issue9Tests
         Assert.Equal("Taoist", mate.relates["Career"]);
         Assert.Equal(0, Hero.bag.GetNum("Transfer"));
         Assert.Contains("羁绊：道士(2)", view);
+
+        // RelatePanel: what each bond of the team gives.
+        string panel = play.Run($"click {Train}/Relate/RelateDesc\nwait 1", "Canvas/RelatePanel(Clone)/List/Content");
+        Assert.Contains("Name \"道士\"\n    Num \"队伍：2\"", panel);
+        Assert.Contains("Desc \"治疗生命最低的队友", panel);
     }
 
     [Fact]
