@@ -54,7 +54,7 @@ public class Player
         switch (words[0])
         {
             case "click": Click(Node(arg)); break;
-            case "hold": Hold(Node(arg), float.Parse(rest, CultureInfo.InvariantCulture)); break;
+            case "hold": Click(Node(arg), float.Parse(rest, CultureInfo.InvariantCulture)); break;
             case "type": Type(Node(arg), rest ?? ""); break;
             case "set": Set(Node(arg), rest); break;
             case "drag": Drag(Node(arg), Node(rest)); break;
@@ -98,9 +98,12 @@ public class Player
         return new PointerEventData { pointerPress = node.gameObject, pointerDrag = node.gameObject };
     }
 
-    static void Click(Transform node)
+    // A press: pointer down, held for the given seconds, pointer up, then the click on release.
+    void Click(Transform node, float seconds = 0)
     {
         foreach (var h in node.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer(node));
+        if (seconds > 0)
+            Wait(seconds);
         foreach (var h in node.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer(node));
         Button button = node.GetComponent<Button>();
         Toggle toggle = node.GetComponent<Toggle>();
@@ -110,13 +113,6 @@ public class Player
             toggle.isOn = !toggle.isOn;
         else if (button != null || toggle != null)
             throw new ArgumentException("not interactable: " + node.name);
-    }
-
-    void Hold(Transform node, float seconds)
-    {
-        foreach (var h in node.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer(node));
-        Wait(seconds);
-        foreach (var h in node.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer(node));
     }
 
     static void Type(Transform node, string text)
