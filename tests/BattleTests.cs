@@ -216,23 +216,18 @@ public class BattleTests : IDisposable
 
     void NewGameInCity()
     {
-        play = new Play();
-        play.Run(string.Join("\n", "wait 1", "click Canvas/Start", "wait 1", "click Canvas/ServersPanel(Clone)/List/Content/Item(Clone)",
-            "wait 1", "click Canvas/PreludePanel(Clone)/Panel/Start", "wait 1", "type Canvas/CreateRolePanel(Clone)/RoleInfo/Name/Input 张三",
-            "click Canvas/CreateRolePanel(Clone)/Create", "wait 3", "click Canvas/" + City + "/Adventure"));
-        ClosePopups();
+        play = new Play().NewGame("张三");
+        play.Run("wait 1\nclick Canvas/" + City + "/Adventure");
+        play.ClosePopups();
     }
 
     // The start screen's Canvas, under which every screen is built; paths go from it.
     static Transform Scene => FrameLoop.Roots.First(g => g.name == "Canvas").transform;
     static Transform Find(string path) => Scene.Find(path);
 
-    static IEnumerable<Transform> Children(Transform t) => Enumerable.Range(0, t?.childCount ?? 0).Select(t.GetChild);
-    static string Texts(Transform t) => (t.GetComponent<Text>()?.text ?? "") + string.Concat(Children(t).Where(c => c.gameObject.activeSelf).Select(Texts));
     Transform Row(int i) => Find(Adv + "/List/Content").GetChild(i + 1);
-    // The alerts and rewards shown (each in an AlertsPanel), and the toasts.
-    static List<Transform> Popups() => Children(Scene).Where(c => c.name == "AlertsPanel(Clone)").SelectMany(Children).ToList();
-    static string Toasts() => string.Concat(Children(Scene).Where(c => c.name == "Toast(Clone)").Select(Texts));
+    // The toasts shown.
+    static string Toasts() => string.Concat(Enumerable.Range(0, Scene.childCount).Select(Scene.GetChild).Where(c => c.name == "Toast(Clone)").Select(Play.Texts));
 
     void Click(Transform node)
     {
@@ -247,21 +242,12 @@ public class BattleTests : IDisposable
         Assert.True(done(), "not reached in " + seconds + "s of play");
     }
 
-    // Closes every alert and reward with its Ok; answers their texts.
-    string ClosePopups()
-    {
-        var said = "";
-        for (List<Transform> p; (p = Popups()).Count > 0; Click(p[0].Find("Action/Ok")))
-            said += Texts(p[0]) + "\n";
-        return said;
-    }
-
     string Fight(int row)
     {
         Click(Row(row).Find("Action/Fight"));
         Assert.NotNull(Find(Battle));
-        Until(() => Popups().Count > 0);
-        var said = ClosePopups();
+        Until(() => Play.Popups().Count > 0);
+        var said = play.ClosePopups();
         Assert.Null(Find(Battle));
         return said;
     }
@@ -272,14 +258,14 @@ public class BattleTests : IDisposable
         NewGameInCity();
         int energy = hero.Energy, coin = hero.Coin, items = hero.bag.items.Count;
         Click(Row(0).Find("Action/Fight"));
-        Until(() => Popups().Count > 0);
-        var reward = Popups().Single(p => p.name == "RewardPanel(Clone)");
-        Assert.StartsWith("冒险战斗胜利！获得以下奖励：经验", Texts(reward));
+        Until(() => Play.Popups().Count > 0);
+        var reward = Play.Popups().Single(p => p.name == "RewardPanel(Clone)");
+        Assert.StartsWith("冒险战斗胜利！获得以下奖励：经验", Play.Texts(reward));
         Assert.Equal(energy - 5, hero.Energy);
         Assert.True(hero.Coin > coin && hero.Exp > 0);
         Assert.Equal(items + reward.Find("List").childCount - 3, hero.bag.items.Count);
         Assert.Equal((3, 1), (adventure.stars[0].value, hero.curFightBattleIndex));
-        ClosePopups();
+        play.ClosePopups();
         Assert.Null(Find(Battle));
         Assert.True(Row(0).Find("Star/3").gameObject.activeSelf);
         Assert.True(Row(1).Find("Action/Fight").gameObject.activeSelf);
@@ -312,7 +298,7 @@ public class BattleTests : IDisposable
         Fight(0);
         Assert.Equal(2, adventure.stars[0].value);
         Click(Row(0).Find("Action/Clean"));
-        Assert.Contains("三星通关才能扫荡此战场！", ClosePopups());
+        Assert.Contains("三星通关才能扫荡此战场！", play.ClosePopups());
         Assert.Equal(0, adventure.stars[0].cleanTimes);
 
         GameData.Shared.teams[1] = null;
@@ -326,14 +312,14 @@ public class BattleTests : IDisposable
         {
             int energy = hero.Energy;
             Click(Row(0).Find("Action/Clean"));
-            Assert.Contains("扫荡战场战斗胜利！", ClosePopups());
+            Assert.Contains("扫荡战场战斗胜利！", play.ClosePopups());
             Assert.Equal(energy - 5, hero.Energy);
             Assert.Equal(i, adventure.stars[0].cleanTimes);
             Assert.Equal($"({i}/3)", Row(0).Find("CleanTimes").GetComponent<Text>().text);
         }
         Assert.True(GameData.Shared.curDate >= date.AddHours(15));
         Click(Row(0).Find("Action/Clean"));
-        Assert.Contains("今日已达到扫荡次数上限", ClosePopups());
+        Assert.Contains("今日已达到扫荡次数上限", play.ClosePopups());
         Assert.Equal(3, adventure.stars[0].cleanTimes);
     }
 
@@ -343,7 +329,7 @@ public class BattleTests : IDisposable
         NewGameInCity();
         int gold = hero.Gold;
         Click(Find(Adv + "/Reward"));
-        Assert.Contains("需要三星通关所有关卡才可获得此奖励", ClosePopups());
+        Assert.Contains("需要三星通关所有关卡才可获得此奖励", play.ClosePopups());
         Assert.Equal(gold, hero.Gold);
         Fight(0);
         Fight(1);
@@ -353,12 +339,12 @@ public class BattleTests : IDisposable
         Assert.Equal(1, hero.curFightCityIndex);
         int items = hero.bag.items.Count;
         Click(Find(Adv + "/Reward"));
-        Assert.Contains("恭喜三星通关所有关卡", ClosePopups());
+        Assert.Contains("恭喜三星通关所有关卡", play.ClosePopups());
         Assert.Equal((gold + 30, items + 2), (hero.Gold, hero.bag.items.Count));
         Assert.True(adventure.hadRewarded);
         Assert.True(Find(Adv + "/Reward/Tip").gameObject.activeSelf);
         Click(Find(Adv + "/Reward"));
-        Assert.Contains("已领取奖励。", ClosePopups());
+        Assert.Contains("已领取奖励。", play.ClosePopups());
         Assert.Equal(gold + 30, hero.Gold);
     }
 
@@ -384,9 +370,9 @@ public class BattleTests : IDisposable
         // The chart: a bar for each role of both sides, the hero's first.
         Click(Find(Battle + "/DpsBtn"));
         Until(() => Find(Battle + "/Dps/Content").childCount == 3);
-        Assert.Contains("张三", Texts(Find(Battle + "/Dps/Content").GetChild(1)));
+        Assert.Contains("张三", Play.Texts(Find(Battle + "/Dps/Content").GetChild(1)));
         Click(Find(Battle + "/FriendRelate"));
-        Assert.StartsWith("武者队伍：1要求：", Texts(Find(Battle + "/RelatePanel(Clone)/List/Content")));
+        Assert.StartsWith("武者队伍：1要求：", Play.Texts(Find(Battle + "/RelatePanel(Clone)/List/Content")));
         Click(Find(Battle + "/RelatePanel(Clone)/Close"));
         Click(Find(Battle + "/EnemyRelate"));
         Assert.Equal(1, Find(Battle + "/RelatePanel(Clone)/List/Content").childCount);
@@ -395,18 +381,18 @@ public class BattleTests : IDisposable
         Until(() => battle.roundNum >= 20);
         Click(Find(Battle + "/Skip"));
         Assert.True(battle.isSkip);
-        Until(() => Popups().Count > 0, 20);
+        Until(() => Play.Popups().Count > 0, 20);
         Assert.True(battle.isWin);
-        ClosePopups();
+        play.ClosePopups();
 
         // Giving up loses the battle; closing it adds its rounds to the game's time.
         Click(Row(0).Find("Action/Fight"));
         battle = Find(Battle).GetComponent<BattleVC>().battle;
         Click(Find(Battle + "/Close"));
         Assert.Contains("放弃战斗！", Toasts());
-        Until(() => Popups().Count > 0, 10);
+        Until(() => Play.Popups().Count > 0, 10);
         DateTime date = GameData.Shared.curDate;
-        Assert.Contains("战斗失败!", ClosePopups());
+        Assert.Contains("战斗失败!", play.ClosePopups());
         Assert.Equal(date.AddHours(battle.roundNum), GameData.Shared.curDate);
     }
 }

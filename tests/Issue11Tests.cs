@@ -26,23 +26,12 @@ public class Issue11Tests
     static bool BoardEmpty() => Player.Node(Phone).Find("UnacceptedPanel/Task/Content/Item(Clone)") == null;
     const string AdRefresh = "click " + Phone + "/UnacceptedPanel/RefreshPanel/Refresh\nwait 1";
 
-    // The first alert or reward shown, if any (each is built in an AlertsPanel).
-    static Transform Popup() => Enumerable.Range(0, Player.Node("Canvas").childCount).Select(Player.Node("Canvas").GetChild)
-        .Where(c => c.name == "AlertsPanel(Clone)").SelectMany(c => Enumerable.Range(0, c.childCount).Select(c.GetChild)).FirstOrDefault(p => p.gameObject.activeSelf);
-
     // Waits for the alerts and rewards (a battle's end), then closes each with its Ok; answers what they said.
     static string ClosePopups(Play play)
     {
-        for (int i = 0; i < 600 && Popup() == null; i++) play.Run("wait 0.5");
-        string said = "";
-        for (Transform p; (p = Popup()) != null; play.Run("wait 0.1"))
-        {
-            said += Player.Show(PathOf(p));
-            p.Find("Action/Ok").GetComponent<Button>().onClick.Invoke();
-        }
-        return said;
+        for (int i = 0; i < 600 && Play.Popups().Count == 0; i++) play.Run("wait 0.5");
+        return play.ClosePopups();
     }
-    static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
     // Leaves the city and goes to the city of that id on the map (or back into the same one).
     static string Travel(string cityId, bool same = false) =>

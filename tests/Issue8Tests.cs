@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Parse;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,12 +26,6 @@ public class Issue8Tests
         play.Run($"click {City}/LeaveCity\nwait 1\nclick Canvas/MapPanel(Clone)/Map/Content/Citys/{hero.curStayCity}/Image\n" +
             "click Canvas/MapPanel(Clone)/WayInfo/Action/Back\nwait 1");
         return play;
-    }
-
-    // The rows of a table on the server.
-    static JArray Rows(string table)
-    {
-        return JArray.Parse(File.ReadAllText(Path.Combine(ParseClient.StorePath, table + ".json")));
     }
 
     // Opens the arena and joins its first division.
@@ -104,7 +96,7 @@ public class Issue8Tests
         Assert.Contains("战斗胜利！成功挑战通天塔第1层！", Fight(play, $"click {Babel}/Fight"));
         Assert.Equal((10, 113), (hero.Gold, hero.Energy));
         Assert.Contains("通天塔 第2层", play.Run($"click Canvas/AlertsPanel(Clone)/RewardPanel(Clone)/Action/Ok\nwait 1", Babel + "/Title"));
-        Assert.Equal(2, (int)Rows("GameData").Single(r => (string)r["Name"] == "甲")["WuDangPaiBabel"]);
+        Assert.Equal(2, (int)Play.Rows("GameData").Single(r => (string)r["Name"] == "甲")["WuDangPaiBabel"]);
         Assert.Contains("Text \"71小时", play.Run("", Babel + "/RefreshPanel"));
 
         // Past its reset time by the server's clock, the tower starts again at the first floor.
@@ -127,14 +119,14 @@ public class Issue8Tests
         string info = play.Run($"click {Arena}/List/Content/Item(Clone)", Arena + "/Info");
         Assert.Contains("挑战【乙】的队伍", info);
         Assert.Contains("挑战成功！\\n获得胜点15。", Fight(play, $"click {Arena}/Info/Fight"));
-        JObject row = (JObject)Rows("ArenaTop_3_0").Single(r => (string)r["heroName"] == "甲");
+        JObject row = (JObject)Play.Rows("ArenaTop_3_0").Single(r => (string)r["heroName"] == "甲");
         Assert.Equal(new[] { 0, 15, 1, 1, 1 }, new[] { "grade", "score", "winTimes", "streakWinTimes", "totalTimes" }.Select(k => (int)row[k]));
         Assert.Equal((0, 114), (hero.bag.GetNum("ArenaTicket"), hero.Energy));
 
         // 乙's score is now below 甲's: the rivals are the NPC rows at or above 甲, nearest five, strongest first.
         play.Run($"click {Play.Alert}/Action/Ok\nwait 1");
         AddNpcs(play);
-        string[] names = Rows("ArenaTop_3_0").Where(r => (bool)r["isNpc"] && ((int)r["grade"] > 0 || (int)r["score"] >= 15))
+        string[] names = Play.Rows("ArenaTop_3_0").Where(r => (bool)r["isNpc"] && ((int)r["grade"] > 0 || (int)r["score"] >= 15))
             .OrderBy(r => (int)r["grade"]).ThenBy(r => (int)r["score"]).Take(5).Reverse().Select(r => (string)r["heroName"]).Append("甲").ToArray();
         Transform content = Player.Node(Arena + "/List/Content");
         Assert.Equal(names, Enumerable.Range(1, content.childCount - 1).Select(i => content.GetChild(i).Find("Name").GetComponent<Text>().text));
@@ -151,7 +143,7 @@ public class Issue8Tests
 
         string top = play.Run($"click {Arena}/Rank\nwait 1", Rank + "/Teams/Content");
         int[] grades = top.Split('\n').Where(l => l.Contains("段位：")).Select(l => System.Array.FindIndex(GameData.ArenaGradeNames, g => l.Contains("段位：" + g + "\""))).ToArray();
-        int[] best = Rows("ArenaTop_3_0").Select(r => (int)r["grade"]).OrderByDescending(g => g).Take(10).ToArray();
+        int[] best = Play.Rows("ArenaTop_3_0").Select(r => (int)r["grade"]).OrderByDescending(g => g).Take(10).ToArray();
         Assert.Equal(best, grades);
 
         // The level and power tabs read GameData: 甲 (Lv20) above 乙 (Lv15).

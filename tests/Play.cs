@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Parse;
 using UnityEngine;
+using UnityEngine.UI;
 
 // The game shares static state (the scene, GameData.Shared, the singletons), so tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -59,12 +62,38 @@ public class Play
         Rows(table, rows => rows.Add(row));
     }
 
-    static void Rows(string table, Action<JArray> edit)
+    // The rows of a table on the server.
+    public static JArray Rows(string table)
     {
         string file = Path.Combine(ParseClient.StorePath, table + ".json");
-        JArray rows = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+        return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+    }
+
+    static void Rows(string table, Action<JArray> edit)
+    {
+        JArray rows = Rows(table);
         edit(rows);
-        File.WriteAllText(file, rows.ToString());
+        File.WriteAllText(Path.Combine(ParseClient.StorePath, table + ".json"), rows.ToString());
+    }
+
+    static IEnumerable<Transform> Children(Transform t) => Enumerable.Range(0, t?.childCount ?? 0).Select(t.GetChild);
+
+    // A node's shown texts, run together.
+    public static string Texts(Transform t) => (t.GetComponent<Text>()?.text ?? "") + string.Concat(Children(t).Where(c => c.gameObject.activeSelf).Select(Texts));
+
+    // The alerts and rewards shown, each built in an AlertsPanel under the Canvas.
+    public static List<Transform> Popups() => Children(Player.Node("Canvas")).Where(c => c.name == "AlertsPanel(Clone)").SelectMany(Children).Where(c => c.gameObject.activeSelf).ToList();
+
+    // Closes every alert and reward with its Ok; answers their texts.
+    public string ClosePopups()
+    {
+        string said = "";
+        for (List<Transform> p; (p = Popups()).Count > 0; player.Wait(0.1f))
+        {
+            said += Texts(p[0]) + "\n";
+            p[0].Find("Action/Ok").GetComponent<Button>().onClick.Invoke();
+        }
+        return said;
     }
 
     // Runs the commands, one a line, then answers what show prints.
