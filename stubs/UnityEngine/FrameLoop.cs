@@ -105,7 +105,6 @@ namespace UnityEngine
             context?.Drop();
             Frame = 0;
             Time.time = 0; Time.deltaTime = 0;
-            Input.ReleaseAll();
         }
 
         // ---- engine-internal ----

@@ -81,11 +81,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<string> down = new HashSet<string>();
-        // Host side: press or release a key by name ("q", "w", ...).
-        public static void SetKey(string name, bool pressed) { if (pressed) down.Add(name); else down.Remove(name); }
-        public static bool GetKey(string name) => down.Contains(name);
-        internal static void ReleaseAll() => down.Clear();
+        // No keyboard headless: no key is ever down.
+        public static bool GetKey(string name) => false;
     }
 
     public class Camera : Behaviour
