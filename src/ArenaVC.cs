@@ -565,6 +565,7 @@ public class ArenaVC : MonoBehaviour
                 string content = "";
                 if (vc.battle.isWin)
                 {
+                    int winGold = (selfItem.grade+1)*5;
                     int score = selfItem.WinScore(selectItem);
                     selfItem.score += score;
                     content = $"挑战成功！\n获得胜点{score}。";
@@ -596,6 +597,7 @@ public class ArenaVC : MonoBehaviour
                     {
                         if (result)
                         {
+                            GameData.Shared.hero.Earn ("Gold", winGold);
                             if (firstUpgrade)
                             {
                                 // The first-promotion gold is shown in the reward panel at once

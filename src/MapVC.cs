@@ -574,7 +574,7 @@ public class MapVC : MonoBehaviour
 		rewardVC.audioName = "Task";
 
 		Product product = Singleton<DataManager>.Shared.CreateProduct("LongJing", 1, 1);
-		GameData.Shared.hero.bag.Add(product);
+		GameData.Shared.hero.bag.Add(product.Clone());
 		rewardVC.Add(product);
 	}
 

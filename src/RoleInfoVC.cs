@@ -259,7 +259,7 @@ class RoleInfoVC: MonoBehaviour
                                 // Swap order: take one of the new item out of the bag, put the old
                                 // item back, then assign. Each step keeps the item in exactly one
                                 // place.
-                                GameData.Shared.hero.bag.Remove(newPro, 1);
+                                GameData.Shared.hero.bag.Remove(newPro, 1, true);
                                 GameData.Shared.hero.bag.Add(oldPro);
                                 if (isWeapon) {
                                     role.weapon = (Armor)newPro;
@@ -290,7 +290,7 @@ class RoleInfoVC: MonoBehaviour
                 if (canEquip) {
                     BagVC bag = TransformUtil.BuildPrefab(canClose? transform : parent, "Prefab/BagPanel").GetComponent<BagVC>();
                     bag.Init(isWeapon? BagFilterVC.Filter.Weapon : BagFilterVC.Filter.Armor, ProductInfoVC.Action.Equip, delegate(ProductInfoVC.Action action, Product newPro) {
-                        GameData.Shared.hero.bag.Remove(newPro, 1);
+                        GameData.Shared.hero.bag.Remove(newPro, 1, true);
                         if (isWeapon) {
                             role.weapon = (Armor)newPro;
                         } else {

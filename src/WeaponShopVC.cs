@@ -161,15 +161,18 @@ class WeaponShopVC :MonoBehaviour
 					RewardVC rewardVC = RewardVC.Create(transform,"熔炼装备", "熔炼成功，获得以下物品：");
 					rewardVC.audioName = "Task";
 					// A level-1 smelt refunds half of the item's worth in coin, rounded down by
-					// integer division, plus its smelt irons.
+					// integer division, plus its smelt irons when there are any.
 					int price = selectArmor.CoinByWorth() * 50 / 100;
 					GameData.Shared.hero.bag.Add("Coin", 1, price, (Product product) =>
 					{
 						rewardVC.Add(product);
 					});
 					var iron = selectArmor.GetSmeltIrons();
-					GameData.Shared.hero.bag.Add(iron);
-					rewardVC.Add(iron);
+					if (iron.Num > 0)
+					{
+						GameData.Shared.hero.bag.Add(iron);
+						rewardVC.Add(iron);
+					}
 					RefreshText(null);
 					selectArmor = null;
 					ToastUtil.Show(transform, $"熔炼成功，获得【钻石 x {price}】");

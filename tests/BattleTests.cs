@@ -358,6 +358,10 @@ public class BattleTests : IDisposable
         Click(Row(0).Find("Action/Fight"));
         var battle = Find(Battle).GetComponent<BattleVC>().battle;
         Click(Find(Battle + "/Speed"));
+        Assert.Equal("x1", Find(Battle + "/Speed/Text").GetComponent<Text>().text);
+        Assert.Contains("开通【VIP1】或主角达到5级时可使用『2倍』时间加速", Toasts());
+        hero.level = 5;
+        Click(Find(Battle + "/Speed"));
         Assert.Equal("x2", Find(Battle + "/Speed/Text").GetComponent<Text>().text);
         Assert.Equal(2, hero.animSpeed);
         Click(Find(Battle + "/Speed"));

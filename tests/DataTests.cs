@@ -124,6 +124,8 @@ public class DataTests
                 Assert.True(ex == null, $"{item.id}({level}).Desc(): {ex?.Message}");
             }
         }
+        // Gangti takes its value off the damage.
+        Assert.Equal("受到的伤害降低6%", dm.CreateSkill("Gangti", 1).Desc());
     }
 
     [Fact]

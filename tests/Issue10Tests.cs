@@ -120,8 +120,8 @@ public class Issue10Tests
     public void Job27ForgeUpToTheHeroLevelThenSmelt()
     {
         Play play = NewHero(level: 8, coin: 100000);
-        Armor high = DataManager.Shared.RandomArmor(false, 300, 3), low = DataManager.Shared.RandomArmor(true, 60, 1), mid = DataManager.Shared.RandomArmor(true, 240, 1);
-        foreach (Armor a in new[] { high, low, mid }) hero.bag.Add(a);
+        Armor high = DataManager.Shared.RandomArmor(false, 300, 3), low = DataManager.Shared.RandomArmor(true, 60, 1), mid = DataManager.Shared.RandomArmor(true, 240, 1), scrap = DataManager.Shared.RandomArmor(true, 60, 1);
+        foreach (Armor a in new[] { high, low, mid, scrap }) hero.bag.Add(a);
         play.Run($"click {City}/Places/WeaponShop\nwait 1\nclick {Forge}/Equip/List/Content/Item(Clone)\nclick {Forge}/ActionPanel/ForgeBtn");
         Assert.Equal(2, hero.weapon.level);
         play.Run($"click {Forge}/ActionPanel/QuickForgeBtn\nclick {Forge}/ActionPanel/QuickForgeBtn");
@@ -138,6 +138,11 @@ public class Issue10Tests
         Assert.DoesNotContain(high, hero.bag.items);
         Assert.Equal(coin + refund + high.CoinByWorth() * 50 / 100, hero.Coin);
         Assert.Equal(high.GetSmeltIrons().Num, hero.bag.GetNum("JingTie"));
+
+        // Gear too plain for iron smelts for coin alone.
+        got = play.Run($"click {Reward}/Action/Ok\nclick {Forge}/Bag/List/Content/Item(Clone)#{hero.bag.items.IndexOf(scrap) + 1}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Play.Alert}/Action/Ok", Reward);
+        Assert.DoesNotContain("精铁", got);
+        Assert.Single(hero.bag.items, p => p.id == "JingTie");
 
         // Quick smelt: level-1 gear up to the score the slider picks.
         play.Run($"click {Reward}/Action/Ok\nclick {Forge}/ActionPanel/QuickSmeltBtn\nset {Forge}/SalePanel(Clone)/Change/Slider {low.score}\nclick {Forge}/SalePanel(Clone)/OK");

@@ -118,10 +118,11 @@ public class Issue8Tests
 
         string info = play.Run($"click {Arena}/List/Content/Item(Clone)", Arena + "/Info");
         Assert.Contains("挑战【乙】的队伍", info);
+        int gold = hero.Gold;
         Assert.Contains("挑战成功！\\n获得胜点15。", Fight(play, $"click {Arena}/Info/Fight"));
         JObject row = (JObject)Play.Rows("ArenaTop_3_0").Single(r => (string)r["heroName"] == "甲");
         Assert.Equal(new[] { 0, 15, 1, 1, 1 }, new[] { "grade", "score", "winTimes", "streakWinTimes", "totalTimes" }.Select(k => (int)row[k]));
-        Assert.Equal((0, 114), (hero.bag.GetNum("ArenaTicket"), hero.Energy));
+        Assert.Equal((0, 114, gold + 5), (hero.bag.GetNum("ArenaTicket"), hero.Energy, hero.Gold));
 
         // 乙's score is now below 甲's: the rivals are the NPC rows at or above 甲, nearest five, strongest first.
         play.Run($"click {Play.Alert}/Action/Ok\nwait 1");

@@ -98,6 +98,7 @@ public class Issue9Tests
         play.Run($"click {Info}/Armor\nwait 1\nclick {Info}/ProductInfoPanel/EquipPanel/Takeoff\nwait 1");
         Assert.Null(Hero.armor);
         Assert.Equal(new[] { "布衣", "木剑" }, Hero.bag.items.Select(p => p.name).OrderBy(n => n == "木剑"));
+        Assert.All(Hero.bag.items, p => Assert.Equal(1, p.Num));
     }
 
     [Fact]
@@ -170,6 +171,9 @@ public class Issue9Tests
         // The teammate (first in the list) comprehends one of three talents for 100 Gold.
         string select = play.Run($"click {Ok}\nclick {Train}/Team/Item(Clone)\nwait 1\nclick {Train}/Realm/Comprehend\nwait 1", Train + "/Realm/SkillSelect/Skills");
         string first = select.Split('\n').First(l => l.Contains("Name \"")).Split('"')[1];
+        // Rage talents are not offered: the pool holds none.
+        Assert.DoesNotContain("怒气", select);
+        Assert.DoesNotContain("QiongDing,", DataManager.Shared.GetSkillIdStr(2, true));
         play.Run($"click {Train}/Realm/SkillSelect/Skills/Item(Clone)/Ok\nwait 1");
         Assert.Equal(first, mate.talentSkill.Title());
         Assert.Equal(0, Hero.Gold);

@@ -106,8 +106,12 @@ public class MapTests
         play.Run($"click {City}/LeaveCity");
         Assert.True(hero.Gold > 0);
         hero.FetchExp(hero.GetExpMax(), null);
-        Assert.Contains("升级奖励", play.Run("wait 1"));
-        Assert.Equal(1, hero.bag.GetNum("LongJing"));
+        hero.FetchExp(hero.GetExpMax(), null);
+        play.Run("wait 1");
+        string rewards = play.ClosePopups();
+        Assert.Equal(2, rewards.Split("升级奖励").Length - 1);
+        Assert.Equal(2, rewards.Split("龙井1").Length - 1);
+        Assert.Equal(2, hero.bag.GetNum("LongJing"));
 
         // Gifts on the server arrive once; energy is caught up from the server's time on load.
         Operator("Gift", new JObject { ["HeroId"] = hero.id, ["HadGot"] = false, ["Title"] = "补偿", ["Msg"] = "维护补偿", ["Id"] = "JingTie", ["Level"] = 1, ["Num"] = 3 });
