@@ -6,7 +6,7 @@ public class BattleAttackStart : Action {
     BattleVC vc = gameObject.GetComponent<BattleVC>();
     BattleModel battle = vc.battle;
     battle.damages.Clear();
-    // Mended (C1): was Hp < 0, so an attacker left at exactly 0 Hp by its own round start (a bleed) still attacked.
+    // An attacker left at exactly 0 Hp by its own round start (a bleed) does not attack.
     if (battle.attacker.Hp <= 0) return;
     // 昏迷
     if (battle.attacker.GetActiveBuff(typeof(HunmiBuff)) != null) {

@@ -209,7 +209,7 @@ public class BattleModel
     public List<Role> GetCrossEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
-        // Mended (C6): with no live enemy the list is empty and list[0] below threw.
+        // With no live enemy the list is empty and there is no list[0] to read below.
         if (list.Count == 0)
             return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
@@ -244,7 +244,7 @@ public class BattleModel
     public List<Role> GetConeEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
-        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        // As in GetCrossEnemys, an empty list has no list[0] to read.
         if (list.Count == 0)
             return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
@@ -279,7 +279,7 @@ public class BattleModel
     public List<Role> GetRowEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
-        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        // As in GetCrossEnemys, an empty list has no list[0] to read.
         if (list.Count == 0)
             return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
@@ -312,7 +312,7 @@ public class BattleModel
     public List<Role> GetColEnemys(Role role)
     {
         List<Role> list = GetDefaultEnemys(role);
-        // Mended (C6): as in GetCrossEnemys, an empty list made list[0] throw.
+        // As in GetCrossEnemys, an empty list has no list[0] to read.
         if (list.Count == 0)
             return list;
         Role[] enemyList = !isFriend(role) ? friends : enemys;
@@ -412,7 +412,7 @@ public class BattleModel
                     target = r;
             }
         }
-        // Mended (C6): with no live enemy this was a list holding null, and the caller's target hit null.
+        // With no live enemy the list is empty rather than holding null.
         return target == null ? new List<Role>() : new List<Role>() { target};
     }
     /// <summary>

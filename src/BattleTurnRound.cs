@@ -39,7 +39,7 @@ public class BattleTurnRound : Action {
   }
   void BattleRoundEnd() {
     foreach (Role f in battle.friends) {
-      // Mended (C2): was Hp >= 0, so the dead left at exactly 0 Hp still took the round end.
+      // The dead, left at exactly 0 Hp too, take no round end.
       if (f != null && f.Hp > 0) {
         f.ArmorAction(Skill.ActionTime.BattleRoundEnd, battle);
         f.BuffAction(Skill.ActionTime.BattleRoundEnd, battle);

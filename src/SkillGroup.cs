@@ -635,8 +635,7 @@ public class YanMieSkill : NuJiSkill
 		{
 			if (owner.GetActiveBuff(typeof(ChenMoBuff)) == null && owner.GetActiveBuff(typeof(HunmiBuff)) == null && owner.Mp >= requestMp)
 			{
-				// Mended (C4): this bonus of the target's max health stood outside the rage check,
-				// so every attack of YanMie's owner was lethal.
+				// The bonus of the target's max health comes only with the rage cast.
 				if (target.canTriggerSkill(owner, true, DamageTarget.Type.Attack))
 				{
 					target.value += target.beCaster.GetTotalHpMax(true);

@@ -72,7 +72,7 @@ public class BattleTests : IDisposable
         Assert.Equal("第2回合", vc.transform.Find("Round").GetComponent<Text>().text);
     }
 
-    // C1: an attacker whose own bleed takes it to exactly 0 at its round start no longer attacks.
+    // An attacker whose own bleed takes it to exactly 0 at its round start does not attack.
     [Fact]
     public void AnAttackerBledToZeroAtRoundStartDoesNotAttack()
     {
@@ -109,7 +109,7 @@ public class BattleTests : IDisposable
         Assert.Equal(new[] { "甲对乙,造成伤害10->990", "乙对甲,造成伤害11->989", e0.id + " 开始回合 1" }, order);
     }
 
-    // C4: YanMie's bonus of the target's whole max Hp comes with its rage cast, not with every attack.
+    // YanMie's bonus of the target's whole max Hp comes with its rage cast, not with every attack.
     [Fact]
     public void RageFillsWithAttacksAndHitsTakenAndAFullBarCastsTheTalent()
     {
@@ -149,7 +149,7 @@ public class BattleTests : IDisposable
         RunUntil(() => vc.battle.roundNum == 2 && Hp("Friend0") == "100/100");
     }
 
-    // C2: a role killed under ChaoDu (no revive) stays dead even when the kill leaves it at exactly 0 Hp.
+    // A role killed under ChaoDu (no revive) stays dead even when the kill leaves it at exactly 0 Hp.
     [Fact]
     public void ARoleKilledUnderChaoDuToExactlyZeroIsNotRevived()
     {
@@ -175,7 +175,7 @@ public class BattleTests : IDisposable
         Assert.Equal(1, results);
     }
 
-    // C6: Shijie's cross strike when its owner dies after the last enemy (the battle ends, as a loss).
+    // Shijie's cross strike when its owner dies after the last enemy (the battle ends, as a loss).
     [Fact]
     public void ShijieOfARoleDyingAfterTheLastEnemyEndsTheBattle()
     {
@@ -185,7 +185,7 @@ public class BattleTests : IDisposable
         Assert.False(vc.battle.isWin);
     }
 
-    // C6: an extra attack (Lianji2) after the first killed the last enemy, with a strike that picks its
+    // An extra attack (Lianji2) after the first killed the last enemy, with a strike that picks its
     // targets around the default one (row, column, cone) or the weakest enemy (Juji).
     [Theory, InlineData("Sweep", 1), InlineData("Through", 1), InlineData("Cone", 10), InlineData("Juji", 1)]
     public void AnExtraAttackAfterTheLastEnemyFellEndsTheBattle(string strike, int level)
@@ -207,7 +207,7 @@ public class BattleTests : IDisposable
         Assert.Equal(99, vc.battle.roundNum);
     }
 
-    // ---- jobs 9-12, played from the first city of a new game (tests/Play.cs) as a person plays them ----
+    // ---- the campaign battles, played from the first city of a new game (tests/Play.cs) as a person plays them ----
 
     const string City = "CityPanel(Clone)", Adv = City + "/AdventurePanel(Clone)", Battle = "BattlePanel(Clone)";
     Play play;
@@ -246,14 +246,13 @@ public class BattleTests : IDisposable
     {
         Click(Row(row).Find("Action/Fight"));
         Assert.NotNull(Find(Battle));
-        Until(() => Play.Popups().Count > 0);
-        var said = play.ClosePopups();
+        var said = play.ClosePopups(300);
         Assert.Null(Find(Battle));
         return said;
     }
 
     [Fact]
-    public void Job9_AnAdventureBattlePlaysToAWinThatPaysAndMovesTheCampaignOn()
+    public void AnAdventureBattlePlaysToAWinThatPaysAndMovesTheCampaignOn()
     {
         NewGameInCity();
         int energy = hero.Energy, coin = hero.Coin, items = hero.bag.items.Count;
@@ -287,7 +286,7 @@ public class BattleTests : IDisposable
     }
 
     [Fact]
-    public void Job10_ASweepOfA3StarBattlePaysAtOnceWithinTheDailyCount()
+    public void ASweepOfA3StarBattlePaysAtOnceWithinTheDailyCount()
     {
         NewGameInCity();
         // A win where a teammate fell (the enemy in slot 1 strikes slot 1 first) gives 2 stars, and a
@@ -324,7 +323,7 @@ public class BattleTests : IDisposable
     }
 
     [Fact]
-    public void Job11_TheCitys3StarRewardIsClaimedOnceAfterEveryBattleHas3Stars()
+    public void TheCitys3StarRewardIsClaimedOnceAfterEveryBattleHas3Stars()
     {
         NewGameInCity();
         int gold = hero.Gold;
@@ -349,7 +348,7 @@ public class BattleTests : IDisposable
     }
 
     [Fact]
-    public void Job12_InABattleSpeedSkipFromRound20DpsBondsAndGivingUp()
+    public void InABattleSpeedSkipFromRound20DpsBondsAndGivingUp()
     {
         NewGameInCity();
         // A long battle: a hero of much life and little strength, with a bond.

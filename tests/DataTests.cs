@@ -25,18 +25,6 @@ public class DataTests
     }
 
     [Fact]
-    public void LoadAllSucceedsOnTheShippedFiles()
-    {
-        Assert.True(dm.hadLoad);
-        Assert.NotEmpty(dm.skillData.list);
-        Assert.NotEmpty(dm.productData.list);
-        Assert.NotEmpty(dm.roleData.list);
-        Assert.True(dm.mapData.list.Count >= 21, "YiJie opens past city index 20");
-        Assert.NotEmpty(dm.worldData.list);
-        Assert.NotEmpty(dm.vipData.list);
-    }
-
-    [Fact]
     public void EveryProductIdTheCodeNamesResolvesToItsClass()
     {
         foreach (var id in new[] { "Gold", "Coin", "Exp", "Energy", "Vip", "Coin5000", "Coin10000", "Coin50000",

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 using static Play;
 
-// Jobs 5-8 on the map: travel, enter and leave a city, sieges, time-driven events.
+// On the map: travel, enter and leave a city, sieges, time-driven events.
 public class MapTests
 {
     const string Map = "Canvas/MapPanel(Clone)";

@@ -30,14 +30,14 @@ public class Play
         player.Start();
     }
 
-    // Job 1 up to the create screen: Start, the first server, Start in the prelude.
+    // A new game up to the create screen: Start, the first server, Start in the prelude.
     public Play ToCreateRole()
     {
         Run("wait 1\nclick Canvas/Start\nwait 1\nclick Canvas/ServersPanel(Clone)/List/Content/Item(Clone)\nwait 1\nclick Canvas/PreludePanel(Clone)/Panel/Start\nwait 1");
         return this;
     }
 
-    // Job 1 to the first city, with the hero of that name; the server's notice is read and closed.
+    // A new game to the first city, with the hero of that name; the server's notice is read and closed.
     public Play NewGame(string name)
     {
         ToCreateRole().Run($"type {Create}/RoleInfo/Name/Input {name}\nclick {Create}/Create\nwait 2\nshow Canvas/CityPanel(Clone)\nclick {Alert}/Action/Ok");
@@ -84,9 +84,10 @@ public class Play
     // The alerts and rewards shown, each built in an AlertsPanel under the Canvas.
     public static List<Transform> Popups() => Children(Player.Node("Canvas")).Where(c => c.name == "AlertsPanel(Clone)").SelectMany(Children).Where(c => c.gameObject.activeSelf).ToList();
 
-    // Closes every alert and reward with its Ok; answers their texts.
-    public string ClosePopups()
+    // Waits up to the seconds given for an alert or reward (a battle's end), then closes every one with its Ok; answers their texts.
+    public string ClosePopups(float seconds = 0)
     {
+        for (float t = 0; t < seconds && Popups().Count == 0; t += 0.5f) player.Wait(0.5f);
         string said = "";
         for (List<Transform> p; (p = Popups()).Count > 0; player.Wait(0.1f))
         {

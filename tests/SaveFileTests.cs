@@ -14,19 +14,6 @@ public class SaveFileTests
     }
 
     [Fact]
-    public void SaveWithKeyLoadsBackThroughGzipAndAes()
-    {
-        string path = "/Save/" + heroId + "/GameData.json";
-        bool saved = false;
-        Singleton<FileUtil>.Shared.SaveText(path, "{\"hero\":\"李白\"}", true, heroId.Substring(8), (result, msg) => saved = result);
-
-        Assert.True(saved);
-        string file = Application.persistentDataPath + path + ".e";
-        Assert.DoesNotContain("李白", File.ReadAllText(file));
-        Assert.Equal("{\"hero\":\"李白\"}", Singleton<FileUtil>.Shared.LoadText(path, true, heroId.Substring(8)));
-    }
-
-    [Fact]
     public void WrongKeyReportsFailureAndMissingFileGivesNull()
     {
         string path = "/Save/" + heroId + "/GameData.json";

@@ -4,7 +4,7 @@ using static Play;
 using Parse;
 using Xunit;
 
-// Jobs 2-4 from the start screen's Load, with two saves on disk: 甲, then 乙 (the newer, listed first).
+// From the start screen's Load, with two saves on disk: 甲, then 乙 (the newer, listed first).
 public class SaveTests
 {
     const string Row = "Canvas/SavePanel(Clone)/List/Content/Item(Clone)";

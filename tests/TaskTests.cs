@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 34-36 from the city: the phone's task board, bounty quests, settings and tools, the YiJie portal.
-public class Issue11Tests
+// From the city: the phone's task board, bounty quests, settings and tools, the YiJie portal.
+public class TaskTests
 {
     const string City = "Canvas/CityPanel(Clone)";
     const string Phone = City + "/PhonePanel(Clone)";
@@ -25,13 +25,6 @@ public class Issue11Tests
     static string Text(string path) => Player.Node(path).GetComponent<Text>().text;
     static bool BoardEmpty() => Player.Node(Phone).Find("UnacceptedPanel/Task/Content/Item(Clone)") == null;
     const string AdRefresh = "click " + Phone + "/UnacceptedPanel/RefreshPanel/Refresh\nwait 1";
-
-    // Waits for the alerts and rewards (a battle's end), then closes each with its Ok; answers what they said.
-    static string ClosePopups(Play play)
-    {
-        for (int i = 0; i < 600 && Play.Popups().Count == 0; i++) play.Run("wait 0.5");
-        return play.ClosePopups();
-    }
 
     // Leaves the city and goes to the city of that id on the map (or back into the same one).
     static string Travel(string cityId, bool same = false) =>
@@ -74,7 +67,7 @@ public class Issue11Tests
         TaskModel crusade = hero.tasks.First(t => t.title.EndsWith("讨伐"));
         (hero.HpMax, hero.Ap) = (5000, 500);   // a hero strong enough for 少林寺, as a later save holds it
         play.Run($"click {Phone}/Close\nwait 1\nclick {City}/Adventure\nwait 1\nclick {City}/AdventurePanel(Clone)/List/Content/Item(Clone)/Action/Fight");
-        string said = ClosePopups(play);
+        string said = play.ClosePopups(300);
         Assert.Contains("战斗胜利！", said);
         Assert.Contains("完成任务《少林寺 - 讨伐》", said);
         Assert.DoesNotContain(crusade, hero.tasks);

@@ -1,8 +1,8 @@
 using System.Linq;
 using Xunit;
 
-// Jobs 17-23 in the first city: recruit, team and bench, equipment, ChuanGong, quality, realm, bonds.
-public class Issue9Tests
+// In the first city: recruit, team and bench, equipment, ChuanGong, quality, realm, bonds.
+public class TeamTests
 {
     const string City = "Canvas/CityPanel(Clone)";
     const string Tavern = City + "/TavernPanel(Clone)";
@@ -125,7 +125,7 @@ public class Issue9Tests
         Play play = Game();
         Hero.UpgradeTo(15);
         Hero.Coin = 10000;
-        // A 兵书 in use (job 24) gives the hero's side 暴击3 against its stronger copy.
+        // A 兵书 in use gives the hero's side 暴击3 against its stronger copy.
         Hero.special = (Special)DataManager.Shared.CreateProduct("BingShu", 1, 1);
         Hero.specialEndDate = Data.curDate.AddHours(24);
 

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 13-16 through the views: the tower trial, the Babel tower, the online arena, rankings.
-public class Issue8Tests
+// Through the views: the tower trial, the Babel tower, the online arena, rankings.
+public class TowerArenaTests
 {
     const string City = "Canvas/CityPanel(Clone)";
     const string Tower = City + "/TowerPanel(Clone)";
@@ -44,19 +44,17 @@ public class Issue8Tests
         play.Run($"click {Tabs}/Top\nwait 1");
     }
 
-    // Clicks what opens a fight and plays it out; answers the result (an alert or a reward).
+    // Clicks what opens a fight, plays it out and closes its result (an alert or a reward); answers what it said.
     static string Fight(Play play, string commands)
     {
         play.Run(commands);
-        for (int i = 0; i < 300 && Player.Node("Canvas").Find("AlertsPanel(Clone)") == null; i++)
-            play.Run("wait 1");
-        return play.Run("", "Canvas/AlertsPanel(Clone)");
+        return play.ClosePopups(300);
     }
 
     static CityModel Town => Player.Node(City).GetComponent<CityVC>().city;
 
     [Fact]
-    public void Job13_TowerTrialFloorsWonOnceRefoughtAndAllNineLiftTheCap()
+    public void TowerTrialFloorsWonOnceRefoughtAndAllNineLiftTheCap()
     {
         Play play = Hero("甲", 30, city: 9);
         Hero hero = GameData.Shared.hero;
@@ -64,9 +62,9 @@ public class Issue8Tests
         play.Run($"click {City}/Places/Tower\nwait 1\nclick {Tower}/Team/Item(Clone)\nclick {Tower}/Action/Fight");
         Assert.Contains("Tip \"请选择武器\"", play.Run($"click {Tower}/ArmorSelect/Armors/Item(Clone)#2", Tower + "/ArmorSelect"));
         string said = Fight(play, $"click {Tower}/ArmorSelect/Ok\nclick {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok");
-        Assert.Contains("首次挑战成功！\\n获得100水晶\\n已自动进入天师塔高一层！", said);
+        Assert.Contains("首次挑战成功！\n获得100水晶\n已自动进入天师塔高一层！", said);
         Assert.Equal((100, 110), (hero.Gold, hero.Energy));
-        string second = play.Run($"click {Play.Alert}/Action/Ok\nwait 1", Tower);
+        string second = play.Run("wait 1", Tower);
         Assert.Contains("Name \"第2层：天师二\"", second);
         Assert.Contains("  Tower\n    0\n  Up", second);
 
@@ -76,17 +74,17 @@ public class Issue8Tests
         Assert.Equal((100, 100), (hero.Gold, hero.Energy));
 
         // The last floor, with the eight below won (as a save holds them): all nine lift the trial level.
-        play.Run($"click {Play.Alert}/Action/Ok\nclick {Tower}/Close\nwait 1");
+        play.Run($"click {Tower}/Close\nwait 1");
         foreach (Tower.TowerLayer layer in Town.tower.layers.Take(8)) layer.hadWin = true;
         Town.tower.curStayLayer = 8;
         play.Run($"click {City}/Places/Tower\nwait 1\nclick {Tower}/Team/Item(Clone)\nclick {Tower}/Action/Fight\nclick {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok");
         Assert.Contains("恭喜！已完成天师塔所有试炼", Fight(play, $"click {Tower}/ArmorSelect/Armors/Item(Clone)\nclick {Tower}/ArmorSelect/Ok"));
         Assert.Equal(1, hero.curTrialLevel);
-        Assert.Contains("  8\n", play.Run($"click {Play.Alert}/Action/Ok", Tower + "/Tower"));
+        Assert.Contains("  8\n", play.Run("", Tower + "/Tower"));
     }
 
     [Fact]
-    public void Job14_BabelTowerWinPaysRecordsTheFloorAndResetsByServerTime()
+    public void BabelTowerWinPaysRecordsTheFloorAndResetsByServerTime()
     {
         Play play = Hero("甲", 10);
         Hero hero = GameData.Shared.hero;
@@ -95,7 +93,7 @@ public class Issue8Tests
         Assert.Contains("通天塔 第1层", play.Run($"click {City}/Places/Babel\nwait 1", Babel + "/Title"));
         Assert.Contains("战斗胜利！成功挑战通天塔第1层！", Fight(play, $"click {Babel}/Fight"));
         Assert.Equal((10, 113), (hero.Gold, hero.Energy));
-        Assert.Contains("通天塔 第2层", play.Run($"click Canvas/AlertsPanel(Clone)/RewardPanel(Clone)/Action/Ok\nwait 1", Babel + "/Title"));
+        Assert.Contains("通天塔 第2层", play.Run("wait 1", Babel + "/Title"));
         Assert.Equal(2, (int)Play.Rows("GameData").Single(r => (string)r["Name"] == "甲")["WuDangPaiBabel"]);
         Assert.Contains("Text \"71小时", play.Run("", Babel + "/RefreshPanel"));
 
@@ -105,7 +103,7 @@ public class Issue8Tests
     }
 
     [Fact]
-    public void Job15_ArenaJoinRivalsAndAFightThatMovesPointsOnTheServer()
+    public void ArenaJoinRivalsAndAFightThatMovesPointsOnTheServer()
     {
         Play rival = Hero("乙", 15);
         Join(rival);
@@ -119,13 +117,13 @@ public class Issue8Tests
         string info = play.Run($"click {Arena}/List/Content/Item(Clone)", Arena + "/Info");
         Assert.Contains("挑战【乙】的队伍", info);
         int gold = hero.Gold;
-        Assert.Contains("挑战成功！\\n获得胜点15。", Fight(play, $"click {Arena}/Info/Fight"));
+        Assert.Contains("挑战成功！\n获得胜点15。", Fight(play, $"click {Arena}/Info/Fight"));
         JObject row = (JObject)Play.Rows("ArenaTop_3_0").Single(r => (string)r["heroName"] == "甲");
         Assert.Equal(new[] { 0, 15, 1, 1, 1 }, new[] { "grade", "score", "winTimes", "streakWinTimes", "totalTimes" }.Select(k => (int)row[k]));
         Assert.Equal((0, 114, gold + 5), (hero.bag.GetNum("ArenaTicket"), hero.Energy, hero.Gold));
 
         // 乙's score is now below 甲's: the rivals are the NPC rows at or above 甲, nearest five, strongest first.
-        play.Run($"click {Play.Alert}/Action/Ok\nwait 1");
+        play.Run("wait 1");
         AddNpcs(play);
         string[] names = Play.Rows("ArenaTop_3_0").Where(r => (bool)r["isNpc"] && ((int)r["grade"] > 0 || (int)r["score"] >= 15))
             .OrderBy(r => (int)r["grade"]).ThenBy(r => (int)r["score"]).Take(5).Reverse().Select(r => (string)r["heroName"]).Append("甲").ToArray();

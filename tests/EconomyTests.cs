@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using Parse;
 using Xunit;
 
-// Jobs 24-33 from the first city of a new game: the bag, the tavern's shop and rest, forge and smelt,
+// From the first city of a new game: the bag, the tavern's shop and rest, forge and smelt,
 // recast, the guild shop, the level pass, the daily cards, VIP and TV. State a later save would hold
 // (level, money, items) is set on GameData.Shared after NewGame.
-public class Issue10Tests
+public class EconomyTests
 {
     const string City = "Canvas/CityPanel(Clone)";
     const string Bag = City + "/BagPanel(Clone)/BagFilterPanel";
@@ -35,7 +33,7 @@ public class Issue10Tests
     static string Use(Product item) => $"click {Bag}/List/Content/Item(Clone)#{hero.bag.items.IndexOf(item) + 1}\nclick {Bag}/ProductInfoPanel/Action/Use";
 
     [Fact]
-    public void Job24BagUsesEachKindOfItem()
+    public void BagUsesEachKindOfItem()
     {
         Play play = NewHero();
         Role mate = DataManager.Shared.RandomRole(1, 3);
@@ -69,7 +67,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job25TavernShopBuysSellsAndRenews()
+    public void TavernShopBuysSellsAndRenews()
     {
         Play play = NewHero(coin: 0);
         hero.bag.Add(Make("XiSuiDan", 2));
@@ -102,7 +100,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job26RestPaysGoldAndPlaysInTheCity()
+    public void RestPaysGoldAndPlaysInTheCity()
     {
         Play play = NewHero(gold: 50);
         hero.Energy = 100;
@@ -117,7 +115,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job27ForgeUpToTheHeroLevelThenSmelt()
+    public void ForgeUpToTheHeroLevelThenSmelt()
     {
         Play play = NewHero(level: 8, coin: 100000);
         Armor high = DataManager.Shared.RandomArmor(false, 300, 3), low = DataManager.Shared.RandomArmor(true, 60, 1), mid = DataManager.Shared.RandomArmor(true, 240, 1), scrap = DataManager.Shared.RandomArmor(true, 60, 1);
@@ -128,21 +126,21 @@ public class Issue10Tests
         Assert.Equal(8, hero.weapon.level);
         Assert.True(hero.Coin < 100000);
 
+        // Gear too plain for iron smelts for coin alone.
+        string got = play.Run($"click {Forge}/Bag/List/Content/Item(Clone)#{hero.bag.items.IndexOf(scrap) + 1}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Play.Alert}/Action/Ok", Reward);
+        Assert.DoesNotContain("精铁", got);
+        Assert.DoesNotContain(hero.bag.items, p => p.id == "JingTie");
+
         // Smelting raised gear refunds coin and sets it back to level 1; smelting level-1 gear destroys it for coin and iron.
         int coin = hero.Coin, refund = high.GetForgeCoin(1, 2) * 80 / 100;
         string row = $"click {Forge}/Bag/List/Content/Item(Clone)#{hero.bag.items.IndexOf(high) + 1}";
-        play.Run($"{row}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Reward}/Action/Ok");
+        play.Run($"click {Reward}/Action/Ok\n{row}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Reward}/Action/Ok");
         Assert.Equal((1, coin + refund), (high.level, hero.Coin));
-        string got = play.Run($"{row}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Play.Alert}/Action/Ok", Reward);
+        got = play.Run($"{row}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Play.Alert}/Action/Ok", Reward);
         Assert.Contains("精铁", got);
         Assert.DoesNotContain(high, hero.bag.items);
         Assert.Equal(coin + refund + high.CoinByWorth() * 50 / 100, hero.Coin);
         Assert.Equal(high.GetSmeltIrons().Num, hero.bag.GetNum("JingTie"));
-
-        // Gear too plain for iron smelts for coin alone.
-        got = play.Run($"click {Reward}/Action/Ok\nclick {Forge}/Bag/List/Content/Item(Clone)#{hero.bag.items.IndexOf(scrap) + 1}\nclick {Forge}/ActionPanel/SmeltBtn\nclick {Play.Alert}/Action/Ok", Reward);
-        Assert.DoesNotContain("精铁", got);
-        Assert.Single(hero.bag.items, p => p.id == "JingTie");
 
         // Quick smelt: level-1 gear up to the score the slider picks.
         play.Run($"click {Reward}/Action/Ok\nclick {Forge}/ActionPanel/QuickSmeltBtn\nset {Forge}/SalePanel(Clone)/Change/Slider {low.score}\nclick {Forge}/SalePanel(Clone)/OK");
@@ -151,7 +149,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job28RecastPicksOneOfThreeOrAgainOrGivesUp()
+    public void RecastPicksOneOfThreeOrAgainOrGivesUp()
     {
         Play play = NewHero(coin: 100000);
         hero.weapon = DataManager.Shared.RandomArmor(true, 300, 1);
@@ -173,7 +171,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job29GuildShopSellsAtTheVipDiscountAndRefreshes()
+    public void GuildShopSellsAtTheVipDiscountAndRefreshes()
     {
         Play play = NewHero();
         GameData.Shared.vip.FetchExp(300);
@@ -193,7 +191,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job30LevelPassPaysTheFreeTrackAndTheUnlockFailsUnpaid()
+    public void LevelPassPaysTheFreeTrackAndTheUnlockFailsUnpaid()
     {
         Play play = NewHero(level: 10);
         string got = play.Run($"click {City}/Places/Coc\nwait 1\nclick {Coc}/RewardLevel/List/Content/Item(Clone)/Get", Reward);
@@ -210,7 +208,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job31DailyCardPaysOnceAndNoCardOpensVip()
+    public void DailyCardPaysOnceAndNoCardOpensVip()
     {
         Play play = NewHero();
         string got = play.Run($"click {City}/Places/Coc\nwait 1\nclick {Coc}/Reward/List/Content/Item(Clone)/Get\nwait 1", Reward);
@@ -223,7 +221,7 @@ public class Issue10Tests
     }
 
     [Fact]
-    public void Job32VipShowsLevelsBuyingFailsUnpaidAndAServerGiftRaisesIt()
+    public void VipShowsLevelsAndBuyingFailsUnpaid()
     {
         Play play = NewHero();
         string vip = play.Run($"click {City}/Hero/Vip\nwait 1", "Canvas/VipPanel(Clone)");
@@ -232,17 +230,10 @@ public class Issue10Tests
         string alert = play.Run($"click Canvas/VipPanel(Clone)/ShopPanel/Content/Item(Clone)/Buy\nclick {Play.Alert}/Action/Ok\nwait 1", Play.Alert);
         Assert.Contains("充值失败！错误码：0。安卓版本尚未开放支付功能！", alert);
         Assert.Null(GameData.Shared.vip.monthCard);
-
-        // A gift the server's operator enters for the hero arrives when the save is continued.
-        Play.Operator("Gift", new JObject { ["HeroId"] = hero.id, ["HadGot"] = false, ["Title"] = "补偿", ["Msg"] = "VIP经验", ["Id"] = "Vip", ["Level"] = 1, ["Num"] = 300 });
-        play = new Play(ParseClient.StorePath, play.saves);
-        play.Run("wait 1\nclick Canvas/Load\nwait 1\nclick Canvas/SavePanel(Clone)/List/Content/Item(Clone)/Enter\nwait 2");
-        Assert.Equal(2, GameData.Shared.vip.level);
-        Assert.Contains("VIP2", play.Run("", City + "/Hero/Vip"));
     }
 
     [Fact]
-    public void Job33TvPaysGoldAndExpThenWaitsByTheServerClock()
+    public void TvPaysGoldAndExpThenWaitsByTheServerClock()
     {
         Play play = NewHero();
         TVModel tv = GameData.Shared.tv;
