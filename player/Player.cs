@@ -47,7 +47,7 @@ public class Player
     public bool Run(string line)
     {
         string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0].StartsWith("#"))
+        if (words.Length == 0)
             return true;
         string arg = words.Length > 1 ? words[1] : null;
         string rest = words.Length > 2 ? words[2] : null;
@@ -95,7 +95,7 @@ public class Player
 
     static PointerEventData Pointer(Transform node)
     {
-        return new PointerEventData { pointerPress = node.gameObject, pointerDrag = node.gameObject };
+        return new PointerEventData { pointerDrag = node.gameObject };
     }
 
     // A press: pointer down, held for the given seconds, pointer up, then the click on release.

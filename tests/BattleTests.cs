@@ -19,7 +19,7 @@ public class BattleTests : IDisposable
     // A scene left by another test goes with its OnDestroy calls (which take its observers off).
     public BattleTests()
     {
-        FrameLoop.Clear(true);
+        FrameLoop.Clear();
         Debug.echo = false;
         Debug.logged += log.Add;
         UnityEngine.Random.InitState(7);
@@ -29,7 +29,7 @@ public class BattleTests : IDisposable
         GameData.Shared.hero.animSpeed = 4;
     }
 
-    public void Dispose() { FrameLoop.Clear(true); Debug.logged -= log.Add; Debug.echo = true; }
+    public void Dispose() { FrameLoop.Clear(); Debug.logged -= log.Add; Debug.echo = true; }
 
     static Role R(string name, int hp, int ap, string talent = null, int level = 10) =>
         new Role { name = name, HpMax = hp, Ap = ap, talentSkill = talent == null ? null : Data.CreateSkill(talent, level) };

@@ -23,7 +23,7 @@ public class Play
     {
         // The closing scene's server calls belong to this frame loop, which Clear ends with it.
         FrameLoop.Install();
-        FrameLoop.Clear(true);
+        FrameLoop.Clear();
         this.saves = saves ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = this.saves;
         ParseClient.StorePath = store ?? this.saves + "-store";

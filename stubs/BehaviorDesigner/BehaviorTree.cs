@@ -18,13 +18,10 @@ namespace BehaviorDesigner.Runtime
     {
         // Path under the Resources folder, without ".txt" (a public string, so Instantiate copies it).
         public string treeFile;
-        // Task starts allowed in one frame before the rest waits for the next (guards endless loops).
-        public int maxTaskExecutionsPerTick = 1000;
 
         Task root;
         readonly List<Task> tasks = new List<Task>();
         bool finished;
-        int executions;
 
         void Start()
         {
@@ -35,7 +32,6 @@ namespace BehaviorDesigner.Runtime
         {
             Load();
             if (finished || root == null) return;
-            executions = 0;
             try
             {
                 if (Run(root) != TaskStatus.Running) finished = true;
@@ -57,7 +53,6 @@ namespace BehaviorDesigner.Runtime
         {
             if (!task.isRunning)
             {
-                if (++executions > maxTaskExecutionsPerTick) return TaskStatus.Running;
                 task.isRunning = true;
                 task.OnStart();
             }
@@ -65,7 +60,6 @@ namespace BehaviorDesigner.Runtime
             if (status != TaskStatus.Running)
             {
                 task.isRunning = false;
-                task.OnEnd();
             }
             return status;
         }

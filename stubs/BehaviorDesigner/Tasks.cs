@@ -21,8 +21,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
             return TaskStatus.Success;
         }
-
-        public virtual void OnEnd() { }
     }
 
     public class Action : Task { }

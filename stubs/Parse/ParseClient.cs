@@ -24,8 +24,6 @@ namespace Parse
         public static Configuration CurrentConfiguration { get; private set; }
 
         static string storePath;
-        static string seedPath;
-        static bool seedPathResolved;
 
         /// <summary>Folder holding one JSON file per table. Default: $PARSE_STORE, else &lt;temp&gt;/ParseStore.</summary>
         public static string StorePath
@@ -41,21 +39,19 @@ namespace Parse
 
         /// <summary>
         /// Folder of seed tables (&lt;Table&gt;.json) copied into the store when the table has no file
-        /// yet. Default: $PARSE_SEED, else the first stubs/Parse/seed found upward from the
-        /// application's folder, else the ParseSeed folder copied next to the build output. Null: no seeding.
+        /// yet: the first stubs/Parse/seed found upward from the application's folder. Null: no seeding.
         /// </summary>
         public static string SeedPath
         {
             get
             {
-                if (!seedPathResolved)
+                for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
                 {
-                    seedPath = FindSeedPath();
-                    seedPathResolved = true;
+                    string candidate = Path.Combine(dir.FullName, "stubs", "Parse", "seed");
+                    if (Directory.Exists(candidate)) return candidate;
                 }
-                return seedPath;
+                return null;
             }
-            set { seedPath = value; seedPathResolved = true; }
         }
 
         public static void Initialize(Configuration config)
@@ -78,19 +74,6 @@ namespace Parse
         {
             Action<string> log = Log;
             if (log != null) log(msg);
-        }
-
-        static string FindSeedPath()
-        {
-            string env = Environment.GetEnvironmentVariable("PARSE_SEED");
-            if (!string.IsNullOrEmpty(env)) return env;
-            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                string candidate = Path.Combine(dir.FullName, "stubs", "Parse", "seed");
-                if (Directory.Exists(candidate)) return candidate;
-            }
-            string copied = Path.Combine(AppContext.BaseDirectory, "ParseSeed");
-            return Directory.Exists(copied) ? copied : null;
         }
     }
 

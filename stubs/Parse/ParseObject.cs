@@ -18,7 +18,6 @@ namespace Parse
 
         public ParseObject(string className)
         {
-            if (string.IsNullOrEmpty(className)) throw new ArgumentException("className is required");
             ClassName = className;
         }
 

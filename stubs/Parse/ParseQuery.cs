@@ -18,10 +18,7 @@ namespace Parse
         readonly List<KeyValuePair<string, bool>> order; // key, descending
         readonly int? limit;
 
-        public ParseQuery(string className) : this(className, null, new List<KeyValuePair<string, bool>>(), null)
-        {
-            if (string.IsNullOrEmpty(className)) throw new ArgumentException("className is required");
-        }
+        public ParseQuery(string className) : this(className, null, new List<KeyValuePair<string, bool>>(), null) { }
 
         ParseQuery(string className, Func<ParseObject, bool> predicate, List<KeyValuePair<string, bool>> order, int? limit)
         {
@@ -71,13 +68,10 @@ namespace Parse
 
         public ParseQuery<T> WhereGreaterThan(string key, object value) { return WhereCompare(key, value, c => c > 0); }
         public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) { return WhereCompare(key, value, c => c >= 0); }
-        public ParseQuery<T> WhereLessThan(string key, object value) { return WhereCompare(key, value, c => c < 0); }
-        public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) { return WhereCompare(key, value, c => c <= 0); }
 
         /// <summary>(this OR other), keeping this query's order and limit.</summary>
         public ParseQuery<T> Or(ParseQuery<T> other)
         {
-            if (other.ClassName != ClassName) throw new ArgumentException("Or needs queries on the same class");
             Func<ParseObject, bool> a = predicate ?? (o => true), b = other.predicate ?? (o => true);
             return With(o => a(o) || b(o), order, limit);
         }

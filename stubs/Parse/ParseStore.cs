@@ -105,9 +105,6 @@ namespace Parse
             if (value is string || value is bool) return new JValue(value);
             if (value is DateTime)
                 return new JObject { { "__type", "Date" }, { "iso", ParseStore.FormatDate(ToUtc((DateTime)value)) } };
-            if (value is DateTimeOffset) return Encode(((DateTimeOffset)value).UtcDateTime);
-            if (value is char || value is Enum) return new JValue(value.ToString());
-            if (value is float || value is double || value is decimal) return new JValue(Convert.ToDouble(value, CultureInfo.InvariantCulture));
             if (IsNumber(value)) return new JValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
             if (value is IDictionary)
             {
@@ -201,14 +198,12 @@ namespace Parse
             return null;
         }
 
-        /// <summary>Query equality. A stored array equals a plain value it contains.</summary>
+        /// <summary>Query equality.</summary>
         internal static bool AreEqual(object stored, object value)
         {
             if (stored == null || value == null) return stored == null && value == null;
             int? c = Compare(stored, value);
             if (c.HasValue) return c.Value == 0;
-            if (stored is List<object> && !(value is List<object>))
-                return ((List<object>)stored).Exists(item => AreEqual(item, value));
             return JToken.DeepEquals(Encode(stored), Encode(value));
         }
 

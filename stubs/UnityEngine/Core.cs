@@ -46,7 +46,6 @@ namespace UnityEngine
         internal bool active = true, inScene, pendingDestroy;
         readonly Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
         // For the host and tests: a new live root object in the scene.
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool scene)
@@ -95,19 +94,6 @@ namespace UnityEngine
             var list = new List<T>();
             foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
             return list.ToArray();
-        }
-
-        // Host side only (the game never calls these).
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type)
-        {
-            if (typeof(Transform).IsAssignableFrom(type)) return _transform;
-            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
-                throw new ArgumentException("AddComponent: " + type.FullName + " is not a concrete Component type");
-            var c = (Component)Activator.CreateInstance(type, true);
-            Attach(c);
-            if (IsLive) FrameLoop.Register(c);
-            return c;
         }
 
         public void SendMessage(string methodName) => Messages.Send(this, methodName, false, null);
@@ -168,7 +154,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion rotation { get; set; } = Quaternion.identity; // world rotation, not composed
-        public Quaternion localRotation { get => rotation; set => rotation = value; }
 
         public Vector3 position
         {
@@ -198,7 +183,6 @@ namespace UnityEngine
             if (index < 0 || index >= children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return children[index];
         }
-        public int GetSiblingIndex() => parentT == null ? FrameLoop.roots.IndexOf(go) : parentT.children.IndexOf(this);
         public bool IsChildOf(Transform p)
         {
             for (var t = this; t != null; t = t.parentT) if (ReferenceEquals(t, p)) return true;
@@ -258,7 +242,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = value; }
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 

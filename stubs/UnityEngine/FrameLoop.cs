@@ -96,10 +96,10 @@ namespace UnityEngine
                 if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "OnApplicationQuit");
         }
 
-        // Destroys every scene object at once and resets the loop (for tests). OnDestroy runs only if asked.
-        public static void Clear(bool runOnDestroy = false)
+        // Destroys every scene object at once, running their OnDestroy, and resets the loop (for tests).
+        public static void Clear()
         {
-            foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g, runOnDestroy, false);
+            foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g, true, false);
             roots.Clear(); behaviours.Clear(); animators.Clear(); coroutines.Clear();
             pendingDestroy.Clear(); pendingComponentDestroy.Clear();
             context?.Drop();
@@ -253,15 +253,6 @@ namespace UnityEngine
             internal int threadId;
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Environment.CurrentManagedThreadId == threadId) { d(state); return; }
-                using var done = new ManualResetEventSlim();
-                Exception error = null;
-                queue.Enqueue((s => { try { d(s); } catch (Exception e) { error = e; } finally { done.Set(); } }, state));
-                done.Wait();
-                if (error != null) throw new AggregateException(error);
-            }
             public override SynchronizationContext CreateCopy() => this;
 
             internal int Count => queue.Count;

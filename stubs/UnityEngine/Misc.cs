@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine API (headless): Debug, Time, Application, Screen, Input, assets, Animator, audio, camera, native plugin bridge, networking.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 
 namespace UnityEngine
@@ -25,12 +24,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
         // Set by FrameLoop.Tick.
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
-        public static int frameCount => FrameLoop.Frame;
     }
 
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -58,7 +54,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static bool isPlaying => true;
     }
 
     public static class Screen
@@ -131,7 +126,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
     }
 
     // Compile-only: no bundles exist headless.
@@ -260,7 +254,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public string text { get; protected set; }
-        public byte[] data { get; protected set; }
     }
 
     public class DownloadHandlerTexture : DownloadHandler
@@ -269,29 +262,24 @@ namespace UnityEngine.Networking
         public Texture2D texture { get; internal set; }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     // No network headless: every request completes at once with a network error.
     public class UnityWebRequest : IDisposable
     {
-        public UnityWebRequest(string url) { this.url = url; }
-        public string url { get; set; }
+        public UnityWebRequest(string url) { }
         public DownloadHandler downloadHandler { get; set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError => false;
         public bool isDone { get; private set; }
         public string error { get; private set; }
-        public long responseCode => 0;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             isDone = true;
             isNetworkError = true;
             error = "Cannot connect to destination host (headless: no network)";
-            return new UnityWebRequestAsyncOperation { webRequest = this, isDone = true };
+            return new UnityWebRequestAsyncOperation { isDone = true };
         }
         public void Dispose() { }
     }

@@ -151,22 +151,10 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         string val = "";
 
-        public string text
-        {
-            get => val;
-            set
-            {
-                value ??= "";
-                if (value == val) return;
-                val = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public string text { get => val; set => val = value ?? ""; }
     }
 
     public class CanvasScaler : Behaviour

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -15,8 +14,7 @@ namespace UnityEngine
         static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
         static readonly Dictionary<(Type, string), Object> placeholders = new Dictionary<(Type, string), Object>();
 
-        // The Resources folder: set by the host, else $GAME_RESOURCES, else the first src/Resources found
-        // upward from the program's folder. Setting it drops the cached prefabs.
+        // The Resources folder: the first src/Resources found upward from the program's folder.
         public static string root
         {
             get
@@ -24,16 +22,12 @@ namespace UnityEngine
                 if (!rootKnown)
                 {
                     rootKnown = true;
-                    var env = Environment.GetEnvironmentVariable("GAME_RESOURCES");
-                    if (!string.IsNullOrEmpty(env)) rootDir = env;
-                    else
-                        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null && rootDir == null; d = d.Parent)
-                            if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources"))) rootDir = Path.Combine(d.FullName, "src", "Resources");
-                    if (rootDir == null) Debug.LogWarning("Resources: no src/Resources folder found; set Resources.root or GAME_RESOURCES");
+                    for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null && rootDir == null; d = d.Parent)
+                        if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources"))) rootDir = Path.Combine(d.FullName, "src", "Resources");
+                    if (rootDir == null) Debug.LogWarning("Resources: no src/Resources folder found");
                 }
                 return rootDir;
             }
-            set { rootDir = value; rootKnown = true; lock (templates) templates.Clear(); }
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
@@ -85,8 +79,8 @@ namespace UnityEngine
 
     // A view file: one node a line, two spaces of indent per level. Tokens: the node's name, then component
     // class names, then key=value options (tag=, pos=x,y[,z], active=false; any other key sets the public
-    // field or property of the first component that has it; a value may be "quoted"; for a field of a
-    // GameObject/Transform/Component type the value is a Find path from that node, "." being the node).
+    // field or property of the first component that has it; for a field of a GameObject/Transform/Component
+    // type the value is a Find path from that node, "." being the node).
     // Blank lines and lines starting with '#' are skipped. The result is a template outside the scene.
     static class ViewFile
     {
@@ -109,7 +103,7 @@ namespace UnityEngine
                 if (text[0] == '\t' || indent % 2 != 0) throw new FormatException(Where() + "indent with two spaces per level");
                 int depth = indent / 2;
                 if (depth == 0 ? top != null : depth > stack.Count) throw new FormatException(Where() + (depth == 0 ? "a view has one root node" : "indent goes deeper than one level"));
-                var tokens = Tokenize(text);
+                var tokens = text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 if (tokens[0].Contains("=")) throw new FormatException(Where() + "a line starts with the node's name");
                 var g = new GameObject(tokens[0], false);
                 if (depth == 0) top = g;
@@ -122,7 +116,7 @@ namespace UnityEngine
                 stack.RemoveRange(depth, stack.Count - depth);
                 stack.Add(g);
                 var options = new List<string>();
-                for (int k = 1; k < tokens.Count; k++)
+                for (int k = 1; k < tokens.Length; k++)
                 {
                     if (tokens[k].Contains("=")) { options.Add(tokens[k]); continue; }
                     var type = FindType(tokens[k]) ?? throw new InvalidOperationException(Where() + "unknown component class '" + tokens[k] + "'");
@@ -162,21 +156,6 @@ namespace UnityEngine
             return top;
         }
 
-        static List<string> Tokenize(string s)
-        {
-            var list = new List<string>();
-            var cur = new StringBuilder();
-            bool quoted = false, any = false;
-            foreach (var ch in s)
-            {
-                if (ch == '"') { quoted = !quoted; any = true; }
-                else if (char.IsWhiteSpace(ch) && !quoted) { if (any) list.Add(cur.ToString()); cur.Clear(); any = false; }
-                else { cur.Append(ch); any = true; }
-            }
-            if (any) list.Add(cur.ToString());
-            return list;
-        }
-
         static (Component, MemberInfo, Type) FindMember(GameObject g, string key)
         {
             foreach (var c in g.components)
@@ -201,19 +180,13 @@ namespace UnityEngine
         {
             if (t == typeof(string)) return v;
             if (t == typeof(bool)) return bool.Parse(v);
-            if (t == typeof(int)) return int.Parse(v, CultureInfo.InvariantCulture);
-            if (t == typeof(long)) return long.Parse(v, CultureInfo.InvariantCulture);
             if (t == typeof(float)) return F(v);
-            if (t == typeof(double)) return double.Parse(v, CultureInfo.InvariantCulture);
-            if (t.IsEnum) return Enum.Parse(t, v, true);
-            if (t == typeof(Vector2) || t == typeof(Vector3))
+            if (t == typeof(Vector3))
             {
                 var p = v.Split(',');
                 if (p.Length < 2 || p.Length > 3) throw new FormatException("expected x,y or x,y,z");
-                var v3 = new Vector3(F(p[0]), F(p[1]), p.Length > 2 ? F(p[2]) : 0);
-                return t == typeof(Vector2) ? (object)(Vector2)v3 : v3;
+                return new Vector3(F(p[0]), F(p[1]), p.Length > 2 ? F(p[2]) : 0);
             }
-            if (t == typeof(Color)) return ColorUtility.TryParseHtmlString(v, out var c) ? c : throw new FormatException("expected #RRGGBB[AA]");
             throw new FormatException("cannot set a " + t.Name + " from a view file");
         }
 
