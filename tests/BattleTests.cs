@@ -247,6 +247,7 @@ public class BattleTests : IDisposable
         Click(Row(row).Find("Action/Fight"));
         Assert.NotNull(Find(Battle));
         var said = play.ClosePopups(300);
+        Assert.NotEqual("", said);
         Assert.Null(Find(Battle));
         return said;
     }

@@ -41,17 +41,16 @@ namespace Parse
         /// Folder of seed tables (&lt;Table&gt;.json) copied into the store when the table has no file
         /// yet: the first stubs/Parse/seed found upward from the application's folder. Null: no seeding.
         /// </summary>
-        public static string SeedPath
+        public static string SeedPath { get; } = FindSeedPath();
+
+        static string FindSeedPath()
         {
-            get
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
-                for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-                {
-                    string candidate = Path.Combine(dir.FullName, "stubs", "Parse", "seed");
-                    if (Directory.Exists(candidate)) return candidate;
-                }
-                return null;
+                string candidate = Path.Combine(dir.FullName, "stubs", "Parse", "seed");
+                if (Directory.Exists(candidate)) return candidate;
             }
+            return null;
         }
 
         public static void Initialize(Configuration config)

@@ -78,7 +78,7 @@ namespace UnityEngine
 
                 context.Pump(ready);
 
-                ProcessDestroys(true);
+                ProcessDestroys();
             }
             finally { ticking = false; }
         }
@@ -99,7 +99,7 @@ namespace UnityEngine
         // Destroys every scene object at once, running their OnDestroy, and resets the loop (for tests).
         public static void Clear()
         {
-            foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g, true, false);
+            foreach (var g in roots.ToArray()) if (!g.destroyed) DestroyNow(g, false);
             roots.Clear(); behaviours.Clear(); animators.Clear(); coroutines.Clear();
             pendingDestroy.Clear(); pendingComponentDestroy.Clear();
             context?.Drop();
@@ -149,13 +149,13 @@ namespace UnityEngine
             if (!pendingComponentDestroy.Contains(c)) pendingComponentDestroy.Add(c);
         }
 
-        static void ProcessDestroys(bool runOnDestroy)
+        static void ProcessDestroys()
         {
             for (int round = 0; round < 100 && (pendingDestroy.Count > 0 || pendingComponentDestroy.Count > 0); round++)
             {
                 var batch = pendingDestroy.ToArray();
                 pendingDestroy.Clear();
-                foreach (var g in batch) if (!g.destroyed) DestroyNow(g, runOnDestroy, true);
+                foreach (var g in batch) if (!g.destroyed) DestroyNow(g, true);
                 var comps = pendingComponentDestroy.ToArray();
                 pendingComponentDestroy.Clear();
                 foreach (var c in comps)
@@ -170,18 +170,17 @@ namespace UnityEngine
             animators.RemoveAll(a => a.destroyed);
         }
 
-        static void DestroyNow(GameObject g, bool runOnDestroy, bool notifyParent)
+        static void DestroyNow(GameObject g, bool notifyParent)
         {
             var all = new List<GameObject>();
             void Collect(GameObject x) { all.Add(x); foreach (var c in x.transform.children) Collect(c.go); }
             Collect(g);
-            if (runOnDestroy)
-                foreach (var x in all)
-                {
-                    bool wasActive = x.activeInHierarchy;
-                    foreach (var c in x.components.ToArray())
-                        if (c is MonoBehaviour b && !b.destroyed && (b.started || wasActive)) Messages.Call(b, "OnDestroy");
-                }
+            foreach (var x in all)
+            {
+                bool wasActive = x.activeInHierarchy;
+                foreach (var c in x.components.ToArray())
+                    if (c is MonoBehaviour b && !b.destroyed && (b.started || wasActive)) Messages.Call(b, "OnDestroy");
+            }
             var parent = g.transform.parentT;
             if (parent != null) { parent.children.Remove(g.transform); g.transform.parentT = null; }
             else roots.Remove(g);
