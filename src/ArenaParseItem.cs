@@ -225,8 +225,8 @@ class ArenaParseItem
     }
 
     /// <summary>
-    /// Updates the existing row when avObjId is set and creates a new one otherwise. avObjId is not
-    /// filled in after the first save, so calling this again on a new item creates another row.
+    /// Updates the existing row when avObjId is set and creates a new one otherwise, whose id is kept
+    /// in avObjId, so calling this again updates that row.
     /// </summary>
     public async Task SaveAsync(OnlineModel.ResultDelegate resultDelegate)
     {
@@ -241,6 +241,7 @@ class ArenaParseItem
         }
         Save(avObj);
         await avObj.SaveAsync();
+        avObjId = avObj.ObjectId;
         string result = "";
         {
             result = string.Format("数据更新成功!{0}", avObj.UpdatedAt);

@@ -65,6 +65,8 @@ public class ArmorVC : MonoBehaviour
 
             Text levelText = transform.Find("Level").GetComponent<Text>();
             levelText.text = "";
+
+            transform.GetComponent<Button>().onClick.RemoveAllListeners();
         }
     }
 }

@@ -450,7 +450,7 @@ public class BattleModel
             // Example: 45 of 200 Hp gives 22.
             var per1 = role1.Hp * 100 / role1.GetTotalHpMax(true);
             var per2 = role2.Hp * 100 / role2.GetTotalHpMax(true);
-            return per1 >= per2 ? 1 : -1;
+            return per1.CompareTo(per2);
         });
 
         List<Role> targetList = new List<Role>();

@@ -300,7 +300,8 @@ public class BattleVC : MonoBehaviour
         listVC.Clear();
         // Every bar is scaled against the biggest damage from either side. With a top damage of
         // 400, a role with 100 damage shows 0.25.
-        var maxDamage = 0;
+        // Starts at 1, so before any damage every bar shows 0.
+        var maxDamage = 1;
         foreach(var item in battle.dpses)
         {
             if (item.Value.damage > maxDamage)

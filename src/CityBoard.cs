@@ -280,8 +280,7 @@ public class CityBoard
 
         CityItem srcCity = srcList[RandomUtil.Rand(0, srcList.Count)];
         task.srcCity = srcCity.name;
-        // The place name is looked up in this city's data, not in srcCity's.
-        task.srcPlace = CityModel.PlaceNameById("Tavern", city.item);
+        task.srcPlace = CityModel.PlaceNameById("Tavern", srcCity);
         task.dstCity = city.item.name;
         task.dstPlaceId = places[RandomUtil.Rand(0, places.Length)];
         task.dstPlace = CityModel.PlaceNameById(task.dstPlaceId, city.item);

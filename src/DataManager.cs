@@ -290,18 +290,19 @@ class DataManager : Singleton<DataManager>
                     {
                         d.armor = (Armor)CreateProduct(d.id, 1);
                     }
+                    // A drop whose id is not an Armor is logged and left out of the battle's drops.
                     if (d.armor == null)
                     {
                         Debug.Log($"Drop item error {d.id}");
+                        continue;
                     }
-                    // A drop whose id is not an Armor still reaches this line after the log and
-                    // fails here.
                     d.per = d.armor.DropPerByScore();
                     if (item.maxArmorScore < d.armor.score)
                     {
                         item.maxArmorScore = d.armor.score;
                     }
                 }
+                battle.drops.RemoveAll(d => d.armor == null);
             }
             item.specialDrops = new List<LevelBattleDrop>();
             // An empty armors string means the city has no special drops.
@@ -420,7 +421,7 @@ class DataManager : Singleton<DataManager>
                 }
                 catch 
                 {
-                    Debug.LogError($"{role.name} level data {ls} error!");
+                    Debug.LogError($"{role.name} level data {levels} error!");
                 }
                 if (item.weapon != null)
                 {
@@ -849,7 +850,7 @@ class DataManager : Singleton<DataManager>
             surplusScore -= (armor.HpAdd - srcArmor.HpAdd) * 2 + (armor.ApAdd - srcArmor.ApAdd) * 3 * 2;
             // Leftover points raise skills below level 10 one level at a time while they can be
             // afforded; the loop stops when less than 30 is left or a pass buys nothing.
-            while (surplusScore > 30)
+            while (surplusScore >= 30)
             {
                 var beginSurplusScore = surplusScore;
                 // 分配技能

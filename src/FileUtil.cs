@@ -36,7 +36,7 @@ class FileUtil: Singleton<FileUtil>
             FileInfo theSourceFile = new FileInfo(file);
             if (!theSourceFile.Directory.Exists)
                 theSourceFile.Directory.Create();
-            StreamWriter sw = theSourceFile.CreateText();
+            using StreamWriter sw = theSourceFile.CreateText();
             // WriteLine adds a trailing newline; base64 decoding skips whitespace, but plain text
             // loads back with it.
             sw.WriteLine(text);
@@ -112,7 +112,7 @@ class FileUtil: Singleton<FileUtil>
 
     public string LoadText(FileInfo file)
     {
-        StreamReader readText = file.OpenText();
+        using StreamReader readText = file.OpenText();
         string text = readText.ReadToEnd();
         readText.Close();
         readText.Dispose();

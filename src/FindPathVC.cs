@@ -105,10 +105,9 @@ public class FindPathVC : MonoBehaviour {
         while (wayList.Count > 0) {
             curNode = wayList[0];
             for (int i = 0, n = wayList.Count; i < n; i++) {
-                // A node replaces the current pick only if its total cost is no higher and its
-                // remaining distance is strictly lower, so on equal totals the node nearer the end
-                // wins, and otherwise the earliest node in the list stays.
-                if (wayList[i].totalCost <= curNode.totalCost && wayList[i].endCost < curNode.endCost) {
+                // The lowest total cost is picked; on equal totals the node nearer the end wins,
+                // and otherwise the earliest node in the list stays.
+                if (wayList[i].totalCost < curNode.totalCost || wayList[i].totalCost == curNode.totalCost && wayList[i].endCost < curNode.endCost) {
                     curNode = wayList[i];
                 }
             }

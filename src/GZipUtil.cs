@@ -114,7 +114,7 @@ class GZipUtil
     public static void Decompress(DirectoryInfo dir)
     {
         //解压文件
-        foreach (var fileToDecompress in dir.GetFiles())
+        foreach (var fileToDecompress in dir.GetFiles("*.gz"))
         {
             Decompress(fileToDecompress);
         }

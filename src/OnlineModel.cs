@@ -384,9 +384,8 @@ public class OnlineModel
 			{
 				string version = list[0].Get<string>("Value");
 				string curVersion = Application.version;
-				// This is an ordinal string comparison, not a numeric version compare, so "1.10"
-				// sorts before "1.9".
-				if (curVersion.CompareTo(version) >= 0)
+				// Compared part by part as numbers, so "1.10" is above "1.9".
+				if (new Version(curVersion).CompareTo(new Version(version)) >= 0)
 				{
 					if (checkDelegate != null)
 					{
@@ -496,23 +495,23 @@ public class OnlineModel
 
 	public static async void CheckGiftAll(string objId = null, ResultDelegate resultDelegate = null)
 	{
-		//先从服务器上获取一下时间
-		DateTime date = await GetServerTimeAsync();
-		// Uses server time, so a changed device clock cannot reach expired gifts.
-		ParseQuery<ParseObject> query = new ParseQuery<ParseObject>("GiftAll").WhereGreaterThan("EndDate", date);
-		//领取礼包
-		if (objId != null)
-		{
-			// A code entered by the player matches only one non-automatic gift. Without a code,
-			// only automatic gifts are fetched.
-			query = query.WhereEqualTo("Auto", false).WhereEqualTo("objectId", objId);
-		}
-		else
-		{
-			query = query.WhereEqualTo("Auto", true);
-		}
 		try
 		{
+			//先从服务器上获取一下时间
+			DateTime date = await GetServerTimeAsync();
+			// Uses server time, so a changed device clock cannot reach expired gifts.
+			ParseQuery<ParseObject> query = new ParseQuery<ParseObject>("GiftAll").WhereGreaterThan("EndDate", date);
+			//领取礼包
+			if (objId != null)
+			{
+				// A code entered by the player matches only one non-automatic gift. Without a code,
+				// only automatic gifts are fetched.
+				query = query.WhereEqualTo("Auto", false).WhereEqualTo("objectId", objId);
+			}
+			else
+			{
+				query = query.WhereEqualTo("Auto", true);
+			}
 			List<ParseObject> pObjs = (await query.FindAsync()).ToList();
 			int num = 0;
 			foreach (ParseObject pObj in pObjs)

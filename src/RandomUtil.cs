@@ -52,7 +52,8 @@ class RandomUtil: Singleton<RandomUtil>
             maxNum = Math.Min(maxNum,idm.Count);
         }
         int randTime = Rand(minNum,maxNum+1);
-        while (randTime>0)
+        // Stops once no entry with a positive weight is left to draw.
+        while (randTime>0 && pm.Exists(p => p > 0))
         {
             float randf = Rand();
             // Walks from the last entry, subtracting each share until randf falls inside one; a

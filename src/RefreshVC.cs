@@ -59,8 +59,9 @@ public class RefreshVC : MonoBehaviour
         btnRefresh.onClick.AddListener(delegate ()
         {
             WaitVC.Create(transform.root, "加载中……");
-            // A new observer is added on every click. It is removed only when a WatchTV event with
-            // the "Refresh" placement arrives.
+            // One observer at a time, removed when a WatchTV event with the "Refresh" placement
+            // arrives.
+            Singleton<NotificationCenter>.Shared.RemoveObserver(NotifyType.WatchTV, FinishWatchAd);
             Singleton<NotificationCenter>.Shared.AddObserver(NotifyType.WatchTV, FinishWatchAd);
             PlatformModel.Shared.ShowAd("Refresh");
         });

@@ -188,9 +188,9 @@ class RoleInfoVC: MonoBehaviour
     private void RefreshTeam() {
         AutoListVC autoList = transform.Find("Team").GetComponent<AutoListVC>();
         autoList.Clear();
-        // Empty team slots are null and get skipped.
+        // Empty team slots are null and get skipped, and so does the role that gives the transfer.
         foreach (Role teamRole in GameData.Shared.teams) {
-            if (teamRole != null) {
+            if (teamRole != null && teamRole != role) {
                 Transform n = autoList.BuildNode();
                 n.GetComponent<Image>().color = GameData.QualityColors[teamRole.quality];
                 TransformUtil.ImageCenterCrop(n.Find("Image"), "Role/" + teamRole.image);

@@ -118,8 +118,8 @@ public class SaveVC : MonoBehaviour
                                 return;
                             }
                             string verStr = Application.version;
-                            // Ordinal string comparison, so "1.10" sorts below "1.9".
-                            if (verStr.CompareTo(server.clientVersion) < 0)
+                            // Compared part by part as numbers, so "1.10" is above "1.9".
+                            if (new Version(verStr).CompareTo(new Version(server.clientVersion)) < 0)
                             {
                                 AlertUtil.Show(transform, "提示", "当前宇宙需要客户端版本" + server.clientVersion + "才能进入，请到应用市场中进行更新！当前版本为" + verStr);
                                 return;

@@ -42,8 +42,8 @@ public class ServersVC : MonoBehaviour
                 tNode.GetComponent<Button>().onClick.AddListener(delegate
                 {
                     string verStr = Application.version;
-                    // Ordinal string comparison, as on the save screen.
-                    if (verStr.CompareTo(server.clientVersion) < 0)
+                    // Compared part by part as numbers, as on the save screen.
+                    if (new Version(verStr).CompareTo(new Version(server.clientVersion)) < 0)
                     {
                         AlertUtil.Show(transform, "提示", "当前宇宙需要客户端版本" + server.clientVersion + "才能进入，请到应用市场中进行更新！当前版本为" + verStr);
                         return;

@@ -98,7 +98,7 @@ public class Skill {
     public virtual int Score()
     {
         // Linear: level 4 gives 120.
-        return level * 30;
+        return level * ScorePerLevel();
     }
 
     public virtual void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target) {

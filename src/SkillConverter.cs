@@ -13,7 +13,7 @@ public class SkillConverter : JsonConverter
     }
 
     public override bool CanConvert(Type objectType) {
-        return objectType == typeof(Product);
+        return typeof(Skill).IsAssignableFrom(objectType);
     }
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {

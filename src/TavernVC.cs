@@ -350,8 +350,8 @@ class TavernRecruit2
         trans.Find("Cost").GetComponent<CostVC>().Init("Gold", costTotalNum);
 
         string productId = isHigh ? "GuiHuaJiu" : "LongJing";
-        // curNum is read when the button is built; this stays current because Recruit calls
-        // RefreshView, which rebuilds these buttons.
+        // curNum is read again on each click, since the sale tab can change the count without a
+        // redraw.
         int curNum = GameData.Shared.hero.bag.GetNum(productId);
         Product product = Singleton<DataManager>.Shared.CreateProduct(productId); ;
         trans.Find("Use/Name").GetComponent<Text>().text = string.Format("{0}({1}/{2})", product.name, GameData.Shared.hero.bag.GetNum(productId), requsetNum);
@@ -361,6 +361,7 @@ class TavernRecruit2
         trans.GetComponent<Button>().onClick.RemoveAllListeners();
         trans.GetComponent<Button>().onClick.AddListener(() =>
         {
+            curNum = GameData.Shared.hero.bag.GetNum(productId);
             // The party size is checked only once per click, even for ten recruits.
             if (GameData.Shared.hero.roleBag.CheckSize())
             {

@@ -8,6 +8,10 @@ public class TimeLineVC : MonoBehaviour
         // Subscribes to time refresh notifications; the handler is empty.
         Singleton<NotificationCenter>.Shared.AddObserver(NotifyType.RefreshTime, RefreshTime);
     }
+    void OnDestroy()
+    {
+        Singleton<NotificationCenter>.Shared.RemoveObserver(NotifyType.RefreshTime, RefreshTime);
+    }
     void Update()
     {
         

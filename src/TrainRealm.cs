@@ -36,12 +36,12 @@ class TrainRealm
         var refreshVC = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
         string request = "可领悟";
         // Realm 0 or a missing talent blocks comprehension. The rare-talent branch reads
-        // ScorePerLevel above 30 only when a talent exists.
+        // ScorePerLevel above 30 only when a talent exists, and holds below 大乘 (realm 11).
         if (role.Realm == 0 || role.talentSkill == null)
         {
             request = "需完成【筑基】";
         }
-        else if (role.talentSkill?.ScorePerLevel() > 30)
+        else if (role.talentSkill?.ScorePerLevel() > 30 && role.Realm < 11)
         {
             request = "需达到" + StringUtil.ColorStr("大乘", "#FF5858") + "或" + StringUtil.ColorStr("渡劫", "#FF5858") + "境界";
         }
@@ -56,7 +56,7 @@ class TrainRealm
             {
                 AlertUtil.Show(transform, "领悟天赋", StringUtil.ColorStr("筑基", "#FF5858") + "后才可领悟天赋技能，请先突破完成筑基吧！");
             }
-            else if (role.talentSkill?.ScorePerLevel() > 30)
+            else if (role.talentSkill?.ScorePerLevel() > 30 && role.Realm < 11)
             {
                 AlertUtil.Show(transform, "领悟天赋", "当前角色天赋为稀有天赋，需要角色达到" + StringUtil.ColorStr("大乘", "#FF5858") + "或" + StringUtil.ColorStr("渡劫", "#FF5858") + "境界才可重新领悟!");
             }
@@ -90,8 +90,8 @@ class TrainRealm
 
         RefreshPreview(transform.Find("Old"), role, false);
         var role1 = role.Clone();
-        // Realm + 1 must be a valid index into RealmTexts, because RefreshPreview reads that array
-        // with it.
+        // At the top realm UpgradeRealmTo refuses, so the preview keeps the realm, a valid index
+        // into RealmTexts.
         role1.UpgradeRealmTo(role.Realm + 1);
         RefreshPreview(transform.Find("New"), role1, true);
 
@@ -115,9 +115,9 @@ class TrainRealm
             transform.Find("RealmExp").GetComponent<ExpVC>().Limit("当前境界已修为圆满");
         }
 
-        // RealmLimits is indexed by the current realm, so it needs an entry for every realm the
-        // role can hold. Example: realm 2 requires level 30.
-        var realmLimit = RealmLimits[role.Realm];
+        // RealmLimits is indexed by the current realm; the top realm, which has no breakthrough,
+        // shows the last entry. Example: realm 2 requires level 30.
+        var realmLimit = RealmLimits[Math.Min(role.Realm, RealmLimits.Length - 1)];
         string request1 = StringUtil.ColorStr($"突破条件：", Color.white);
         request1 += StringUtil.ColorStr($"角色等级达到{realmLimit}级\n", role.level < realmLimit ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
         request1 += StringUtil.ColorStr($"当前境界修为圆满", role.RealmExp < role.GetRealmExpMax() ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
@@ -133,6 +133,11 @@ class TrainRealm
         {
             if (role.RealmExp >= role.GetRealmExpMax())
             {
+                if (role.Realm >= GameData.RealmTexts.Length - 1)
+                {
+                    AlertUtil.Show(transform, "突破", "当前已是最高境界。");
+                    return;
+                }
                 if (role.level < realmLimit)
                 {
                     AlertUtil.Show(transform, "突破", "角色未达到指定等级，请先提升等级。");

@@ -143,4 +143,15 @@ public class DataTests
         Assert.NotEmpty(dm.wantedData.list);
         foreach (var w in dm.wantedData.list) foreach (var r in w.relates) Assert.NotNull(dm.RelateById(r));
     }
+
+    // A unique draw ends once only ids of weight 0 are left.
+    [Fact]
+    public void UniqueDrawEndsWhenOnlyZeroWeightsRemain()
+    {
+        var drawn = new List<string>();
+        var draw = new System.Threading.Thread(() => RandomUtil.RandItems("a,1,b,0", 2, 2, 1, 1, true, (id, num) => drawn.Add(id))) { IsBackground = true };
+        draw.Start();
+        Assert.True(draw.Join(2000));
+        Assert.Equal(new[] { "a" }, drawn);
+    }
 }

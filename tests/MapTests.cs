@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using static Play;
@@ -145,5 +146,24 @@ public class MapTests
         GameData.Shared.hero.Energy = 1;
         play.Run($"click {City}/LeaveCity\nclick {Map}/Map/Content/Citys/WuDangPai/Image\nclick {Way}/Action/Start\nclick {Alert}/Action/Ok");
         Assert.Contains("当前体力不足，移动失败！", Player.Show(Alert));
+    }
+
+    // The way on the map goes through the cheaper of two markers, though the other lies nearer the end.
+    [Fact]
+    public void PathTakesTheShortestWay()
+    {
+        OnTheMap();
+        FindPathVC vc = Player.Node(Map).GetComponent<FindPathVC>();
+        vc.map = new UnityEngine.GameObject("Map").transform;
+        vc.wayNodes.Clear();
+        UnityEngine.Transform[] points = new[] { (20, 50), (100, 0), (70, 50), (50, 30), (50, 20) }.Select(p =>
+        {
+            UnityEngine.Transform t = new UnityEngine.GameObject("Point").transform;
+            t.position = new UnityEngine.Vector3(p.Item1, p.Item2, 0);
+            vc.wayNodes.Add(new FindPathVC.WayNode(t));
+            return t;
+        }).ToArray();
+        vc.FindPath(points[0], points[1]);
+        Assert.Equal(new[] { points[0], points[3], points[1] }, vc.pathNodes.Select(n => n.trans));
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -27,5 +28,18 @@ public class SaveFileTests
         failure = null;
         Assert.Null(Singleton<FileUtil>.Shared.LoadText("/Save/none/GameData.json", true, heroId.Substring(8), (result, msg) => failure = msg));
         Assert.Null(failure);
+    }
+
+    [Fact]
+    public void DecompressingAFolderTakesOnlyItsGzipFiles()
+    {
+        DirectoryInfo dir = Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(Path.Combine(dir.FullName, "a.txt"), "data");
+        GZipUtil.Compress(dir);
+        File.Delete(Path.Combine(dir.FullName, "a.txt"));
+        File.WriteAllText(Path.Combine(dir.FullName, "b.txt"), "plain");
+        GZipUtil.Decompress(dir);
+        Assert.Equal("data", File.ReadAllText(Path.Combine(dir.FullName, "a.txt")));
+        Assert.Equal(new[] { "a.txt", "a.txt.gz", "b.txt" }, dir.GetFiles().Select(f => f.Name).OrderBy(n => n, StringComparer.Ordinal));
     }
 }

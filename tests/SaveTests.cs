@@ -83,5 +83,13 @@ public class SaveTests
         play = new Play(ParseClient.StorePath, play.saves);
         Assert.Contains("需要客户端版本9.9.9", play.Run($"wait 1\nclick Canvas/Load\nwait 1\nclick {Row}/Enter", Play.Alert));
         Assert.Throws<System.ArgumentException>(() => Player.Node("Canvas/MapPanel(Clone)"));
+
+        // Versions compare part by part as numbers: a 1.10.0 client is newer than 1.9.0.
+        Operator("ServerList", "ServerId", "1", "ClientVersion", "1.9.0");
+        UnityEngine.Application.version = "1.10.0";
+        play = new Play(ParseClient.StorePath, play.saves);
+        play.Run($"wait 1\nclick Canvas/Load\nwait 1\nclick {Row}/Enter\nwait 1");
+        UnityEngine.Application.version = "1.0.0";
+        Assert.NotNull(Player.Node("Canvas/MapPanel(Clone)"));
     }
 }

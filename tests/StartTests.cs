@@ -46,5 +46,12 @@ public class StartTests
         string taken = again.Run($"type {Create}/RoleInfo/Name/Input 李四\nclick {Create}/Create\nwait 2");
         Assert.Contains("角色名重复，请修改后再试！", taken);
         Assert.NotNull(Player.Node(Create));
+
+        // Versions compare part by part as numbers: a 1.10.0 client enters a server that asks for 1.9.0.
+        Play.Operator("ServerList", "ServerId", "1", "ClientVersion", "1.9.0");
+        UnityEngine.Application.version = "1.10.0";
+        new Play(early.saves + "-store").ToCreateRole();
+        UnityEngine.Application.version = "1.0.0";
+        Assert.NotNull(Player.Node(Create));
     }
 }

@@ -52,6 +52,11 @@ public class TeamTests
 
         string preview = play.Run($"click {Tavern}/Recruit2/Preview\nwait 1", Tavern + "/Recruit2/PreviewPanel/RoleInfo");
         Assert.Contains("Quality \"传说\"", preview);
+
+        // A 龙井 sold in the sale tab is no longer counted by the recruit buttons.
+        Hero.bag.Add(DataManager.Shared.CreateProduct("LongJing", 1, 1));
+        play.Run($"click {Ok}\nclick {Tavern}/Close\nwait 3\nclick {City}/Places/Tavern\nwait 1\nclick {Tavern}/Sale/Bag/List/Content/Item(Clone)\nwait 1\nclick {Tavern}/Sale/ProductInfoPanel/Action/Sale\nwait 1");
+        Assert.Contains("【龙井】不足，是否花费【水晶x30】购买【1份】并举办？", play.Run($"click {Tavern}/Recruit2/Low1", Play.Alert));
     }
 
     [Fact]
@@ -108,9 +113,13 @@ public class TeamTests
         Role mate = Mate();
         mate.armor = (Armor)DataManager.Shared.CreateProduct("32A", 1, 1);
         Hero.roleBag.Add(mate);
+        Data.teams[1] = mate;
         int exp = mate.TotalRealmExp();
 
-        string alert = play.Run($"click {City}/RolebagBtn\nwait 1\nclick {Bag}/List/Content/RoleNode\nwait 1\nclick {Info}/Action/ChuanGong\nclick {Info}/Team/Item(Clone)", Play.Alert);
+        // The teammate giving the transfer is not offered as its own receiver.
+        string team = play.Run($"click {City}/RolebagBtn\nwait 1\nclick {Bag}/List/Content/RoleNode\nwait 1\nclick {Info}/Action/ChuanGong", Info + "/Team");
+        Assert.DoesNotContain($"Name \"{mate.name}\"", team);
+        string alert = play.Run($"click {Info}/Team/Item(Clone)", Play.Alert);
         Assert.Contains($"指定队友将获得<color=#00FF00>{exp}修为</color>", alert);
         play.Run($"click {Ok}\nwait 1");
         Assert.Empty(Hero.roleBag.roles);
@@ -178,6 +187,14 @@ public class TeamTests
         Assert.Equal(first, mate.talentSkill.Title());
         Assert.Equal(0, Hero.Gold);
         Assert.True(mate.comprehendTime > System.DateTime.Now);
+
+        // A rare talent is comprehended again at 大乘.
+        mate.talentSkill = DataManager.Shared.CreateSkill("YanMie", 10);
+        mate.Realm = 11;
+        mate.comprehendTime = System.DateTime.Now.AddDays(-1);
+        Hero.Gold = 100;
+        play.Run($"click {Train}/Team/Item(Clone)\nwait 1\nclick {Train}/Realm/Comprehend\nwait 1");
+        Assert.Equal(0, Hero.Gold);
     }
 
     [Fact]
@@ -244,5 +261,12 @@ public class TeamTests
         const string Node = Train + "/Relate/List/Content/Item(Clone)";
         Assert.Contains("转职令不足!", play.Run($"click {Node}/List/Item(Clone)\nclick {Node}/Active", Play.Alert));
         Assert.Contains("还未吸取到足够的天地灵气，尚不能领悟新天赋技能！", play.Run($"click {Ok}\nclick {Train}/Team/Item(Clone)\nwait 1\nclick {Train}/Realm/Comprehend\nwait 1", Play.Alert));
+
+        // The top realm still shows, and breaks through no further.
+        Hero.Realm = 12;
+        Hero.RealmExp = Hero.GetRealmExpMax();
+        Assert.Contains("境界：渡劫", play.Run($"click {Ok}\nclick {Train}/Team/Item(Clone)#2\nwait 1", Train + "/Realm/Realm"));
+        Assert.Contains("当前已是最高境界。", play.Run($"click {Train}/Realm/AddRealm\nwait 1", Play.Alert));
+        Assert.Equal(12, Hero.Realm);
     }
 }

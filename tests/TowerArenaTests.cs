@@ -111,7 +111,12 @@ public class TowerArenaTests
         Hero hero = GameData.Shared.hero;
         (hero.HpMax, hero.Ap) = (20000, 2000);
         hero.bag.Add("ArenaTicket", 1, 1);
+        // Versions compare part by part as numbers: a 1.10.0 client is newer than the server's 1.9.0.
+        Play.Operator("GameInfo", "Name", "Version", "Value", "1.9.0");
+        Application.version = "1.10.0";
         string list = Join(play);
+        Application.version = "1.0.0";
+        Play.Operator("GameInfo", "Name", "Version", "Value", "1.0.0");
         Assert.True(list.IndexOf("Name \"乙\"") < list.IndexOf("Self"));
 
         string info = play.Run($"click {Arena}/List/Content/Item(Clone)", Arena + "/Info");
@@ -129,6 +134,15 @@ public class TowerArenaTests
             .OrderBy(r => (int)r["grade"]).ThenBy(r => (int)r["score"]).Take(5).Reverse().Select(r => (string)r["heroName"]).Append("甲").ToArray();
         Transform content = Player.Node(Arena + "/List/Content");
         Assert.Equal(names, Enumerable.Range(1, content.childCount - 1).Select(i => content.GetChild(i).Find("Name").GetComponent<Text>().text));
+
+        // A new record saved twice stays one row.
+        ArenaParseItem solo = new ArenaParseItem();
+        solo.Init("ArenaSolo_3_0", new Role[] { null, hero }, 1);
+        solo.SaveAsync(null);
+        play.Run("wait 1");
+        solo.SaveAsync(null);
+        play.Run("wait 1");
+        Assert.Single(Play.Rows("ArenaSolo_3_0"));
     }
 
     [Fact]
