@@ -258,7 +258,7 @@ public class AdventureVC : MonoBehaviour
         var friends = (Role[])GameData.Shared.teams.DeepClone();
         var exp = 0;
         var coin = 0;
-        var enemys = new Role[6];
+        var enemys = new Role[GameData.TeamMax];
         foreach (var item in battleItem.roles)
         {
             var role = item.role.Clone();
@@ -267,7 +267,7 @@ public class AdventureVC : MonoBehaviour
             coin += role.Power() / 12 / role.level;
         }
 
-        BattleVC.BattleDelegate func = (vc) =>
+        BattleVC.BattleDelegate onBattleEnd = (vc) =>
         {
             var hero = GameData.Shared.hero;
             if (vc != null && !vc.battle.isWin)
@@ -384,7 +384,7 @@ public class AdventureVC : MonoBehaviour
                     GameData.Shared.hero.UpdateTaskEnemy(transform, enemyItem);
                 }
             }
-            func(null);
+            onBattleEnd(null);
         }
         else
         {
@@ -392,7 +392,7 @@ public class AdventureVC : MonoBehaviour
             var vc = clone.GetComponent<BattleVC>();
 
             vc.Init(friends, enemys);
-            vc.battleDelegate = func;
+            vc.battleDelegate = onBattleEnd;
         }
     }
 
@@ -401,18 +401,18 @@ public class AdventureVC : MonoBehaviour
         var clone = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel");
         var vc = clone.GetComponent<BattleVC>();
 
-        Role[] roles = new Role[6];
-        roles[1] = Singleton<DataManager>.Shared.CreateRole("tRole", "1 30 30");
-        Role[] roles2 = new Role[6];
-        roles2[0] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
-        roles2[1] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
-        roles2[2] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
-        roles2[4] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
+        Role[] friends = new Role[GameData.TeamMax];
+        friends[1] = Singleton<DataManager>.Shared.CreateRole("tRole", "1 30 30");
+        Role[] enemies = new Role[GameData.TeamMax];
+        enemies[0] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
+        enemies[1] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
+        enemies[2] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
+        enemies[4] = Singleton<DataManager>.Shared.CreateRole("tEnemy", "1 30 30");
 
-        vc.Init(roles, roles2);
-        vc.battleDelegate = (vc2) =>
+        vc.Init(friends, enemies);
+        vc.battleDelegate = (battleVC) =>
         {
-            Destroy(vc2.gameObject);
+            Destroy(battleVC.gameObject);
         };
     }
 

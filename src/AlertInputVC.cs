@@ -25,8 +25,8 @@ class AlertInputVC : MonoBehaviour
     public static AlertInputVC Create(Transform parent, string title, string msg, bool onlyOk = false)
     {
         Transform panel = AlertsVC.Create(parent);
-        Transform pObj = TransformUtil.BuildPrefab(panel, "Prefab/AlertInputPanel", false);
-        AlertInputVC inputVC = pObj.GetComponent<AlertInputVC>();
+        Transform view = TransformUtil.BuildPrefab(panel, "Prefab/AlertInputPanel", false);
+        AlertInputVC inputVC = view.GetComponent<AlertInputVC>();
         inputVC.title = title;
         inputVC.msg = msg;
         inputVC.onlyOk = onlyOk;

@@ -23,8 +23,8 @@ class AlertUtil : MonoBehaviour
     /// </summary>
     public static AlertUtil Show(Transform parent, string title, string msg, bool onlyOk = false)
     {
-        var prefab = AlertsVC.Create(parent);
-        Transform view = TransformUtil.BuildPrefab(prefab, "Prefab/AlertPanel", false);
+        var panel = AlertsVC.Create(parent);
+        Transform view = TransformUtil.BuildPrefab(panel, "Prefab/AlertPanel", false);
         AlertUtil alert = view.GetComponent<AlertUtil>();
         alert.title = title;
         alert.msg = msg;

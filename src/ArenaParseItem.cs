@@ -256,10 +256,10 @@ class ArenaParseItem
     /// <summary>
     /// Always creates new rows and ignores each item's avObjId.
     /// </summary>
-    public static async Task SaveAllAsync(List<ArenaParseItem> cItems)
+    public static async Task SaveAllAsync(List<ArenaParseItem> items)
     {
         List<ParseObject> avObjs = new List<ParseObject>();
-        foreach (ArenaParseItem item in cItems)
+        foreach (ArenaParseItem item in items)
         {
             var avObj = new ParseObject(item.tableName);
             item.Save(avObj);

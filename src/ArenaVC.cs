@@ -128,42 +128,42 @@ public class ArenaVC : MonoBehaviour
                 }
                 else
                 {
-                    if (tabIndex == 0)
+                    if (tabIndex == TopIndex)
                     {
                         // Team divisions require every teammate to reach the limit. The solo
                         // division checks only the hero's level.
-                        if (GameData.Shared.isTeamatesReachLevel(Items[0].limitLevel))
+                        if (GameData.Shared.isTeamatesReachLevel(Items[TopIndex].limitLevel))
                         {
                             CreateSelfRoles();
                             RefreshContent();
                         }
                         else
                         {
-                            AlertUtil.Show(transform, "提示", $"有队友尚未达到{Items[0].limitLevel}级，请所有队友达到限定等级后再来挑战吧！");
+                            AlertUtil.Show(transform, "提示", $"有队友尚未达到{Items[TopIndex].limitLevel}级，请所有队友达到限定等级后再来挑战吧！");
                         }
                     }
-                    else if (tabIndex == 1)
+                    else if (tabIndex == LimitIndex)
                     {
-                        if (GameData.Shared.isTeamatesReachLevel(Items[1].limitLevel))
+                        if (GameData.Shared.isTeamatesReachLevel(Items[LimitIndex].limitLevel))
                         {
                             CreateSelfRoles();
                             RefreshContent();
                         }
                         else
                         {
-                            AlertUtil.Show(transform, "提示", $"有队友尚未达到{Items[1].limitLevel}级，请所有队友达到限定等级后再来挑战吧！");
+                            AlertUtil.Show(transform, "提示", $"有队友尚未达到{Items[LimitIndex].limitLevel}级，请所有队友达到限定等级后再来挑战吧！");
                         }
                     }
-                    else if (tabIndex == 2)
+                    else if (tabIndex == SoloIndex)
                     {
-                        if (GameData.Shared.hero.level >= Items[2].limitLevel)
+                        if (GameData.Shared.hero.level >= Items[SoloIndex].limitLevel)
                         {
                             CreateSelfRoles();
                             RefreshContent();
                         }
                         else
                         {
-                            AlertUtil.Show(transform, "提示", $"主角尚未达到{Items[2].limitLevel}级，请升级后再来挑战吧！");
+                            AlertUtil.Show(transform, "提示", $"主角尚未达到{Items[SoloIndex].limitLevel}级，请升级后再来挑战吧！");
                         }
                     }
                 }
@@ -181,19 +181,19 @@ public class ArenaVC : MonoBehaviour
                 var list = new List<ArenaParseItem>();
                 for (int i = 0; i < 50; i++)
                 {
-                    var avItem = new ArenaParseItem();
-                    list.Add(avItem);
-                    avItem.isNpc = true;
-                    avItem.grade = RandomUtil.Rand(0, GameData.ArenaGradeNames.Length);
-                    avItem.score = RandomUtil.Rand(0, 100);
-                    avItem.winTimes = RandomUtil.Rand(10, 100);
+                    var npcItem = new ArenaParseItem();
+                    list.Add(npcItem);
+                    npcItem.isNpc = true;
+                    npcItem.grade = RandomUtil.Rand(0, GameData.ArenaGradeNames.Length);
+                    npcItem.score = RandomUtil.Rand(0, 100);
+                    npcItem.winTimes = RandomUtil.Rand(10, 100);
                     // per maps grade into 0..1, from lowest grade to highest. It scales random
                     // levels, quality and realm so stronger grades get stronger NPCs.
-                    float per = (float)avItem.grade / (GameData.ArenaGradeNames.Length-1);
-                    Role[] roles = new Role[6];
-                    if (tabIndex == 0)
+                    float per = (float)npcItem.grade / (GameData.ArenaGradeNames.Length-1);
+                    Role[] roles = new Role[GameData.TeamMax];
+                    if (tabIndex == TopIndex)
                     {
-                        int levelLimit = Items[0].limitLevel;
+                        int levelLimit = Items[TopIndex].limitLevel;
                         int level = RandomUtil.RandByPer(per, GameData.LevelLimit-levelLimit)+levelLimit;
                         int roleCount = 4;
                         // Team size starts at 4 and grows up to 6 as level passes successive
@@ -206,56 +206,56 @@ public class ArenaVC : MonoBehaviour
                                 roleCount++;
                             }
                         }
-                        for (int i2 = 0; i2 < roleCount; i2++)
+                        for (int slot = 0; slot < roleCount; slot++)
                         {
                             var group = RandomUtil.RandByPer(per, 5)+1;
                             int roleLevel = RandomUtil.RandByPer(per, GameData.LevelLimit - levelLimit) + levelLimit;
                             var role = Singleton<DataManager>.Shared.RandomRole(group, roleLevel);
-                            var quality = RandomUtil.RandByPer(per, 570) + 210;
-                            var equipLevel = RandomUtil.RandByPer(per, GameData.LevelLimit - levelLimit) + levelLimit;
-                            role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, quality, equipLevel);
-                            quality = RandomUtil.RandByPer(per, 570) + 210;
-                            var equipLevel2 = RandomUtil.RandByPer(per, GameData.LevelLimit - levelLimit) + levelLimit;
-                            role.armor = Singleton<DataManager>.Shared.RandomArmor(false, quality, equipLevel2);
+                            var score = RandomUtil.RandByPer(per, 570) + 210;
+                            var weaponLevel = RandomUtil.RandByPer(per, GameData.LevelLimit - levelLimit) + levelLimit;
+                            role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, score, weaponLevel);
+                            score = RandomUtil.RandByPer(per, 570) + 210;
+                            var armorLevel = RandomUtil.RandByPer(per, GameData.LevelLimit - levelLimit) + levelLimit;
+                            role.armor = Singleton<DataManager>.Shared.RandomArmor(false, score, armorLevel);
                             var realm = RandomUtil.RandByPer(per, 6);
                             role.UpgradeRealmTo(realm);
-                            roles[i2] = role;
+                            roles[slot] = role;
                         }
-                        int index = RandomUtil.Rand(0, roleCount);
-                        avItem.Init(Items[0].name, roles, index);
+                        int captainIndex = RandomUtil.Rand(0, roleCount);
+                        npcItem.Init(Items[TopIndex].name, roles, captainIndex);
                     }
-                    else if (tabIndex == 1)
+                    else if (tabIndex == LimitIndex)
                     {
-                        int levelLimit = Items[1].limitLevel;
-                        for (int i2 = 0; i2 < 6; i2++)
+                        int levelLimit = Items[LimitIndex].limitLevel;
+                        for (int slot = 0; slot < 6; slot++)
                         {
                             var group = RandomUtil.RandByPer(per, 2) + 3;
                             var role = Singleton<DataManager>.Shared.RandomRole(group, levelLimit);
-                            var quality = RandomUtil.RandByPer(per, 270) + 510;
-                            role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, quality, levelLimit);
-                            quality = RandomUtil.RandByPer(per, 270) + 510;
-                            role.armor = Singleton<DataManager>.Shared.RandomArmor(false, quality, levelLimit);
+                            var score = RandomUtil.RandByPer(per, 270) + 510;
+                            role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, score, levelLimit);
+                            score = RandomUtil.RandByPer(per, 270) + 510;
+                            role.armor = Singleton<DataManager>.Shared.RandomArmor(false, score, levelLimit);
                             var realm = RandomUtil.RandByPer(per, 6);
                             role.UpgradeRealmTo(realm);
-                            roles[i2] = role;
+                            roles[slot] = role;
                         }
-                        int index = RandomUtil.Rand(0, 6);
-                        avItem.Init(Items[1].name, roles, index);
+                        int captainIndex = RandomUtil.Rand(0, 6);
+                        npcItem.Init(Items[LimitIndex].name, roles, captainIndex);
                     }
-                    else if (tabIndex == 2)
+                    else if (tabIndex == SoloIndex)
                     {
-                        int levelLimit = Items[2].limitLevel;
+                        int levelLimit = Items[SoloIndex].limitLevel;
                         var group = RandomUtil.RandByPer(per, 2) + 3;
                         var role = Singleton<DataManager>.Shared.RandomRole(group, levelLimit);
-                        var quality = RandomUtil.RandByPer(per, 180) + 600;
-                        role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, quality, levelLimit);
-                        quality = RandomUtil.RandByPer(per, 180) + 600;
-                        role.armor = Singleton<DataManager>.Shared.RandomArmor(false, quality, levelLimit);
+                        var score = RandomUtil.RandByPer(per, 180) + 600;
+                        role.weapon = Singleton<DataManager>.Shared.RandomArmor(true, score, levelLimit);
+                        score = RandomUtil.RandByPer(per, 180) + 600;
+                        role.armor = Singleton<DataManager>.Shared.RandomArmor(false, score, levelLimit);
                         var realm = RandomUtil.RandByPer(per, 6);
                         role.UpgradeRealmTo(realm);
                         // The solo hero goes in slot 1, matching heroIndex in CreateSelfRoles.
                         roles[1] = role;
-                        avItem.Init(Items[2].name, roles, 1);
+                        npcItem.Init(Items[SoloIndex].name, roles, 1);
                     }
                 }
                 ArenaParseItem.SaveAllAsync(list);
@@ -285,9 +285,9 @@ public class ArenaVC : MonoBehaviour
 
             transform.Find("Rank").GetComponent<Button>().onClick.RemoveAllListeners();
             transform.Find("Rank").GetComponent<Button>().onClick.AddListener(delegate () {
-                var info = TransformUtil.BuildPrefab(transform.parent, "Prefab/RankPanel");
-                var infoController = info.GetComponent<RankVC>();
-                infoController.curTab = Items[tabIndex].name;
+                var rankPanel = TransformUtil.BuildPrefab(transform.parent, "Prefab/RankPanel");
+                var rankVC = rankPanel.GetComponent<RankVC>();
+                rankVC.curTab = Items[tabIndex].name;
             });
             
         }
@@ -333,45 +333,45 @@ public class ArenaVC : MonoBehaviour
                                 autoListVC.Clear();
                                 // Team divisions draw one tile per slot, including empty ones.
                                 // Solo shows only occupied slots.
-                                if (tabIndex == 0 || tabIndex == 1)
+                                if (tabIndex == TopIndex || tabIndex == LimitIndex)
                                 {
                                     for (int i = 0; i < item.roles.Length; i++)
                                     {
                                         var role = item.roles[i];
-                                        var node2 = autoListVC.BuildNode();
+                                        var roleNode = autoListVC.BuildNode();
                                         if (role != null)
                                         {
-                                            node2.GetComponent<Image>().color = GameData.QualityColors[role.quality];
-                                            TransformUtil.ImageCenterCrop(node2.Find("Image"), $"Role/{role.image}");
-                                            node2.Find("Name").GetComponent<Text>().text = role.name;
-                                            node2.Find("Level").GetComponent<Text>().text = $"Lv{role.level}";
-                                            node2.GetComponent<Button>().onClick.AddListener(delegate ()
+                                            roleNode.GetComponent<Image>().color = GameData.QualityColors[role.quality];
+                                            TransformUtil.ImageCenterCrop(roleNode.Find("Image"), $"Role/{role.image}");
+                                            roleNode.Find("Name").GetComponent<Text>().text = role.name;
+                                            roleNode.Find("Level").GetComponent<Text>().text = $"Lv{role.level}";
+                                            roleNode.GetComponent<Button>().onClick.AddListener(delegate ()
                                             {
                                                 RoleInfoVC.Create(transform, role, false, true);
                                             });
                                         }
                                         else
                                         {
-                                            node2.GetComponent<Image>().color = GameData.QualityColors[0];
-                                            node2.Find("Image").gameObject.SetActive(false);
-                                            node2.Find("Name").gameObject.SetActive(false);
-                                            node2.Find("Level").gameObject.SetActive(false);
+                                            roleNode.GetComponent<Image>().color = GameData.QualityColors[GameData.Quality_Common];
+                                            roleNode.Find("Image").gameObject.SetActive(false);
+                                            roleNode.Find("Name").gameObject.SetActive(false);
+                                            roleNode.Find("Level").gameObject.SetActive(false);
                                         }
                                     }
                                 }
-                                else if (tabIndex == 2)
+                                else if (tabIndex == SoloIndex)
                                 {
                                     for (int i = 0; i < item.roles.Length; i++)
                                     {
                                         var role = item.roles[i];
                                         if (role != null)
                                         {
-                                            var node2 = autoListVC.BuildNode();
-                                            node2.GetComponent<Image>().color = GameData.QualityColors[role.quality];
-                                            TransformUtil.ImageCenterCrop(node2.Find("Image"), $"Role/{role.image}");
-                                            node2.Find("Name").GetComponent<Text>().text = role.name;
-                                            node2.Find("Level").GetComponent<Text>().text = $"Lv{role.level}";
-                                            node2.GetComponent<Button>().onClick.AddListener(delegate ()
+                                            var roleNode = autoListVC.BuildNode();
+                                            roleNode.GetComponent<Image>().color = GameData.QualityColors[role.quality];
+                                            TransformUtil.ImageCenterCrop(roleNode.Find("Image"), $"Role/{role.image}");
+                                            roleNode.Find("Name").GetComponent<Text>().text = role.name;
+                                            roleNode.Find("Level").GetComponent<Text>().text = $"Lv{role.level}";
+                                            roleNode.GetComponent<Button>().onClick.AddListener(delegate ()
                                             {
                                                 RoleInfoVC.Create(transform, role, false, true);
                                             });
@@ -471,18 +471,18 @@ public class ArenaVC : MonoBehaviour
         /// </summary>
         void CreateSelfRoles()
         {
-            Role[] roles = new Role[6];
-            if (tabIndex == 0)
+            Role[] roles = new Role[GameData.TeamMax];
+            if (tabIndex == TopIndex)
             {
                 int i = 0;
-                foreach (var avItem in GameData.Shared.teams)
+                foreach (var teammate in GameData.Shared.teams)
                 {
-                    if (avItem != null)
+                    if (teammate != null)
                     {
-                        roles[i] = avItem.Clone();
+                        roles[i] = teammate.Clone();
                         if (roles[i] is Hero)
                         {
-                            ((Hero)roles[i]).id = avItem.id;
+                            ((Hero)roles[i]).id = teammate.id;
                             ((Hero)roles[i]).bag = null;
                             ((Hero)roles[i]).roleBag = null;
                             ((Hero)roles[i]).tasks = null;
@@ -496,31 +496,31 @@ public class ArenaVC : MonoBehaviour
                     i++;
                 }
             }
-            else if (tabIndex == 1)
+            else if (tabIndex == LimitIndex)
             {
                 int i = 0;
-                foreach (var avItem in GameData.Shared.teams)
+                foreach (var teammate in GameData.Shared.teams)
                 {
-                    if (avItem != null)
+                    if (teammate != null)
                     {
-                        roles[i] = avItem.Clone();
+                        roles[i] = teammate.Clone();
                         if (roles[i] is Hero)
                         {
-                            ((Hero)roles[i]).id = avItem.id;
+                            ((Hero)roles[i]).id = teammate.id;
                             ((Hero)roles[i]).bag = null;
                             ((Hero)roles[i]).roleBag = null;
                             heroIndex = i;
                         }
                         // The limited division scales each member and their equipment to the
                         // division level, whatever their actual level.
-                        roles[i].UpgradeTo(Items[1].limitLevel);
+                        roles[i].UpgradeTo(Items[LimitIndex].limitLevel);
                         if (roles[i].weapon != null)
                         {
-                            roles[i].weapon.UpgradeTo(Items[1].limitLevel);
+                            roles[i].weapon.UpgradeTo(Items[LimitIndex].limitLevel);
                         }
                         if (roles[i].armor != null)
                         {
-                            roles[i].armor.UpgradeTo(Items[1].limitLevel);
+                            roles[i].armor.UpgradeTo(Items[LimitIndex].limitLevel);
                         }
                     }
                     else
@@ -530,7 +530,7 @@ public class ArenaVC : MonoBehaviour
                     i++;
                 }
             }
-            else if (tabIndex == 2)
+            else if (tabIndex == SoloIndex)
             {
                 // The solo roster holds only the hero, scaled to the division level, with other
                 // slots null.
@@ -538,14 +538,14 @@ public class ArenaVC : MonoBehaviour
                 hero.id = GameData.Shared.hero.id;
                 hero.bag = null;
                 hero.roleBag = null;
-                hero.UpgradeTo(Items[2].limitLevel);
+                hero.UpgradeTo(Items[SoloIndex].limitLevel);
                 if (hero.weapon != null)
                 {
-                    hero.weapon.UpgradeTo(Items[2].limitLevel);
+                    hero.weapon.UpgradeTo(Items[SoloIndex].limitLevel);
                 }
                 if (hero.armor != null)
                 {
-                    hero.armor.UpgradeTo(Items[2].limitLevel);
+                    hero.armor.UpgradeTo(Items[SoloIndex].limitLevel);
                 }
                 heroIndex = 1;
                 roles[heroIndex] = hero;
@@ -554,12 +554,12 @@ public class ArenaVC : MonoBehaviour
         }
         void OpenBattle()
         {
-            var info = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel");
-            var infoController = info.GetComponent<BattleVC>();
+            var battlePanel = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel");
+            var battleVC = battlePanel.GetComponent<BattleVC>();
             // Both rosters are deep-cloned so the battle cannot alter selfRoles or the rival's
             // loaded roles, which are saved or shown later.
-            infoController.Init((Role[])selfRoles.DeepClone(), (Role[])selectRoles.DeepClone());
-            infoController.battleDelegate = delegate (BattleVC vc)
+            battleVC.Init((Role[])selfRoles.DeepClone(), (Role[])selectRoles.DeepClone());
+            battleVC.battleDelegate = delegate (BattleVC vc)
             {
                 selfItem.totalTimes ++;
                 string content = "";
@@ -642,7 +642,7 @@ public class ArenaVC : MonoBehaviour
                         });
                     }
                 }
-                var alert = AlertUtil.Show(info.transform, "战斗结束", content, true);
+                var alert = AlertUtil.Show(battlePanel.transform, "战斗结束", content, true);
                 alert.okDelegate = delegate ()
                 {
                     Destroy(vc.gameObject);
@@ -656,10 +656,10 @@ public class ArenaVC : MonoBehaviour
         async void FindAsync(int tabIndex, FindDelegate findDelegate)
         {
             string tableName = Items[tabIndex].name;
-            var avQuery = new ParseQuery<ParseObject>(tableName).WhereEqualTo("heroId", GameData.Shared.hero.id).Limit(1);
+            var heroQuery = new ParseQuery<ParseObject>(tableName).WhereEqualTo("heroId", GameData.Shared.hero.id).Limit(1);
             try
             {
-                List<ParseObject> heroItems = (await avQuery.FindAsync()).ToList();
+                List<ParseObject> heroItems = (await heroQuery.FindAsync()).ToList();
                 // No row for this hero in the division means not joined yet, and the callback asks
                 // the screen to show Join.
                 if (heroItems.Count > 0)
@@ -672,7 +672,7 @@ public class ArenaVC : MonoBehaviour
                     // rows. It takes any higher grade, or the same grade with a score at least
                     // equal, excluding the player. Sorting ascending by grade then score with a
                     // limit keeps the nearest rivals: 5 for team divisions, 17 for solo.
-                    List<ParseObject> itemsHasNext = (await npcQuery.Or(serverQuery)
+                    List<ParseObject> rivalRows = (await npcQuery.Or(serverQuery)
                         .WhereGreaterThan("grade", heroItem.grade)
                         .Or(npcQuery.Or(serverQuery)
                         .WhereNotEqualTo("heroId", heroItem.captain.id)
@@ -685,12 +685,12 @@ public class ArenaVC : MonoBehaviour
                     // The ascending result is reversed so the strongest rival is listed first. The
                     // player's own row is appended after it, so the player always sits at the
                     // bottom.
-                    itemsHasNext.Reverse();
+                    rivalRows.Reverse();
                     List<ArenaParseItem> items = new List<ArenaParseItem>();
-                    itemsHasNext.ForEach(delegate (ParseObject avItem2)
+                    rivalRows.ForEach(delegate (ParseObject row)
                     {
                         ArenaParseItem item = new ArenaParseItem();
-                        item.Load(avItem2);
+                        item.Load(row);
                         items.Add(item);
                     });
                     items.Add(heroItem);
@@ -707,6 +707,6 @@ public class ArenaVC : MonoBehaviour
             }
         }
 
-        delegate void FindDelegate(bool needJoin, string msg, List<ArenaParseItem> qualifying40);
+        delegate void FindDelegate(bool needJoin, string msg, List<ArenaParseItem> items);
     }
 }

@@ -119,8 +119,8 @@ public class Armor : Product {
     /// </summary>
     public int Score() {
         int score = (this.HpAdd + this.ApAdd * 3) * 2;
-        foreach (Skill sk in this.skills) {
-            score += sk.Score();
+        foreach (Skill skill in this.skills) {
+            score += skill.Score();
         }
         return score;
     }
@@ -137,24 +137,24 @@ public class Armor : Product {
     /// </summary>
     public static int QualityByScore(int score) {
         if (score <= 90) {
-            return 0;
+            return GameData.Quality_Common;
         }
         if (score <= 210) {
-            return 1;
+            return GameData.Quality_NotBad;
         }
         if (score <= 360) {
-            return 2;
+            return GameData.Quality_Good;
         }
         if (score <= 540) {
-            return 3;
+            return GameData.Quality_Better;
         }
         if (score <= 750) {
-            return 4;
+            return GameData.Quality_Best;
         }
         if (score <= 990) {
-            return 5;
+            return GameData.Quality_Legend;
         }
-        return 6;
+        return GameData.Quality_God;
     }
 
     //强化
@@ -180,20 +180,19 @@ public class Armor : Product {
     /// negative addLevel costs 0. Example: score 60, start 0, add 1 gives 2^2 * 1 = 4.
     /// </summary>
     public int GetForgeCoin(int startLevel, int addLevel) {
-        int sendCoin = 0;
+        int totalCoin = 0;
         for (; addLevel > 0; addLevel--) {
             var addCoin = (int)(Mathf.Pow(this.score / (float)SkillToScore, 2) * (1 + (startLevel + addLevel - 1) * 0.4f));
-            sendCoin += addCoin;
+            totalCoin += addCoin;
         }
-        return sendCoin;
+        return totalCoin;
     }
 
     public Product GetSmeltIrons() {
         // Integer fraction of 33 over the drop percent; a higher score means a smaller percent and
         // more irons. Score 0 gives 100% and 0 irons.
-        var num = 33 / this.DropPerByScore();
-        var res = Singleton<DataManager>.Shared.CreateProduct("JingTie", 1, (int)num);
-        return res;
+        var ironNum = 33 / this.DropPerByScore();
+        return Singleton<DataManager>.Shared.CreateProduct("JingTie", 1, (int)ironNum);
     }
 
     public int CoinByWorth() {
@@ -222,12 +221,12 @@ public class Armor : Product {
         // half is 2; the third recast onward charges gold, starting at skillLevel * 10 and rising
         // by half each time.
         if (this.RecastTimes > this.MaxRecastTimes() / 2) {
-            var num = skillLevel * Armor.SkillActiveLevel * (1 + (this.RecastTimes - this.MaxRecastTimes() / 2 - 1) * 0.5f);
-            res.Add(Singleton<DataManager>.Shared.CreateProduct("Gold", 1, (int)num));
+            var gold = skillLevel * Armor.SkillActiveLevel * (1 + (this.RecastTimes - this.MaxRecastTimes() / 2 - 1) * 0.5f);
+            res.Add(Singleton<DataManager>.Shared.CreateProduct("Gold", 1, (int)gold));
         } else  {
             // Divides by score, so a score of 0 yields a non-finite value before the int cast.
-            var num = Armor.CoinByScore(this.score) * skillLevel * (1 + this.RecastTimes * 0.5f) * SkillToScore / this.score;
-            res.Add(Singleton<DataManager>.Shared.CreateProduct("Coin", 1, (int)num));
+            var coin = Armor.CoinByScore(this.score) * skillLevel * (1 + this.RecastTimes * 0.5f) * SkillToScore / this.score;
+            res.Add(Singleton<DataManager>.Shared.CreateProduct("Coin", 1, (int)coin));
         }
         res.Add(Singleton<DataManager>.Shared.CreateProduct("JingTie", 1, skillLevel));
         return res;

@@ -55,7 +55,7 @@ public class ArmorVC : MonoBehaviour
         else
         {
             Image bgImg = transform.Find("Bg").GetComponent<Image>();
-            bgImg.color = GameData.QualityColors[0];
+            bgImg.color = GameData.QualityColors[GameData.Quality_Common];
 
             Image iconImg = transform.Find("Icon").GetComponent<Image>();
             iconImg.gameObject.SetActive(false);

@@ -71,10 +71,10 @@ class AssetUtil
 
     public static Sprite LoadSprite(string path)
     {
-        AssetBundle ab = AssetBundle.LoadFromFile(STREAMING_ASSET_PATH + "/" + path);
-        Sprite sprite = ab.LoadAsset<Sprite>(System.IO.Path.GetFileNameWithoutExtension(path));
+        AssetBundle bundle = AssetBundle.LoadFromFile(STREAMING_ASSET_PATH + "/" + path);
+        Sprite sprite = bundle.LoadAsset<Sprite>(System.IO.Path.GetFileNameWithoutExtension(path));
         // Unload(false) frees the bundle but keeps the already loaded sprite usable.
-        ab.Unload(false);
+        bundle.Unload(false);
         return sprite;
     }
 }

@@ -13,7 +13,7 @@ class AsyncTaskUtil
     /// </summary>
     public static void Run(MonoBehaviour mono,UnityAction action)
     {
-        AsyncTaskUtil task = new AsyncTaskUtil(mono, action);
+        new AsyncTaskUtil(mono, action);
     }
 
     private AsyncTaskUtil(MonoBehaviour mono, UnityAction action)

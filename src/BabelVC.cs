@@ -69,7 +69,7 @@ public class BabelVC : MonoBehaviour
                 node.Find("Power").GetComponent<Text>().text = "";
                 node.Find("Score").GetComponent<Text>().text = "";
                 node.Find("Image").gameObject.SetActive(false);
-                node.GetComponent<Image>().color = GameData.QualityColors[0];
+                node.GetComponent<Image>().color = GameData.QualityColors[GameData.Quality_Common];
                 continue;
             }
 
@@ -141,7 +141,7 @@ public class BabelVC : MonoBehaviour
     {
         BattleVC vc = TransformUtil.BuildPrefab(transform.root, "Prefab/BattlePanel").GetComponent<BattleVC>();
         vc.Init(friends, enemys);
-        vc.battleDelegate = (BattleVC vc2) =>
+        vc.battleDelegate = (BattleVC battleVC) =>
         {
             // Energy is spent only on a win; a loss costs nothing.
             if (vc.battle.isWin)
@@ -151,7 +151,7 @@ public class BabelVC : MonoBehaviour
                 String.Format("战斗胜利！成功挑战{0}第{1}层！", city.item.babel.name, city.babel.curLayer),
                 () =>
                 {
-                    Destroy(vc2.gameObject);
+                    Destroy(battleVC.gameObject);
                 });
                 GameData.Shared.hero.bag.Add("Gold", 1, city.item.babel.reward,
                 (product) =>
@@ -170,7 +170,7 @@ public class BabelVC : MonoBehaviour
                 AlertUtil.Show(this.transform.root, "战斗结束", "战斗失败！\n快去提升队伍实力再来挑战吧！", true)
                 .okDelegate = () =>
                 {
-                    Destroy(vc2.gameObject);
+                    Destroy(battleVC.gameObject);
                 };
             }
         };

@@ -170,59 +170,59 @@ public class Bag
     private void Sort()
     {
         items.Sort(delegate (Product left, Product right) {
-            int num = 0;
-            num = right.type.CompareTo(left.type);
-            if (num == 0)
+            int order = 0;
+            order = right.type.CompareTo(left.type);
+            if (order == 0)
             {
                 if (right is Armor)
                 {
-                    num = ((Armor)right).score.CompareTo(((Armor)left).score);
-                    if (num == 0)
+                    order = ((Armor)right).score.CompareTo(((Armor)left).score);
+                    if (order == 0)
                     {
-                        num = right.level.CompareTo(left.level);
+                        order = right.level.CompareTo(left.level);
                     }
                 }
                 else if (right is Food)
                 {
-                    num = right.quality.CompareTo(left.quality);
-                    if (num == 0)
+                    order = right.quality.CompareTo(left.quality);
+                    if (order == 0)
                     {
-                        num = right.costId.CompareTo(left.costId);
-                        if (num == 0)
+                        order = right.costId.CompareTo(left.costId);
+                        if (order == 0)
                         {
-                            num = right.CostNum.CompareTo(left.CostNum);
+                            order = right.CostNum.CompareTo(left.CostNum);
                         }
                     }
                 }
             }
-            if (num == 0)
+            if (order == 0)
             {
-                num = right.name.CompareTo(left.name);
+                order = right.name.CompareTo(left.name);
             }
-            return num;
+            return order;
         });
     }
 
     public int GetNum(string id, int level = 1)
     {
-        int num = 0;
+        int total = 0;
         foreach (Product item in items)
         {
             if (item.id == id && item.level == level)
             {
-                num += item.Num;
+                total += item.Num;
             }
         }
-        return num;
+        return total;
     }
 
     public bool Use(Transform trans, Product product, Role role = null)
     {
-        bool flag = false;
-        int num = 1;
+        bool used = false;
+        int useNum = 1;
         if (!items.Contains(product))
         {
-            flag = false;
+            used = false;
             AlertUtil.Show(trans.root, "物品使用", "物品已全部使用！");
         }
         else if (product is Food)
@@ -232,7 +232,7 @@ public class Bag
             {
                 case "Energy":
                     GameData.Shared.hero.Energy += food.attValue;
-                    flag = true;
+                    used = true;
                     break;
                 case "Exp":
                     if (!(role == null))
@@ -245,20 +245,20 @@ public class Bag
                             }
                             else
                             {
-                                num = (int)Math.Ceiling((float)(role.GetExpMax() - role.Exp) / (float)food.attValue);
-                                if (num > product.Num)
+                                useNum = (int)Math.Ceiling((float)(role.GetExpMax() - role.Exp) / (float)food.attValue);
+                                if (useNum > product.Num)
                                 {
-                                    num = product.Num;
+                                    useNum = product.Num;
                                 }
-                                role.FetchExp(food.attValue * num, delegate (bool isUpgrade, bool result2, string msg2) {
-                                    if (result2)
+                                role.FetchExp(food.attValue * useNum, delegate (bool isUpgrade, bool result, string msg) {
+                                    if (result)
                                     {
                                         Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshPower);
-                                        flag = true;
+                                        used = true;
                                     }
-                                    if (msg2 != "")
+                                    if (msg != "")
                                     {
-                                        AlertUtil.Show(trans.root, "物品使用", msg2);
+                                        AlertUtil.Show(trans.root, "物品使用", msg);
                                     }
                                 });
                             }
@@ -278,18 +278,18 @@ public class Bag
                     {
                         if (role.RealmExp < role.GetRealmExpMax())
                         {
-                            flag = true;
+                            used = true;
                             role.RealmExp += food.attValue;
                         }
                         else
                         {
-                            flag = false;
+                            used = false;
                             AlertUtil.Show(trans.root, "物品使用", "当前角色修为已达到瓶颈，请到【训练所】中突破到新境界！");
                         }
                     }
                     else
                     {
-                        flag = false;
+                        used = false;
                         AlertUtil.Show(trans.root, "物品使用", "角色不能为空！");
                     }
                     break;
@@ -311,22 +311,22 @@ public class Bag
             hero.specialEndDate = GameData.Shared.curDate.AddHours(hero.special.hours);
             AlertUtil.Show(trans.root, "物品使用", "使用成功！获得『" + StringUtil.ColorStr(product.name, Color.green) + "』效果。");
             Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshSpecial);
-            flag = true;
+            used = true;
         }
         else if (product is Gift)
         {
             Gift gift = (Gift)product;
             RewardVC rewardVC = RewardVC.Create(trans.root, "物品使用", "打开礼包后，获得以下物品：");
-            foreach (Product product2 in gift.products)
+            foreach (Product giftProduct in gift.products)
             {
-                GameData.Shared.hero.bag.Add(product2);
-                rewardVC.Add(product2);
+                GameData.Shared.hero.bag.Add(giftProduct);
+                rewardVC.Add(giftProduct);
             }
-            flag = true;
+            used = true;
         }
-        if (flag)
+        if (used)
         {
-            Remove(product, num, false, delegate (bool isAllRemove) {
+            Remove(product, useNum, false, delegate (bool isAllRemove) {
                 if (isAllRemove && product.UseForRole())
                 {
                     AlertUtil.Show(trans.root, "物品使用", "物品已全部使用！");
@@ -334,6 +334,6 @@ public class Bag
             });
             Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshBag);
         }
-        return flag;
+        return used;
     }
 }

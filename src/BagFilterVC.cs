@@ -59,8 +59,8 @@ public class BagFilterVC : MonoBehaviour {
             // told apart by isWeapon.
             if (filter != Filter.None
                 && !((filter == Filter.Usable && (item is Cost || item is Food || item is Special || item is Gift))
-                    || (filter == Filter.Weapon && (item is Armor armor && armor.isWeapon))
-                    || (filter == Filter.Armor && (item is Armor armor1 && !armor1.isWeapon)))) {
+                    || (filter == Filter.Weapon && (item is Armor weapon && weapon.isWeapon))
+                    || (filter == Filter.Armor && (item is Armor armor && !armor.isWeapon)))) {
                 continue;
             };
             var node = list.BuildNode();

@@ -34,7 +34,7 @@ public class BaoTouSkill : NuJiSkill {
             {
                 // Each lowest-HP enemy takes an extra forced-crit hit, e.g. 100 AP at level 1
                 // gives 180.
-                var value = (int)(owner.GetTotalAp() * damagePer[level - 1] / 100);
+                var value = owner.GetTotalAp() * damagePer[level - 1] / 100;
                 battle.GetDamage(owner).AddTarget(enemy, DamageTarget.Type.Physic, value, name, "Shoot", "Attack").isCrit = true;
             }
         }

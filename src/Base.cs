@@ -217,7 +217,7 @@ UnityEngine.Color.white,ColorUtil.ColorRGB(234, 215, 176),ColorUtil.ColorRGB(31,
     [JsonProperty]
     public System.DateTime curDate = BeginDate;
     [JsonProperty]
-    public Role[] teams = new Role[6];
+    public Role[] teams = new Role[TeamMax];
     public Hero hero;
     public const int TeamMax = 6;
     [JsonProperty]
@@ -267,20 +267,20 @@ UnityEngine.Color.white,ColorUtil.ColorRGB(234, 215, 176),ColorUtil.ColorRGB(31,
 
     public int GetTeamateNum()
     {
-        int num = 0;
+        int count = 0;
         foreach (var role in teams)
         {
             if (role != null)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public int GetTeamMaxNum()
     {
-        int max = 6;
+        int max = TeamMax;
         for (int i = 0; i < RecruitLimit.Length; i++)
         {
             if (hero.level < RecruitLimit[i])
@@ -319,9 +319,9 @@ UnityEngine.Color.white,ColorUtil.ColorRGB(234, 215, 176),ColorUtil.ColorRGB(31,
 
     public bool isTeamatesReachLevel(int level)
     {
-        foreach (Role t in teams)
+        foreach (Role role in teams)
         {
-            if (t != null && t.level < level)
+            if (role != null && role.level < level)
             {
                 return false;
             }
@@ -334,13 +334,13 @@ UnityEngine.Color.white,ColorUtil.ColorRGB(234, 215, 176),ColorUtil.ColorRGB(31,
         bool isUpgrade = false;
         string msg = "";
         int teamNum = GetTeamMaxNum();
-        foreach (Role t in teams)
+        foreach (Role role in teams)
         {
-            if (t != null)
+            if (role != null)
             {
-                t.FetchExp(exp / teamNum, (isUpgrade1, result, msg1) => {
-                    isUpgrade |= isUpgrade1;
-                    msg += msg1;
+                role.FetchExp(exp / teamNum, (roleUpgraded, result, roleMsg) => {
+                    isUpgrade |= roleUpgraded;
+                    msg += roleMsg;
                 });
             }
         }
@@ -667,9 +667,9 @@ public class Tavern
             }
 
             RandomUtil.RandItems(weightStr, RandomNum, RandomNum, 1, 1, false, (id, num) => {
-                int qu = System.Convert.ToInt32(id);
+                int quality = System.Convert.ToInt32(id);
                 int level = RandomUtil.Rand(GameData.Shared.hero.level <= 4 ? 1 : GameData.Shared.hero.level - 4, GameData.Shared.hero.level + 1);
-                var role = Singleton<DataManager>.Shared.RandomRole(qu, level);
+                var role = Singleton<DataManager>.Shared.RandomRole(quality, level);
                 roles.Add(role);
             });
             refreshDate = GameData.Shared.curDate.AddDays(RefreshDay);
@@ -743,8 +743,8 @@ public class Coc
             products.Clear();
             
             RandomUtil.RandItems("Coin5000,40,Coin10000,30,Coin50000,20,DaHuanDan,30,XiSuiDan,20,ArenaTicket,15,Transfer,10", 4, 4, 3, 5, true, (id, num) => {
-                var p = Singleton<DataManager>.Shared.CreateProduct(id, 1, num);
-                products.Add(p);
+                var product = Singleton<DataManager>.Shared.CreateProduct(id, 1, num);
+                products.Add(product);
             });
             for(int i = 0; i < 2; i++)
             {
@@ -820,9 +820,9 @@ public class Adventure
 
     public bool isAll3Stars()
     {
-        foreach (var s in stars)
+        foreach (var star in stars)
         {
-            if (s.value < 3)
+            if (star.value < 3)
             {
                 return false;
             }
@@ -832,9 +832,9 @@ public class Adventure
 
     public bool had3Star()
     {
-        foreach (var s in stars)
+        foreach (var star in stars)
         {
-            if (s.value == 3)
+            if (star.value == 3)
             {
                 return true;
             }
@@ -844,12 +844,12 @@ public class Adventure
 
     public int starNum()
     {
-        int num = 0;
-        foreach (var s in stars)
+        int total = 0;
+        foreach (var star in stars)
         {
-            num += s.value;
+            total += star.value;
         }
-        return num;
+        return total;
     }
 }
 
@@ -927,10 +927,10 @@ public class Babel
         }
         curLayer++;
         int enemyPower = (city.item.babel.startPower + curLayer * city.item.babel.stepPower);
-        int rnd = RandomUtil.Rand(0, GameData.Shared.hero.curFightCityIndex+1);
-        var eCity = Singleton<DataManager>.Shared.getCityByIndex(rnd);
-        int rnd1 = RandomUtil.Rand(0, eCity.battles.Count);
-        var battle = eCity.battles[rnd1];
+        int cityIndex = RandomUtil.Rand(0, GameData.Shared.hero.curFightCityIndex+1);
+        var enemyCity = Singleton<DataManager>.Shared.getCityByIndex(cityIndex);
+        int battleIndex = RandomUtil.Rand(0, enemyCity.battles.Count);
+        var battle = enemyCity.battles[battleIndex];
         var heroCity = Singleton<DataManager>.Shared.getCityByIndex(GameData.Shared.hero.curFightCityIndex);
         var lastBattle = heroCity.battles[heroCity.battles.Count - 1];
         LevelBattleRole heroRole = lastBattle.roles[0];
