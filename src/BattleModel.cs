@@ -112,13 +112,13 @@ public class BattleModel
         List<Role> list = new List<Role>();
         // The opposing side of the given role.
         var roles = !isFriend(role) ? friends : enemys;
-        foreach (Role role_1 in roles)
+        foreach (Role enemy in roles)
         {
-            if (role_1 != null && role_1.Hp > 0)
+            if (enemy != null && enemy.Hp > 0)
             {
-                if (role_1.GetActiveBuff(typeof(JihuoBuff)) != null)
+                if (enemy.GetActiveBuff(typeof(JihuoBuff)) != null)
                 {
-                    list.Add(role_1);
+                    list.Add(enemy);
                 }
             }
         }
@@ -420,9 +420,9 @@ public class BattleModel
     /// </summary>
     public List<Role> GetMinHpFriends(Role role)
     {
-        Role[] enemyList = isFriend(role) ? friends : enemys;
+        Role[] friendList = isFriend(role) ? friends : enemys;
         Role target = null;
-        foreach (Role r in enemyList)
+        foreach (Role r in friendList)
         {
             if (r != null && r.Hp > 0)
             {
@@ -435,10 +435,10 @@ public class BattleModel
     //最多同时选择下num个（排序是生命值从低到高）
     public List<Role> GetMinPerHpFriends(Role role, int num)
     {
-        Role[] enemyList = isFriend(role) ? friends : enemys;
+        Role[] friendList = isFriend(role) ? friends : enemys;
         //存储所有角色
         List<Role> roles = new List<Role>();
-        foreach (Role r in enemyList)
+        foreach (Role r in friendList)
         {
             if (r != null && r.Hp > 0)
             {
@@ -465,10 +465,10 @@ public class BattleModel
     //选择己方死亡的英雄
     public List<Role> GetDeadFriends(Role role, int num)
     {
-        Role[] enemyList = isFriend(role) ? friends : enemys;
+        Role[] friendList = isFriend(role) ? friends : enemys;
         //存储所有角色
         List<Role> roles = new List<Role>();
-        foreach (Role r in enemyList)
+        foreach (Role r in friendList)
         {
             if (r != null && r.Hp <= 0)
             {

@@ -23,9 +23,9 @@ public class BattlePlayEffect : Action
             battle.needRefreshAllRole = false;
             vc.RefreshRolesView();
         }
-        foreach (var iter in battle.damages.Values)
+        foreach (var damage in battle.damages.Values)
         {
-            var node = vc.FindRoleNode(iter.caster);
+            var node = vc.FindRoleNode(damage.caster);
             node.GetComponent<BattleRoleVC>().RefreshBuff();
             node.GetComponent<BattleRoleVC>().RefreshMp();
             //执行攻击
@@ -33,7 +33,7 @@ public class BattlePlayEffect : Action
             // Skipping plays attacks at speed 5; otherwise the player's chosen animation speed
             // applies.
             anim.speed = vc.battle.isSkip ? 5 : GameData.Shared.hero.animSpeed;
-            foreach (var target in iter.targets)
+            foreach (var target in damage.targets)
             {
                 //触发buff及技能技能
                 var beNode = vc.FindRoleNode(target.beCaster);
@@ -99,9 +99,9 @@ public class BattlePlayEffect : Action
     {
         // Surrender or skip ends the task at once without waiting for any damage number to finish.
         if (vc.battle.isGiveUp || vc.battle.isSkip) return TaskStatus.Success;
-        foreach (var iter in vc.battle.damages.Values)
+        foreach (var damage in vc.battle.damages.Values)
         {
-            foreach (var target in iter.targets)
+            foreach (var target in damage.targets)
             {
                 if (target.effect != "")
                 {

@@ -110,7 +110,7 @@ public class BattleRoleVC : MonoBehaviour
                 //玩家的效果 比如增加物攻、防御力，持续N回合等
                 if (buff.GetEffectId() != "")
                 {
-                    var item = (Animator)buffList.BuildNode().GetComponent<Animator>();
+                    var item = buffList.BuildNode().GetComponent<Animator>();
                     item.speed = GameData.Shared.hero.animSpeed;
                     item.Play(buff.GetEffectId());
                 }

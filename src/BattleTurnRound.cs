@@ -21,7 +21,7 @@ public class BattleTurnRound : Action {
     if (battle.isFriendRound == false) {
       battle.attackIndex++;
       // 一轮结束
-      if (battle.attackIndex >= 6) {
+      if (battle.attackIndex >= GameData.TeamMax) {
         battle.attackIndex = 0;
         battle.roundNum++;
         // The battle is given up upon reaching the 99th round.

@@ -155,12 +155,12 @@ public class BattleVC : MonoBehaviour
     public void Init(Role[] friends, Role[] enemys)
     {
         var hero = GameData.Shared.hero;
-        List<string> speciaPosList = null;
+        List<string> specialPosList = null;
         // skillPos is a comma-separated list of friend slot indices that receive the hero's
         // special skill, for example "0,2" for the first and third slots.
         if (hero.special != null)
         {
-            speciaPosList = new List<string>(hero.special.skillPos.Split(','));
+            specialPosList = new List<string>(hero.special.skillPos.Split(','));
         }
         var friendIdx = 0;
         battle = new BattleModel();
@@ -170,7 +170,7 @@ public class BattleVC : MonoBehaviour
             if (role != null)
             {
                 role.Hp = role.GetTotalHpMax(true);
-                if (speciaPosList != null && speciaPosList.Contains(friendIdx.ToString()))
+                if (specialPosList != null && specialPosList.Contains(friendIdx.ToString()))
                 {
                     // Each chosen role gets its own clone, so a skill's state is never shared
                     // between roles.
@@ -274,10 +274,10 @@ public class BattleVC : MonoBehaviour
     {
         // The label shows the hero's chosen multiplier, such as x2.
         transform.Find("Speed").Find("Text").GetComponent<Text>().text = "x" + GameData.Shared.hero.animSpeed;
-        var bt = transform.GetComponent<BehaviorTree>().FindTaskWithName("Wait") as Wait;
+        var waitTask = transform.GetComponent<BehaviorTree>().FindTaskWithName("Wait") as Wait;
         // The behaviour tree's Wait task gets zero delay on every refresh, whatever speed is
         // selected.
-        bt.waitTime = 0f;
+        waitTask.waitTime = 0f;
     }
 
     public void RefreshUI()

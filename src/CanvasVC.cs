@@ -20,7 +20,7 @@ public class CanvasVC : MonoBehaviour
         CanvasScaler scaler = GameObject.Find("Canvas").GetComponent<CanvasScaler>();
         float cur = Screen.width / (float)Screen.height;
         Debug.Log(string.Format("Screen width {0} height {1} ratio {2}", Screen.width, Screen.height, cur));
-        float target = (float)(scaler.referenceResolution.x / scaler.referenceResolution.y);
+        float target = scaler.referenceResolution.x / scaler.referenceResolution.y;
         Debug.Log(string.Format("Design {0} ratio {1}", scaler.referenceResolution, target));
 
         // Screens wider than the design match height (1) and narrower ones match width (0), so the

@@ -24,7 +24,7 @@ public class Chongsheng2Skill : Skill
         return string.Format(desc, hpPer[level - 1], startRound, countRound);
     }
 
-    public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target2)
+    public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target)
     {
         this.battle = battle;
 

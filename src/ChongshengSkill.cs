@@ -25,7 +25,7 @@ public class ChongshengSkill: Skill
         return string.Format(desc, triggerPer[level - 1] - times * reducePerTime, hpPer[level - 1], reducePerTime);
     }
 
-    public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target2) {
+    public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target) {
         if (actionTime == ActionTime.Dying) {
             // 重新加血
             if (owner.GetActiveBuff(typeof(DyingBuff)) != null && owner.GetActiveBuff(typeof(ChaoDuBuff)) == null) {

@@ -127,20 +127,20 @@ public class CityBoard
         // summed apart from coin-priced ones.
         foreach (Product p in task.products)
         {
-          var tp = Singleton<DataManager>.Shared.CreateProduct(p.id, 1, p.Num);
-          if (tp.costId == "Gold")
+          var costProduct = Singleton<DataManager>.Shared.CreateProduct(p.id, 1, p.Num);
+          if (costProduct.costId == "Gold")
           {
-            goldNum += tp.CostNum * tp.Num;
+            goldNum += costProduct.CostNum * costProduct.Num;
           }
           else
           {
-            coinNum += tp.CostNum * tp.Num; 
+            coinNum += costProduct.CostNum * costProduct.Num; 
           }
         }
 
         // Gold counts 100 times coin for experience. For example, 200 coin plus 3 gold gives 500,
         // then 80 to 120 percent gives 400 to 600. Integer division truncates.
-        int exp = coinNum + goldNum * 100;
+        int exp = coinNum + goldNum * GameData.GOLD2COIN;
         exp = exp * RandomUtil.Rand(80, 120) / 100;
         task.rewards.Add(Singleton<DataManager>.Shared.CreateProduct("Exp", 1, exp));
         // Coin rewards pay 120 to 150 percent of the goods' cost and gold 100 to 120 percent, so
@@ -209,15 +209,15 @@ public class CityBoard
             role = enemys[itemId][0].role,
             num = itemNum
           });
-          var l = enemys[itemId];
+          var entries = enemys[itemId];
           // Power comes from the last-listed instance of the enemy. Dividing by its level gives a
           // per-level figure, so role levels must not be zero.
-          Role r = l[l.Count - 1].role;
-          enemyPower += r.Power() * itemNum / r.level;
+          Role lastRole = entries[entries.Count - 1].role;
+          enemyPower += lastRole.Power() * itemNum / lastRole.level;
         });
-        int exp = enemyPower * RandomUtil.Rand(120, 180) / 100 / 5;
+        int exp = enemyPower * RandomUtil.Rand(120, 180) / 100 / GameData.EXP2POWER;
         task.rewards.Add(Singleton<DataManager>.Shared.CreateProduct("Exp", 1, exp));
-        int coin = enemyPower * RandomUtil.Rand(150, 250) / 100 / 12;
+        int coin = enemyPower * RandomUtil.Rand(150, 250) / 100 / GameData.COIN2POWER;
         task.rewards.Add(Singleton<DataManager>.Shared.CreateProduct("Coin", 1, coin));
         Armor armor = makeArmor(city.item, ArmorLevelByFight(), true);
         // The drop chance is 1.5 times the armor's normal drop percent, compared against a 0 to
@@ -247,8 +247,8 @@ public class CityBoard
         {
           if (product is Armor)
           {
-            Armor armor1 = (Armor)product;
-            totalCoin += armor1.CoinByWorth() * product.Num;
+            Armor productArmor = (Armor)product;
+            totalCoin += productArmor.CoinByWorth() * product.Num;
           }
         }
 
@@ -299,16 +299,16 @@ public class CityBoard
         int coinNum = 0;
         foreach (Product p in task.rewards)
         {
-          var tp = Singleton<DataManager>.Shared.CreateProduct(p.id, 1, p.Num);
-          if (tp.costId == "Gold")
+          var costProduct = Singleton<DataManager>.Shared.CreateProduct(p.id, 1, p.Num);
+          if (costProduct.costId == "Gold")
           {
             // Gold-priced rewards are converted at 100 coin each, so experience is 100 to 150
             // percent of the rewards' coin value.
-            coinNum += tp.CostNum * tp.Num * 100;
+            coinNum += costProduct.CostNum * costProduct.Num * GameData.GOLD2COIN;
           }
           else
           {
-            coinNum += tp.CostNum * tp.Num; 
+            coinNum += costProduct.CostNum * costProduct.Num; 
           }
         }
         coinNum = coinNum * RandomUtil.Rand(100, 150) / 100;
@@ -355,8 +355,8 @@ public class CityBoard
         {
           if (product is Armor)
           {
-            Armor armor1 = (Armor)product;
-            totalCoin += armor1.CoinByWorth() * product.Num;
+            Armor productArmor = (Armor)product;
+            totalCoin += productArmor.CoinByWorth() * product.Num;
           }
         }
 
@@ -436,17 +436,17 @@ public class CityBoard
       }
     }
 
-    var drp = dropList[RandomUtil.Rand(0, dropList.Count)];
+    var pickedDrop = dropList[RandomUtil.Rand(0, dropList.Count)];
     // The top score is taken from the last entry, so drops are expected in ascending score order.
     // Rewards are lifted to that score while keeping the picked armor's id and level.
     var maxScore = dropList[dropList.Count - 1].armor.score;
-    if (isReward && maxScore > drp.armor.score)
+    if (isReward && maxScore > pickedDrop.armor.score)
     {
-      return Singleton<DataManager>.Shared.MakeScoreArmor(maxScore, drp.armor.id, drp.armor.level);
+      return Singleton<DataManager>.Shared.MakeScoreArmor(maxScore, pickedDrop.armor.id, pickedDrop.armor.level);
     }
 
     // Returns a clone so the task can change Num without touching the shared drop data.
-    return drp.armor.Clone() as Armor;
+    return pickedDrop.armor.Clone() as Armor;
   }
 
   private Armor MakeSupplyArmor()
@@ -473,7 +473,7 @@ public class CityBoard
       }
     }
 
-    var drp = dropList[RandomUtil.Rand(0, dropList.Count)];
-    return drp.armor.Clone() as Armor;
+    var pickedDrop = dropList[RandomUtil.Rand(0, dropList.Count)];
+    return pickedDrop.armor.Clone() as Armor;
   }
 }

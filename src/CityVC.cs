@@ -179,8 +179,8 @@ public class CityVC : MonoBehaviour
 
         transform.Find("Adventure").GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            var tower = TransformUtil.BuildPrefab(transform, "Prefab/AdventurePanel").GetComponent<AdventureVC>();
-            tower.city = city;
+            var adventure = TransformUtil.BuildPrefab(transform, "Prefab/AdventurePanel").GetComponent<AdventureVC>();
+            adventure.city = city;
         });
 
         transform.Find("LeaveCity").GetComponent<Button>().onClick.AddListener(delegate ()
@@ -281,8 +281,8 @@ public class CityVC : MonoBehaviour
                 tavern.tabId = tabId;
                 break;
             case "WeaponShop":
-                var weapon = TransformUtil.BuildPrefab(transform, "Prefab/WeaponShopPanel").GetComponent<WeaponShopVC>();
-                weapon.city = city;
+                var weaponShop = TransformUtil.BuildPrefab(transform, "Prefab/WeaponShopPanel").GetComponent<WeaponShopVC>();
+                weaponShop.city = city;
                 break;
             case "Recast":
                 var recast = TransformUtil.BuildPrefab(transform, "Prefab/RecastPanel").GetComponent<RecastVC>();

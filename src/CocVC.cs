@@ -30,8 +30,8 @@ public class CocVC : MonoBehaviour
 
         Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshTime);
 
-        string name = transform.Find("Title/Text").GetComponent<Text>().text;
-        GameData.Shared.hero.UpdateTask(transform.root, city.item.name, name);
+        string title = transform.Find("Title/Text").GetComponent<Text>().text;
+        GameData.Shared.hero.UpdateTask(transform.root, city.item.name, title);
     }
 
     void OnDestroy()
@@ -367,14 +367,14 @@ public class CocRewardLevel
             var node = autoListVC.BuildNode();
             node.Find("Name").GetComponent<Text>().text = String.Format("等级{0}", level);
 
-            Product product = DataManager.Shared.CreateProduct("Gold", 1, level * 10);
-            RefreshNode(node.Find("Bg"), product);
+            Product baseGold = DataManager.Shared.CreateProduct("Gold", 1, level * 10);
+            RefreshNode(node.Find("Bg"), baseGold);
 
-            Product product2 = DataManager.Shared.CreateProduct("Gold", 1, level * 10);
-            RefreshNode(node.Find("Bg2"), product2);
+            Product highGold = DataManager.Shared.CreateProduct("Gold", 1, level * 10);
+            RefreshNode(node.Find("Bg2"), highGold);
 
-            Product product3 = DataManager.Shared.CreateProduct("GuiHuaJiu", 1, level / 10 + 1);
-            RefreshNode(node.Find("Bg3"), product3);
+            Product highGuiHuaJiu = DataManager.Shared.CreateProduct("GuiHuaJiu", 1, level / 10 + 1);
+            RefreshNode(node.Find("Bg3"), highGuiHuaJiu);
 
             CocRewardLevelModel.Item item = rewardLevel.ItemByLevel(level);
             // A row is marked when its level is reached and the base reward is unclaimed, or the
@@ -409,16 +409,16 @@ public class CocRewardLevel
                 rewardVC.audioName = "Task";
                 if (!rewardHigh)
                 {
-                    rewardVC.Add(product);
-                    GameData.Shared.hero.bag.Add(product);
+                    rewardVC.Add(baseGold);
+                    GameData.Shared.hero.bag.Add(baseGold);
                 }
                 else
                 {
-                    rewardVC.Add(product2);
-                    GameData.Shared.hero.bag.Add(product2);
+                    rewardVC.Add(highGold);
+                    GameData.Shared.hero.bag.Add(highGold);
 
-                    rewardVC.Add(product3);
-                    GameData.Shared.hero.bag.Add(product3);
+                    rewardVC.Add(highGuiHuaJiu);
+                    GameData.Shared.hero.bag.Add(highGuiHuaJiu);
                 }
 
                 RefreshView();
