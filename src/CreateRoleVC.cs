@@ -23,7 +23,7 @@ public class CreateRoleVC : MonoBehaviour
     void InitHero()
     {
         this.hero = new Hero();
-        hero.quality = 0;
+        hero.quality = GameData.Quality_Common;
         hero.isMale = RandomUtil.Rand(0, 2) == 1;
         hero.birthday = new DateTime(2000, 1, 1);
         hero.image = DataManager.Shared.RandomRoleImage(hero.isMale);
@@ -41,39 +41,39 @@ public class CreateRoleVC : MonoBehaviour
     }
 
     /// <summary>
-    /// Debug input is four comma-separated integers: the score target, armor quality, hero quality
-    /// and realm level. Missing fields or non-numeric text throw on Parse or index.
+    /// Debug input is four comma-separated integers: the score target, armor score, level and
+    /// realm level. Missing fields or non-numeric text throw on Parse or index.
     /// </summary>
     void CreateTest(string text)
     {
-        var array = text.Split(',');
-        int quality = int.Parse(array[2]);
+        var fields = text.Split(',');
+        int level = int.Parse(fields[2]);
         // InitHero resets the hero before the test upgrades are applied, so running the test again
         // does not stack upgrades.
         InitHero();
-        int weaponQuality = int.Parse(array[0]);
-        hero.UpgradeScoreTo(weaponQuality);
+        int targetScore = int.Parse(fields[0]);
+        hero.UpgradeScoreTo(targetScore);
         hero.Gold = 99999;
         hero.Coin = 9999999;
         hero.curFightCityIndex = 30;
         hero.curTrialLevel = 1;
-        hero.UpgradeTo(quality);
+        hero.UpgradeTo(level);
         // Experience is set just below the level cap so the next level-up can be tested quickly.
         hero.Exp = hero.GetExpMax() - 1000;
 
-        int armorQuality = int.Parse(array[1]);
-        hero.weapon = DataManager.Shared.RandomArmor(true, armorQuality, quality);
-        hero.armor = DataManager.Shared.RandomArmor(false, armorQuality, quality);
-        hero.UpgradeRealmTo(int.Parse (array[3]));
+        int armorScore = int.Parse(fields[1]);
+        hero.weapon = DataManager.Shared.RandomArmor(true, armorScore, level);
+        hero.armor = DataManager.Shared.RandomArmor(false, armorScore, level);
+        hero.UpgradeRealmTo(int.Parse (fields[3]));
 
         // The other team slots, from 1 onward, are filled with random companions at the same gear
         // and realm levels.
         for (int i = 1; i < GameData.Shared.teams.Length; i++)
         {
-            var role = DataManager.Shared.RandomRole(hero.quality, quality);
-            role.weapon = DataManager.Shared.RandomArmor(true, armorQuality, quality);
-            role.armor = DataManager.Shared.RandomArmor(false, armorQuality, quality);
-            role.UpgradeRealmTo(int.Parse(array[3]));
+            var role = DataManager.Shared.RandomRole(hero.quality, level);
+            role.weapon = DataManager.Shared.RandomArmor(true, armorScore, level);
+            role.armor = DataManager.Shared.RandomArmor(false, armorScore, level);
+            role.UpgradeRealmTo(int.Parse(fields[3]));
             GameData.Shared.teams[i] = role;
         }
 

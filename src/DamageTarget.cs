@@ -49,21 +49,21 @@ public class DamageTarget
     //是否满足条件
     public bool canTriggerSkill(Role owner, bool roundCheck, Type triggerType)
     {
-        bool b = false;
+        bool matches = false;
         if(roundCheck)
         {
-            b = caster == owner;
+            matches = caster == owner;
         }
         else
         {
-            b = beCaster == owner;
+            matches = beCaster == owner;
         }
-        if(b)
+        if(matches)
         {
             // Matches when any flag bit is shared, e.g. trigger Physic|Magic (3) matches a Magic
             // hit (2). None never matches.
-            b = (((int)triggerType) & ((int)type)) > 0;
+            matches = (((int)triggerType) & ((int)type)) > 0;
         }
-        return b;
+        return matches;
     }
 }

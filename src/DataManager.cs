@@ -226,48 +226,48 @@ class DataManager : Singleton<DataManager>
                 // power reaches it, and the actual sum then replaces the target.
                 if (battle.power > 0)
                 {
-                    int p = 0;
+                    int totalPower = 0;
                     foreach (var r in battle.roles)
                     {
-                        p += r.role.Power();
+                        totalPower += r.role.Power();
                     }
                     // Each pass raises role level, then weapon, then armor for each enemy in turn,
-                    // stopping as soon as the target is met; p is kept in step by taking away and
-                    // adding back each role's power around every upgrade.
-                    while (p < battle.power)
+                    // stopping as soon as the target is met; totalPower is kept in step by taking
+                    // away and adding back each role's power around every upgrade.
+                    while (totalPower < battle.power)
                     {
                         foreach (var r in battle.roles)
                         {
-                            p -= r.role.Power();
+                            totalPower -= r.role.Power();
                             r.role.UpgradeTo(r.role.level + 1);
-                            p += r.role.Power();
-                            if (p >= battle.power)
+                            totalPower += r.role.Power();
+                            if (totalPower >= battle.power)
                             {
                                 break;
                             }
                             if (r.role.weapon != null)
                             {
-                                p -= r.role.Power();
+                                totalPower -= r.role.Power();
                                 r.role.weapon.UpgradeTo(r.role.weapon.level + 1);
-                                p += r.role.Power();
-                                if (p >= battle.power)
+                                totalPower += r.role.Power();
+                                if (totalPower >= battle.power)
                                 {
                                     break;
                                 }
                             }
                             if (r.role.armor != null)
                             {
-                                p -= r.role.Power();
+                                totalPower -= r.role.Power();
                                 r.role.armor.UpgradeTo(r.role.armor.level + 1);
-                                p += r.role.Power();
-                                if (p >= battle.power)
+                                totalPower += r.role.Power();
+                                if (totalPower >= battle.power)
                                 {
                                     break;
                                 }
                             }
                         }
                     }
-                    battle.power = p;
+                    battle.power = totalPower;
                 }
                 else
                 {
@@ -308,13 +308,13 @@ class DataManager : Singleton<DataManager>
             // An empty armors string means the city has no special drops.
             if (item.armors != "")
             {
-                foreach (var str in item.armors.Split(','))
+                foreach (var armorId in item.armors.Split(','))
                 {
                     // Special drops are scored 30 above the best regular drop of the same city.
-                    var sa = MakeScoreArmor(item.maxArmorScore + 30, str, 1);
-                    if (sa != null)
+                    var specialArmor = MakeScoreArmor(item.maxArmorScore + 30, armorId, 1);
+                    if (specialArmor != null)
                     {
-                        item.specialDrops.Add(new LevelBattleDrop { id = sa.id, level = sa.level, per = sa.DropPerByScore(), armor = sa });
+                        item.specialDrops.Add(new LevelBattleDrop { id = specialArmor.id, level = specialArmor.level, per = specialArmor.DropPerByScore(), armor = specialArmor });
                     }
                 }
             }
@@ -400,7 +400,7 @@ class DataManager : Singleton<DataManager>
     {
         // Levels is "role weapon armor", separated by spaces; only the role level is guarded, so a
         // missing second or third part throws when gear exists.
-        var ls = levels.Split(' ');
+        var levelParts = levels.Split(' ');
         foreach (var item in roleData.list)
         {
             if (item.id == id)
@@ -417,7 +417,7 @@ class DataManager : Singleton<DataManager>
                 role.ApAdd = item.ap * 50 / 100;
                 try
                 {
-                    role.UpgradeTo(Convert.ToInt32(ls[0]));
+                    role.UpgradeTo(Convert.ToInt32(levelParts[0]));
                 }
                 catch 
                 {
@@ -425,11 +425,11 @@ class DataManager : Singleton<DataManager>
                 }
                 if (item.weapon != null)
                 {
-                    role.weapon = CreateProduct(item.weapon, Convert.ToInt32(ls[1]), 1) as Armor;
+                    role.weapon = CreateProduct(item.weapon, Convert.ToInt32(levelParts[1]), 1) as Armor;
                 }
                 if (item.armor != null)
                 {
-                    role.armor = CreateProduct(item.armor, Convert.ToInt32(ls[2]), 1) as Armor;
+                    role.armor = CreateProduct(item.armor, Convert.ToInt32(levelParts[2]), 1) as Armor;
                 }
                 if (item.relates != null)
                 {
@@ -616,41 +616,41 @@ class DataManager : Singleton<DataManager>
     // 随机人名
     public string CreateRoleName(bool isMale)
     {
-        var sus = nameData.Surname.Split(' ');
-        var su = sus[RandomUtil.Rand(0, sus.Length)];
-        var last = "";
+        var surnames = nameData.Surname.Split(' ');
+        var surname = surnames[RandomUtil.Rand(0, surnames.Length)];
+        var givenName = "";
         if (isMale)
         {
-            var mas = nameData.Male.Split(' ');
-            last = mas[RandomUtil.Rand(0, mas.Length)];
+            var maleNames = nameData.Male.Split(' ');
+            givenName = maleNames[RandomUtil.Rand(0, maleNames.Length)];
         }
         else
         {
-            var fes = nameData.Female.Split(' ');
-            last = fes[RandomUtil.Rand(0, fes.Length)];
+            var femaleNames = nameData.Female.Split(' ');
+            givenName = femaleNames[RandomUtil.Rand(0, femaleNames.Length)];
         }
-        return su + last;
+        return surname + givenName;
     }
 
     // 随机名字
     public void CreateArmorNameAndIcon(bool isWeapon, out string name, out string icon)
     {
-        var fs = nameData.ArmorFront.Split(' ');
-        var f = fs[RandomUtil.Rand(0, fs.Length)];
-        string n = "";
+        var fronts = nameData.ArmorFront.Split(' ');
+        var front = fronts[RandomUtil.Rand(0, fronts.Length)];
+        string typeText = "";
         if (isWeapon)
         {
-            var r = RandomUtil.Rand(0, WeaponTypeTexts.Length);
-            n = WeaponTypeTexts[r];
-            icon = WeaponTypeIcons[r];
+            var typeIndex = RandomUtil.Rand(0, WeaponTypeTexts.Length);
+            typeText = WeaponTypeTexts[typeIndex];
+            icon = WeaponTypeIcons[typeIndex];
         }
         else
         {
-            var r = RandomUtil.Rand(0, ArmorTypeTexts.Length);
-            n = ArmorTypeTexts[r];
-            icon = ArmorTypeIcons[r];
+            var typeIndex = RandomUtil.Rand(0, ArmorTypeTexts.Length);
+            typeText = ArmorTypeTexts[typeIndex];
+            icon = ArmorTypeIcons[typeIndex];
         }
-        name = f + n;
+        name = front + typeText;
     }
 
     // 随机人物头像
@@ -716,33 +716,33 @@ class DataManager : Singleton<DataManager>
     // 通过字符串制造人物
     public Role MakeScoreRole(string scoreStr, string id, string levels)
     {
-        var sa = scoreStr.Split(',');
+        var scores = scoreStr.Split(',');
         var role = CreateRole(id, levels);
         // 计算装备分数后的血和ap加成 
         if (role.weapon != null)
         {
-            role.weapon = MakeScoreArmor(int.Parse(sa[1]), role.weapon.id, role.weapon.level);
+            role.weapon = MakeScoreArmor(int.Parse(scores[1]), role.weapon.id, role.weapon.level);
         }
         if (role.armor != null)
         {
-            role.armor = MakeScoreArmor(int.Parse(sa[2]), role.armor.id, role.armor.level);
+            role.armor = MakeScoreArmor(int.Parse(scores[2]), role.armor.id, role.armor.level);
         }
-        var relude = role.Clone();
+        var scoredRole = role.Clone();
         // Only a role score above the computed one is spread out: first in proportion to HpAdd and
         // ApAdd, then the rest goes to HpAdd at 2 points per Hp. Ap counts 3 times as much as Hp,
         // hence the factor 3 * 2.
-        int surplusScore = int.Parse(sa[0]) - role.Score();
+        int surplusScore = int.Parse(scores[0]) - role.Score();
         if (surplusScore > 0)
         {
-            relude.HpAdd += surplusScore * role.HpAdd / role.Score();
-            relude.ApAdd += surplusScore * role.ApAdd / role.Score();
-            surplusScore -= (relude.HpAdd - role.HpAdd) * 2 + (relude.ApAdd - role.ApAdd) * 3 * 2;
-            relude.HpAdd += surplusScore / 2;
+            scoredRole.HpAdd += surplusScore * role.HpAdd / role.Score();
+            scoredRole.ApAdd += surplusScore * role.ApAdd / role.Score();
+            surplusScore -= (scoredRole.HpAdd - role.HpAdd) * 2 + (scoredRole.ApAdd - role.ApAdd) * 3 * 2;
+            scoredRole.HpAdd += surplusScore / 2;
             // The clone is re-levelled so the new per-level gains apply.
-            relude.UpgradeTo(role.level);
-            relude.UpdateQuality();
+            scoredRole.UpgradeTo(role.level);
+            scoredRole.UpdateQuality();
         }
-        return relude;
+        return scoredRole;
     }
 
     // 按指定威力生成角色
@@ -821,7 +821,7 @@ class DataManager : Singleton<DataManager>
         if (coin > 1000)
         {
             armor.costId = "Gold";
-            armor.CostNum = coin / 100;
+            armor.CostNum = coin / GameData.GOLD2COIN;
         }
         else
         {
@@ -834,13 +834,13 @@ class DataManager : Singleton<DataManager>
     // 通过分数生成装备
     public Armor MakeScoreArmor(int targetScore, string id, int level)
     {
-        var p = CreateProduct(id, level);
+        var product = CreateProduct(id, level);
         // Returns null for ids that are not Armor; callers must check.
-        if (!(p is Armor))
+        if (!(product is Armor))
         {
             return null;
         }
-        var srcArmor = p as Armor;
+        var srcArmor = product as Armor;
         var surplusScore = targetScore - srcArmor.score;
         if (surplusScore > 0)
         {
@@ -856,7 +856,7 @@ class DataManager : Singleton<DataManager>
                 // 分配技能
                 foreach (var skill in armor.skills)
                 {
-                    if (skill.level < 10 && surplusScore >= skill.ScorePerLevel())
+                    if (skill.level < Skill.LevelMax && surplusScore >= skill.ScorePerLevel())
                     {
                         skill.SetLevel(skill.level + 1);
                         surplusScore -= skill.ScorePerLevel();
@@ -880,7 +880,7 @@ class DataManager : Singleton<DataManager>
             if (coin > 1000)
             {
                 armor.costId = "Gold";
-                armor.CostNum = coin / 100;
+                armor.CostNum = coin / GameData.GOLD2COIN;
             }
             else
             {

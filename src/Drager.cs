@@ -5,14 +5,14 @@ using UnityEngine.UI;
 public class Drager : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     private GameObject dragObj;
-    private RectTransform dragObjRect;
+    private RectTransform rootRect;
     public DragOutDelegate dragOutDelegate;
 
     void Start()
     {
         // The root canvas rect is the plane used to turn the pointer position into a world
         // position.
-        dragObjRect = transform.root as RectTransform;
+        rootRect = transform.root as RectTransform;
     }
 
     public void OnBeginDrag(PointerEventData eventData)
@@ -49,10 +49,10 @@ public class Drager : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHa
         {
             var dragObjRect = dragObj.GetComponent<RectTransform>();
             Vector3 globalMousePos;
-            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(this.dragObjRect, eventData.position, eventData.pressEventCamera, out globalMousePos))
+            if (RectTransformUtility.ScreenPointToWorldPointInRectangle(rootRect, eventData.position, eventData.pressEventCamera, out globalMousePos))
             {
                 dragObjRect.position = globalMousePos;
-                dragObjRect.rotation = this.dragObjRect.rotation;
+                dragObjRect.rotation = rootRect.rotation;
             }
         }
     }

@@ -88,8 +88,8 @@ public class EffectVC : MonoBehaviour
         if (isDirect)
         {
             // Turns the projectile so it points from caster to target in the 2D plane.
-            var pos = (Vector2)(beCasterNode.position - casterNode.transform.position);
-            var angle = Mathf.Atan2(pos.y, pos.x) * Mathf.Rad2Deg;
+            var direction = (Vector2)(beCasterNode.position - casterNode.transform.position);
+            var angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
             transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
             transform.position = casterNode.position;
             movePer = 0;

@@ -55,24 +55,23 @@ public class FenShenSkill : Skill
                 if (owner.GetActiveBuff(typeof(ChenMoBuff)) == null && owner.GetActiveBuff(typeof(HunmiBuff)) == null)
                 {
                     Debug.Log(owner.name + " 施放技能 " + Title());
-                    List<int> indexs = new List<int>();
-                    // Despite the name, this is the owner's own side, since the clone takes a slot
-                    // among allies.
-                    Role[] enemys = battle.isFriend(owner) ? battle.friends : battle.enemys;
-                    for (int i = 0; i < enemys.Length; i++)
+                    List<int> freeIndexes = new List<int>();
+                    // This is the owner's own side, since the clone takes a slot among allies.
+                    Role[] ownSide = battle.isFriend(owner) ? battle.friends : battle.enemys;
+                    for (int i = 0; i < ownSide.Length; i++)
                     {
-                        Role r = enemys[i];
+                        Role r = ownSide[i];
                         // A null entry or a dead unit both count as free slots; if none is free,
                         // the summon is skipped and the counter is kept.
                         if (r == null || r.Hp <= 0)
                         {
-                            indexs.Add(i);
+                            freeIndexes.Add(i);
                         }
                     }
-                    if (indexs.Count > 0)
+                    if (freeIndexes.Count > 0)
                     {
-                        int rand = RandomUtil.Rand(0, indexs.Count);
-                        int index = indexs[rand];
+                        int rand = RandomUtil.Rand(0, freeIndexes.Count);
+                        int index = freeIndexes[rand];
                         Role clone = owner.Clone();
                         // The tag must be set before UpdateRelateSkill so that relation-based
                         // skills see the clone as a Cloner.

@@ -15,7 +15,7 @@ public class FengJuanSkill : NuJiSkill
 	// 迷雾的机率
 	private int missPer = 30;
 	// 增加伤害的比例
-	private int damagerPerBuff = 50;
+	private int damagePerBuff = 50;
 
 	public FengJuanSkill(int level) : base(level)
 	{
@@ -32,7 +32,7 @@ public class FengJuanSkill : NuJiSkill
 	// 技能描述
 	public override string Desc()
 	{
-		return string.Format(desc, owner?.Mp ?? this.startMp, this.requestMp, damagePer[level - 1], missPer, damagerPerBuff);
+		return string.Format(desc, owner?.Mp ?? this.startMp, this.requestMp, damagePer[level - 1], missPer, damagePerBuff);
 	}
 
 	public override void Action(Skill.ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target)
@@ -58,12 +58,12 @@ public class FengJuanSkill : NuJiSkill
 					{
 						// Enemies already fogged take 50% more; 200 base becomes 200 * 150 / 100 =
 						// 300.
-						value = value * (100 + damagerPerBuff) / 100;
+						value = value * (100 + damagePerBuff) / 100;
 					}
-					DamageTarget target1 = battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Magic, value, "", "Magic", "Attack");
+					DamageTarget damageTarget = battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Magic, value, "", "Magic", "Attack");
 					// The fog is reapplied on every hit, so the next cast gets the bonus against
 					// the same targets.
-					target1.buff = new MiYanBuff(role, missPer);
+					damageTarget.buff = new MiYanBuff(role, missPer);
 				}
 			}
 		}

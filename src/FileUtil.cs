@@ -19,31 +19,31 @@ class FileUtil: Singleton<FileUtil>
     public void SaveText(string filePath, string text, bool backUp = false, string encryptKey = null, OnlineModel.ResultDelegate resultDelegate = null)
     {
         string saveFilePath = Application.persistentDataPath + filePath;
-        string file = saveFilePath;
+        string writePath = saveFilePath;
         if (backUp)
         {
-            file += ".bak";
+            writePath += ".bak";
         }
         if (encryptKey != null)
         {
             text = GZipUtil.Compress(text, encryptKey);
             saveFilePath += ".e";
-            file += ".e";
+            writePath += ".e";
         }
         try
         {
-            Debug.Log("Save " + file);
-            FileInfo theSourceFile = new FileInfo(file);
-            if (!theSourceFile.Directory.Exists)
-                theSourceFile.Directory.Create();
-            using StreamWriter sw = theSourceFile.CreateText();
+            Debug.Log("Save " + writePath);
+            FileInfo writeFile = new FileInfo(writePath);
+            if (!writeFile.Directory.Exists)
+                writeFile.Directory.Create();
+            using StreamWriter sw = writeFile.CreateText();
             // WriteLine adds a trailing newline; base64 decoding skips whitespace, but plain text
             // loads back with it.
             sw.WriteLine(text);
             sw.Close();
             sw.Dispose();
             if (backUp)
-                theSourceFile.CopyTo(saveFilePath, true);
+                writeFile.CopyTo(saveFilePath, true);
             if (resultDelegate != null)
                 resultDelegate(true, "");
         }
@@ -112,10 +112,10 @@ class FileUtil: Singleton<FileUtil>
 
     public string LoadText(FileInfo file)
     {
-        using StreamReader readText = file.OpenText();
-        string text = readText.ReadToEnd();
-        readText.Close();
-        readText.Dispose();
+        using StreamReader reader = file.OpenText();
+        string text = reader.ReadToEnd();
+        reader.Close();
+        reader.Dispose();
         return text;
     }
 }

@@ -81,7 +81,7 @@ public class FindPathVC : MonoBehaviour {
     public const int MinDist = 65;
 
     public List<WayNode> getNeibourhood(WayNode src) {
-        List<WayNode> lst = new List<WayNode>();
+        List<WayNode> neighbours = new List<WayNode>();
         foreach (WayNode node in wayNodes) {
             if (node == src) {
                 continue;
@@ -90,28 +90,28 @@ public class FindPathVC : MonoBehaviour {
             // so the graph follows the map's scale and rotation; two markers 65 local units apart
             // are still linked.
             if ((map.transform.InverseTransformVector(node.trans.position) - map.transform.InverseTransformVector(src.trans.position)).magnitude <= MinDist) {
-                lst.Add(node);
+                neighbours.Add(node);
             }
         }
-        return lst;
+        return neighbours;
     }
 
     // A* algorithm
     private void FindPath(WayNode startNode, WayNode endNode) {
-        List<WayNode> wayList = new List<WayNode>();
+        List<WayNode> openList = new List<WayNode>();
         HashSet<WayNode> closeList = new HashSet<WayNode>();
-        wayList.Add(startNode);
+        openList.Add(startNode);
         WayNode curNode = null;
-        while (wayList.Count > 0) {
-            curNode = wayList[0];
-            for (int i = 0, n = wayList.Count; i < n; i++) {
+        while (openList.Count > 0) {
+            curNode = openList[0];
+            for (int i = 0, n = openList.Count; i < n; i++) {
                 // The lowest total cost is picked; on equal totals the node nearer the end wins,
                 // and otherwise the earliest node in the list stays.
-                if (wayList[i].totalCost < curNode.totalCost || wayList[i].totalCost == curNode.totalCost && wayList[i].endCost < curNode.endCost) {
-                    curNode = wayList[i];
+                if (openList[i].totalCost < curNode.totalCost || openList[i].totalCost == curNode.totalCost && openList[i].endCost < curNode.endCost) {
+                    curNode = openList[i];
                 }
             }
-            wayList.Remove(curNode);
+            openList.Remove(curNode);
             closeList.Add(curNode);
 
             if (curNode == endNode) {
@@ -119,21 +119,21 @@ public class FindPathVC : MonoBehaviour {
                 return;
             }
 
-            foreach (WayNode neibourNode in getNeibourhood(curNode)) {
-                if (neibourNode.isWall || closeList.Contains(neibourNode)) {
+            foreach (WayNode neighbourNode in getNeibourhood(curNode)) {
+                if (neighbourNode.isWall || closeList.Contains(neighbourNode)) {
                     continue;
                 }
 
-                float gCost = curNode.startCost + getDistanceNodes(curNode, neibourNode);
+                float gCost = curNode.startCost + getDistanceNodes(curNode, neighbourNode);
                 // A node not yet in the open list always takes this cost, because Init reset every
                 // startCost to 0 and the lower-cost test alone would never pass.
-                if (gCost < neibourNode.startCost || !wayList.Contains(neibourNode)) {
-                    neibourNode.startCost = gCost;
-                    neibourNode.endCost = getDistanceNodes(neibourNode, endNode);
-                    neibourNode.parent = curNode;
+                if (gCost < neighbourNode.startCost || !openList.Contains(neighbourNode)) {
+                    neighbourNode.startCost = gCost;
+                    neighbourNode.endCost = getDistanceNodes(neighbourNode, endNode);
+                    neighbourNode.parent = curNode;
 
-                    if (!wayList.Contains(neibourNode)) {
-                        wayList.Add(neibourNode);
+                    if (!openList.Contains(neighbourNode)) {
+                        openList.Add(neighbourNode);
                     }
                 }
             }

@@ -12,16 +12,16 @@ internal class ForceBuff : Buff
 
     public override string Desc()
     {
-        var explandStr = "增加";
+        var descStr = "增加";
         if (hpPer > 0)
         {
-            explandStr += String.Format("【{0}%生命值】", hpPer);
+            descStr += String.Format("【{0}%生命值】", hpPer);
         }
         if (apPer > 0)
         {
-            explandStr += String.Format("【{0}%攻击力】", apPer);
+            descStr += String.Format("【{0}%攻击力】", apPer);
         }
-        return explandStr;
+        return descStr;
     }
 
     public override string GetEffectId()

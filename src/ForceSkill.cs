@@ -24,10 +24,10 @@ class ForceSkill : Skill
 		if (actionTime == ActionTime.Init)
 		{
 			Debug.Log(string.Format("{0} 施放技能 {1}", owner.name, Title()));
-			DamageModel dm = battle.GetDamage(owner);
+			DamageModel damage = battle.GetDamage(owner);
 			int value = owner.GetTotalHpMax() * perValue[level - 1] / 100;
 			// A Desc entry only carries the buff; the computed value is not applied as a heal.
-			DamageTarget item = dm.AddTarget(owner, DamageTarget.Type.Desc, value, name, "Heal", "");
+			DamageTarget item = damage.AddTarget(owner, DamageTarget.Type.Desc, value, name, "Heal", "");
 			item.buff = new ForceBuff(owner, 0, perValue[level - 1]);
 			// 设置为被动技能的buff,清除buff时会删除这些buff
 			item.buff.isPassiv = true;

@@ -9,7 +9,7 @@ class FuKongSkill : Skill
 {
 	//每级属性
 	private int[] triggerPer = { 8, 16, 24, 32, 40, 48, 56, 64, 72, 80};
-	private int[] triggerPer2 = { 6, 12, 18, 24, 30, 36, 42, 48, 54, 60};
+	private int[] shootTriggerPer = { 6, 12, 18, 24, 30, 36, 42, 48, 54, 60};
 
 	public FuKongSkill(int level) : base(level)
 	{
@@ -17,7 +17,7 @@ class FuKongSkill : Skill
 
 	public override string Desc()
 	{
-		return string.Format(desc, triggerPer[level - 1], triggerPer2[level - 1]);
+		return string.Format(desc, triggerPer[level - 1], shootTriggerPer[level - 1]);
 	}
 
 	public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target)
@@ -35,7 +35,7 @@ class FuKongSkill : Skill
 					target.UpdateValue(0);
 					target.desc = "<color=yellow>" + name + "</color>";
 				}
-				else if (target.effect == "Shoot" && RandomUtil.Rand(0, 100) < triggerPer2[level - 1] - target.penPer)
+				else if (target.effect == "Shoot" && RandomUtil.Rand(0, 100) < shootTriggerPer[level - 1] - target.penPer)
 				{
 					target.type = DamageTarget.Type.Desc;
 					target.UpdateValue(0);

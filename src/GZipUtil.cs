@@ -13,10 +13,10 @@ class GZipUtil
         {
             // leaveOpen keeps outStream readable after Close, which writes the gzip footer;
             // reading before Close would give incomplete data.
-            using (var tinyStream = new GZipStream(outStream, CompressionMode.Compress, true))
+            using (var gzipStream = new GZipStream(outStream, CompressionMode.Compress, true))
             {
-                tinyStream.Write(inputBytes, 0, inputBytes.Length);
-                tinyStream.Close();
+                gzipStream.Write(inputBytes, 0, inputBytes.Length);
+                gzipStream.Close();
                 return outStream.ToArray();
             }
         }
@@ -29,10 +29,10 @@ class GZipUtil
         {
             using (var outputStream = new MemoryStream())
             {
-                using (var tinyStream = new GZipStream(inputStream, CompressionMode.Decompress))
+                using (var gzipStream = new GZipStream(inputStream, CompressionMode.Decompress))
                 {
-                    tinyStream.CopyTo(outputStream);
-                    tinyStream.Close();
+                    gzipStream.CopyTo(outputStream);
+                    gzipStream.Close();
                     return outputStream.ToArray();
                 }
             }
@@ -63,9 +63,9 @@ class GZipUtil
             bytes = EncryptUtil.AesDecrypt(bytes, decryptKey);
         }
 
-        byte[] bytes0 = Decompress(bytes);
+        byte[] decompressed = Decompress(bytes);
 
-        return System.Text.Encoding.Default.GetString(bytes0);
+        return System.Text.Encoding.Default.GetString(decompressed);
     }
 
     /// <summary>
