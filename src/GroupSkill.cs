@@ -19,26 +19,26 @@ public class GroupSkill : Skill
         foreach (string id in ids)
         {
             if (id.Length == 0) continue;
-            Skill s = DataManager.Shared.CreateSkill(id, level);
-            skills.Add(s);
+            Skill skill = DataManager.Shared.CreateSkill(id, level);
+            skills.Add(skill);
         }
     }
 
     public override void Init()
     {
-        foreach (var e in skills)
+        foreach (var skill in skills)
         {
-            e.Init();
+            skill.Init();
         }
     }
 
     public override void SetLevel(int level)
     {
         base.SetLevel(level);
-        foreach (var e in skills)
+        foreach (var skill in skills)
         {
             // This keeps the child levels in step, since they index their tables with level - 1.
-            e.SetLevel(level);
+            skill.SetLevel(level);
         }
     }
 
@@ -55,19 +55,19 @@ public class GroupSkill : Skill
 
     public override string Desc()
     {
-        string s = "";
-        foreach (var e in skills)
+        string text = "";
+        foreach (var skill in skills)
         {
-            s += e.Desc() + "；";
+            text += skill.Desc() + "；";
         }
-        return s;
+        return text;
     }
 
     public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target)
     {
-        foreach (var e in skills)
+        foreach (var skill in skills)
         {
-            e.Action(actionTime, owner, battle, target);
+            skill.Action(actionTime, owner, battle, target);
         }
     }
 }

@@ -165,23 +165,23 @@ public class Hero :Role
 	public void UpdateTask(Transform trans, string cityName, string placeName) {
 		// Completed quests are collected first and removed afterward, iterating backwards so
 		// indices stay valid. They cannot be removed while foreach is running over the list.
-		HashSet<TaskModel> tasks = new HashSet<TaskModel>();
+		HashSet<TaskModel> doneTasks = new HashSet<TaskModel>();
 		foreach (var task in this.tasks)
 		{
 			if (task.dstCity == cityName && task.dstPlace == placeName)
 			{
 				if (CheckTask(trans, task))
 				{
-					tasks.Add(task);
+					doneTasks.Add(task);
 				}
 			}
 		}
 
-		if (tasks.Count>0)
+		if (doneTasks.Count>0)
 		{
 			for (int i = this.tasks.Count-1; i >= 0; i--)
 			{
-				if (tasks.Contains(this.tasks[i]))
+				if (doneTasks.Contains(this.tasks[i]))
 				{
 					this.tasks.RemoveAt(i);
 				}

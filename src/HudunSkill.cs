@@ -32,12 +32,12 @@ class HudunSkill : Skill
             {
                 Debug.Log(string.Format("{0} 施放技能 {1}", owner.name, Title()));
                 var damage = battle.GetDamage(owner);
-                foreach (var e in battle.GetMinPerHpFriends(owner, nums[level - 1]))
+                foreach (var role in battle.GetMinPerHpFriends(owner, nums[level - 1]))
                 {
-                    var t = damage.AddTarget(e, DamageTarget.Type.Hudun, owner.GetTotalAp() * values[level - 1] / 100, name, "Heal");
+                    var t = damage.AddTarget(role, DamageTarget.Type.Hudun, owner.GetTotalAp() * values[level - 1] / 100, name, "Heal");
                     // With means the shield stacks with an existing one, unlike HuZhao, which
                     // replaces it.
-                    t.buff = new HudunBuff(e, t.value, 2, Buff.AddType.With);
+                    t.buff = new HudunBuff(role, t.value, 2, Buff.AddType.With);
                 }
 
                 TryMouLue(actionTime, owner, battle, target, null);

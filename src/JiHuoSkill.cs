@@ -41,8 +41,8 @@ public class JiHuoSkill : Skill {
             {
                 // Takes the first entry of the lowest-HP enemy list. An empty list would throw
                 // here.
-                var target2 = battle.GetMinHpEnemys(owner)[0];
-                battle.GetDamage(owner).AddTarget(target2, DamageTarget.Type.Desc, 0, name, "", "Attack").buff = new JihuoBuff(target2, damagePer[level - 1]);
+                var minHpEnemy = battle.GetMinHpEnemys(owner)[0];
+                battle.GetDamage(owner).AddTarget(minHpEnemy, DamageTarget.Type.Desc, 0, name, "", "Attack").buff = new JihuoBuff(minHpEnemy, damagePer[level - 1]);
                 TryMouLue(actionTime, owner, battle, target, null);
                 // Resets the cooldown, so with countRound 3 the next trigger needs three round
                 // ends.

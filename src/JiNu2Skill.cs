@@ -17,11 +17,10 @@ public class JiNu2Skill : Skill {
         {
             if (target.canTriggerSkill(owner, true, DamageTarget.Type.Physic))
             {
-                // Despite the name, this is the current HP percent. The bonus grows with missing
-                // HP.
-                int moreHp = owner.Hp*100/owner.GetTotalHpMax(true);
+                // The current HP percent. The bonus grows with missing HP.
+                int hpPer = owner.Hp*100/owner.GetTotalHpMax(true);
                 // At 40% HP and level 5 (1.0), this gives (100-40)*1 = 60, so the hit becomes 160.
-                int moreAttack = (int)((100-moreHp) * addPer[level-1]);
+                int moreAttack = (int)((100-hpPer) * addPer[level-1]);
                 target.UpdateValue(100 + moreAttack);
 
                 Debug.Log(string.Format("{0} 对 {1} 施放技能 {2}", target.caster.name, target.beCaster.name, Title()));

@@ -15,8 +15,8 @@ internal class JihuoBuff : Buff
 
     public override string Desc()
     {
-        var explandStr = perValue >= 0 ? String.Format("增加{0}%", perValue) : String.Format("减少{0}%", -perValue);
-        return "敌方攻击时，会优先攻击此角色！同时，角色受到的伤害" + explandStr + "。";
+        var changeText = perValue >= 0 ? String.Format("增加{0}%", perValue) : String.Format("减少{0}%", -perValue);
+        return "敌方攻击时，会优先攻击此角色！同时，角色受到的伤害" + changeText + "。";
     }
 
     public override string GetEffectId()

@@ -12,17 +12,17 @@ internal class JinHuaBuff : Buff
 
     public override string Desc()
     {
-        var explandStr = "增加";
+        var text = "增加";
         // Zero or negative values are left out of the text, so with both at zero it reads only 增加.
         if (hpPer > 0)
         {
-            explandStr += String.Format("【{0}%生命值】", hpPer);
+            text += String.Format("【{0}%生命值】", hpPer);
         }
         if (apPer > 0)
         {
-            explandStr += String.Format("【{0}%攻击力】", apPer);
+            text += String.Format("【{0}%攻击力】", apPer);
         }
-        return explandStr;
+        return text;
     }
 
     public override string GetEffectId()

@@ -22,11 +22,11 @@ class JingHuaSkill : Skill {
                 damageModel.AddTarget(targets[0], DamageTarget.Type.Desc, 0, name, "JingHua", "Attack");
                 // Removes only the first active, positive, non-passive buff. The heal is granted
                 // only if one was found, and the break stops after one.
-                foreach (var _buff in targets[0].buffs) {
-                    if (_buff.isActive && _buff.isPositive && !_buff.isPassiv) {
+                foreach (var buff in targets[0].buffs) {
+                    if (buff.isActive && buff.isPositive && !buff.isPassiv) {
                         // The loop breaks right after Finish, so the enumeration does not continue
                         // past the change.
-                        _buff.Finish();
+                        buff.Finish();
                         damageModel.AddTarget(owner, DamageTarget.Type.Heal, owner.GetTotalHpMax(true) * hpPer[level - 1] / 100, name, "Heal", "Attack");
                         break;
                     }

@@ -18,11 +18,11 @@ public class JujiSkill : Skill {
             var dms = battle.GetDamage(owner);
             // Drops the normal targets, then attacks every lowest-HP enemy instead.
             dms.targets.Clear();
-            foreach (var _target in battle.GetMinHpEnemys(owner))
+            foreach (var enemy in battle.GetMinHpEnemys(owner))
             {
                 // With 200 AP at level 1, 200*99/100 gives 198.
-                var value = (int)(owner.GetTotalAp() * damagePer[level - 1] / 100);
-                dms.AddAttackTarget(_target, value).effect = "Shoot";
+                var value = owner.GetTotalAp() * damagePer[level - 1] / 100;
+                dms.AddAttackTarget(enemy, value).effect = "Shoot";
             }
         }
     }

@@ -32,23 +32,23 @@ public class KuWeiSkill : NuJiSkill
 	{
 		if (actionTime == ActionTime.RoundStart)
 		{
-			DamageModel targets = battle.GetDamage(owner);
+			DamageModel damage = battle.GetDamage(owner);
 			foreach (var role in battle.GetAllEnemys(owner))
 			{
 				// Drain and heal both scale with each role's own max health; at 5% of 4000, each
 				// enemy loses 200 and a friend of equal size gains 200.
 				int value = (int)(role.GetTotalHpMax(true) * perValues[level - 1]/100);
-				DamageTarget s = targets.AddTarget(role, DamageTarget.Type.DOT, value, "", "LiuXue", "Attack");
-				s.deriveFrom = this;
+				DamageTarget drain = damage.AddTarget(role, DamageTarget.Type.DOT, value, "", "LiuXue", "Attack");
+				drain.deriveFrom = this;
 			}
 			foreach (var role in battle.GetAllFriends(owner))
 			{
 				int value = (int)(role.GetTotalHpMax(true) * perValues[level - 1]/100);
-				DamageTarget s = targets.AddTarget(role, DamageTarget.Type.Heal, value, "", "Heal", "Attack");
-				s.deriveFrom = this;
+				DamageTarget heal = damage.AddTarget(role, DamageTarget.Type.Heal, value, "", "Heal", "Attack");
+				heal.deriveFrom = this;
 			}
 			// Tip-only entry that shows the skill name over the owner.
-			targets.AddTipTarget(owner, name, "", "");
+			damage.AddTipTarget(owner, name, "", "");
 		}
 	}
 }

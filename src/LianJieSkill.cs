@@ -23,10 +23,10 @@ class LianJieSkill : Skill {
             var friends = battle.GetRandomFriends(owner, 2);
             if (friends.Count > 0) {
                 var dms = battle.GetDamage(target.caster);
-                foreach (var _target in friends) {
+                foreach (var friend in friends) {
                     // Each friend takes its even share of 20% of the hit. For 1000 damage shared
                     // by 2 friends, each takes 100. Tagged deriveFrom to block recursion.
-                    dms.AddTarget(_target, DamageTarget.Type.DOT, target.value * otherValue[level - 1] / 100 / friends.Count, name, "LiuXue", "Attack").deriveFrom = this;
+                    dms.AddTarget(friend, DamageTarget.Type.DOT, target.value * otherValue[level - 1] / 100 / friends.Count, name, "LiuXue", "Attack").deriveFrom = this;
                 }
                 // The owner keeps selfValue percent. With no friends, the share that would have
                 // gone out is kept too, so 75 + 20 = 95 at level 1.

@@ -33,7 +33,7 @@ public class LogVC : MonoBehaviour
         Text numText = transform.Find("Num").GetComponent<Text>();
         numText.text = string.Format("字符数：{0}", logStr.Length);
 
-        Text msg = transform.Find("Content/Text").GetComponent<Text>();
-        msg.text = logStr;
+        Text contentText = transform.Find("Content/Text").GetComponent<Text>();
+        contentText.text = logStr;
     }
 }

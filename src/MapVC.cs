@@ -452,14 +452,14 @@ public class MapVC : MonoBehaviour
         }
 
 		// 怪物围城
-		Transform monstterCtner = mapNode.Find("Monsters");
-		var autoListVC = monstterCtner.GetComponent<AutoListVC>();
+		Transform monsterCtner = mapNode.Find("Monsters");
+		var autoListVC = monsterCtner.GetComponent<AutoListVC>();
 		var siegeModel = GameData.Shared.monsterSiege;
 		foreach (var item in siegeModel.curItems)
 		{
 			// Monster nodes are found by role id. Two sieges with the same role would share one
 			// node.
-			var node = monstterCtner.Find(item.role.id);
+			var node = monsterCtner.Find(item.role.id);
 			if (!item.isFinish)
 			{
 				if (node == null)
@@ -547,11 +547,11 @@ public class MapVC : MonoBehaviour
 
     void RefreshEnergy(NotifyEvent evt = null)
     {
-        int val = (int)evt.args[0];
+        int delta = (int)evt.args[0];
         // Regaining a single point is not announced; only gains above 1 show a toast.
-        if (val > 1)
+        if (delta > 1)
         {
-            ToastUtil.Show(transform, string.Format("体力恢复{0}点", val));
+            ToastUtil.Show(transform, string.Format("体力恢复{0}点", delta));
         }
     }
 

@@ -45,27 +45,27 @@ public class MonsterVC : MonoBehaviour
 
     void InitEnemys()
     {
-        enemys = new Role[6];
+        enemys = new Role[GameData.TeamMax];
 
-        var num = GameData.Shared.GetTeamMaxNum();
+        var teamSize = GameData.Shared.GetTeamMaxNum();
 
         // Id/weight pairs for the six enemy slots; each slot has weight 20, so any slot is as
         // likely as another.
-        var temp = "0, 20, 1, 20, 2, 20, 3, 20, 4, 20, 5, 20";
+        var slotWeights = "0, 20, 1, 20, 2, 20, 3, 20, 4, 20, 5, 20";
 
         var hero = GameData.Shared.hero;
         var city = Singleton<DataManager>.Shared.getCityByIndex(hero.curFightCityIndex);
         var battle = city.battles[city.battles.Count - 1];
         // Integer division: the last battle's power is split evenly over the team size, e.g. 1000
         // over 4 slots gives 250 per enemy before the random spread.
-        var power = battle.power / num;
+        var power = battle.power / teamSize;
 
         var targetRole = battle.roles[battle.roles.Count - 1];
         var scoreStr = targetRole.scores;
 
-        // Fills num of the six slots; the rest stay null and are drawn as empty cards in
+        // Fills teamSize of the six slots; the rest stay null and are drawn as empty cards in
         // RefreshView.
-        RandomUtil.RandItems(temp, num, num, 1, 1, true, (string id, int count) =>
+        RandomUtil.RandItems(slotWeights, teamSize, teamSize, 1, 1, true, (string id, int count) =>
         {
             int index = int.Parse(id);
             // Each enemy gets 50 to 80 percent of its share, shifted up by the hero's level; e.g.
@@ -74,14 +74,14 @@ public class MonsterVC : MonoBehaviour
             enemys[index] = Singleton<DataManager>.Shared.MakePowerRole(item.role.dataId, currentPower, scoreStr, targetRole.role.Realm);
         });
 
-        foreach (var e in enemys)
+        foreach (var enemy in enemys)
         {
-            if (e != null)
+            if (enemy != null)
             {
                 // Integer division per enemy, so a weak high-level enemy can add 0; the totals are
                 // then tripled.
-                exp += e.Power() / 5 / e.level;
-                coin += e.Power() / 12 / e.level;
+                exp += enemy.Power() / GameData.EXP2POWER / enemy.level;
+                coin += enemy.Power() / GameData.COIN2POWER / enemy.level;
             }
         }
         exp *= 3;
@@ -105,18 +105,18 @@ public class MonsterVC : MonoBehaviour
                 node.Find("Power").GetComponent<Text>().text = "";
                 node.Find("Score").GetComponent<Text>().text = "";
                 node.Find("Image").gameObject.SetActive(false);
-                node.GetComponent<Image>().color = GameData.QualityColors[0];
+                node.GetComponent<Image>().color = GameData.QualityColors[GameData.Quality_Common];
                 continue;
             }
 
             node.Find("Name").GetComponent<Text>().text = string.Format("{0} Lv{1}", role.name, role.level);
-            string temp = "";
-            foreach (var rt in role.relates.Values)
+            string relateText = "";
+            foreach (var relateId in role.relates.Values)
             {
-                RelateItem ri = Singleton<DataManager>.Shared.RelateById(rt);
-                temp += ri.name + "\n";
+                RelateItem relate = Singleton<DataManager>.Shared.RelateById(relateId);
+                relateText += relate.name + "\n";
             }
-            node.Find("Relate").GetComponent<Text>().text = temp;
+            node.Find("Relate").GetComponent<Text>().text = relateText;
             node.Find("Realm").GetComponent<Text>().text = role.Realm > 0 ? GameData.RealmTexts[role.Realm] : "";
             node.Find("HP").GetComponent<Text>().text = "生命值：" + role.GetHpText();
             node.Find("AP").GetComponent<Text>().text = "攻击力：" + role.GetApText();

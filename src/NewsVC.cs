@@ -66,12 +66,12 @@ public class NewsVC : MonoBehaviour
                     }
                     break;
                 case NewsType.Monster:
-                    var co = GameData.Shared.monsterSiege.GetReActiveCity();
+                    var siegeCity = GameData.Shared.monsterSiege.GetReActiveCity();
                     // Monster news is only shown in a different city than the one under siege; the
                     // siege city name fills the format slot.
-                    if (co != null && city != null && city.item.id != co.id)
+                    if (siegeCity != null && city != null && city.item.id != siegeCity.id)
                     {
-                        msg = string.Format(newsItem.msg, co.name);
+                        msg = string.Format(newsItem.msg, siegeCity.name);
                     }
                     break;
             }

@@ -40,10 +40,10 @@ class NingJingSkill : Skill
                 && owner.GetActiveBuff(typeof(ChenMoBuff))==null && owner.GetActiveBuff(typeof(HunmiBuff)) == null
             ) {
                 var damageModel = battle.GetDamage(owner);
-                foreach (var target2 in battle.GetAllFriends(owner))
+                foreach (var friend in battle.GetAllFriends(owner))
                 {
                     // Each ally is healed by a percent of its own max HP.
-                    damageModel.AddTarget(target2, DamageTarget.Type.Heal, target2.GetTotalHpMax(true) * perValue[level - 1] / 100, name, "Heal", "Attack");
+                    damageModel.AddTarget(friend, DamageTarget.Type.Heal, friend.GetTotalHpMax(true) * perValue[level - 1] / 100, name, "Heal", "Attack");
                 }
                 Debug.Log(string.Format("{0} 施放技能 {1}", owner.name, Title()));
                 TryMouLue(actionTime, owner, battle, target, null);
