@@ -100,23 +100,23 @@ public class OnlineModel
 			int maxEnergy = GameData.Shared.vip.cur.energyMax;
 			if (hero.Energy < maxEnergy)
 			{
-				// If the save time is later than the server time, d is not positive and no energy
-				// is given or taken.
-				double d = (lastServerTime - lastSaveTime).TotalSeconds;
-				if (d > 0)
+				// If the save time is later than the server time, elapsedSeconds is not positive and
+				// no energy is given or taken.
+				double elapsedSeconds = (lastServerTime - lastSaveTime).TotalSeconds;
+				if (elapsedSeconds > 0)
 				{
 					// Whole minutes only, with any leftover seconds dropped. 150 seconds gives 2
-					// points. The cast applies to d before the division.
-					int v = (int) d / 60;
+					// points. The cast applies to elapsedSeconds before the division.
+					int regained = (int) elapsedSeconds / 60;
 					// Energy is capped at the VIP tier's maximum. It is only raised when it is
 					// below that maximum, so an amount above the cap is left unchanged.
-					if (hero.Energy + v > maxEnergy)
+					if (hero.Energy + regained > maxEnergy)
 					{
 						hero.Energy = maxEnergy;
 					}
 					else
 					{
-						hero.Energy += v;
+						hero.Energy += regained;
 					}
 				}
 			}
@@ -171,13 +171,13 @@ public class OnlineModel
 		}
 		else
 		{
-			double d = (now - lastCheckClientTime).TotalSeconds;
-			float f = localTime - lastCheckLocalTime;
-			LogVC.Log(string.Format("CheckSpeedCheat client {0} run {1} {2}", d, f, f - d));
+			double clientSeconds = (now - lastCheckClientTime).TotalSeconds;
+			float runSeconds = localTime - lastCheckLocalTime;
+			LogVC.Log(string.Format("CheckSpeedCheat client {0} run {1} {2}", clientSeconds, runSeconds, runSeconds - clientSeconds));
 			// Flags cheating when in-game run time has advanced more than 10 seconds beyond
 			// wall-clock time. For example, 100 seconds of run time against 80 seconds of clock
 			// time gives 20, which is flagged.
-			if (f - d > 10)
+			if (runSeconds - clientSeconds > 10)
 			{
 				if (checkDelegate != null)
 				{
@@ -188,7 +188,7 @@ public class OnlineModel
 			{
 				// After more than 10 minutes without a flag, the baseline is cleared so small
 				// drift cannot build up. The next call records a fresh baseline.
-				if (d > 600)
+				if (clientSeconds > 600)
 				{ //超过十分钟重置，防止时间转换间隙引起的错误，及时调整
 					ResetCheckSpeed();
 				}
@@ -513,7 +513,7 @@ public class OnlineModel
 				query = query.WhereEqualTo("Auto", true);
 			}
 			List<ParseObject> pObjs = (await query.FindAsync()).ToList();
-			int num = 0;
+			int gotCount = 0;
 			foreach (ParseObject pObj in pObjs)
 			{
 				//避免重复领取
@@ -530,15 +530,15 @@ public class OnlineModel
 					var product = Singleton<DataManager>.Shared.CreateProduct(id, level, giftNum);
 					vc.Add(product);
 					GameData.Shared.hero.bag.Add(product);
-					num++;
+					gotCount++;
 				}
 			}
-			if (num > 0)
+			if (gotCount > 0)
 			{
 				GameData.Save();
 				if (resultDelegate != null)
 				{
-					resultDelegate(true, string.Format("获取礼包成功！共获得{0}个礼包。", num));
+					resultDelegate(true, string.Format("获取礼包成功！共获得{0}个礼包。", gotCount));
 				}
 			}
 			else

@@ -113,19 +113,19 @@ public class PhoneVC : MonoBehaviour
                     itemDict.Add(item.id, GameData.Shared.hero.bag.GetNum(item.id));
                 }
 
-                int num = 0;
+                int haveNum = 0;
                 if (itemDict[item.id] >= item.Num)
                 {
-                    num = item.Num;
+                    haveNum = item.Num;
                     itemDict[item.id] -= item.Num;
                 }
                 else
                 {
-                    num = itemDict[item.id];
+                    haveNum = itemDict[item.id];
                     itemDict[item.id] = 0;
                 }
 
-                child.Find("Name").GetComponent<Text>().text = string.Format("{0}({1}/{2}) ", item.name, num, item.Num);
+                child.Find("Name").GetComponent<Text>().text = string.Format("{0}({1}/{2}) ", item.name, haveNum, item.Num);
             }
             else
             {
@@ -262,7 +262,7 @@ public class PhoneVC : MonoBehaviour
             task.isFinish = false;
             if (task.products.Count > 0)
             {
-                int num = 0;
+                int enoughCount = 0;
                 foreach (var item in task.products)
                 {
                     if (!itemDict.ContainsKey(item.id))
@@ -271,16 +271,16 @@ public class PhoneVC : MonoBehaviour
                     }
                     if (itemDict[item.id] >= item.Num)
                     {
-                        num++;
+                        enoughCount++;
                     }
                     else
                     {
-                        // Stops at the first short item; num then falls below the count and
-                        // nothing is reserved.
+                        // Stops at the first short item; enoughCount then falls below the count
+                        // and nothing is reserved.
                         break;
                     }
                 }
-                if (num == task.products.Count)
+                if (enoughCount == task.products.Count)
                 {
                     foreach (var item in task.products)
                     {
@@ -318,7 +318,6 @@ public class PhoneVC : MonoBehaviour
         {
             var autoListVC = transform.Find("UnacceptedPanel/SArmorPanel/List").GetComponent<AutoListVC>();
             autoListVC.Clear();
-            var stra = city.item.armors.Split(',');
             foreach (var drop in city.item.specialDrops)
             {
                 var node = autoListVC.BuildNode();

@@ -120,10 +120,10 @@ public class PlatformModel
 				else
 				{
 					GameData.Shared.lastAppraiseVersion = Application.version;
-					RewardVC vc0 = RewardVC.Create(MapVC.shared.transform, "五星好评", msg);
-					vc0.audioName = "Task";
+					RewardVC vc = RewardVC.Create(MapVC.shared.transform, "五星好评", msg);
+					vc.audioName = "Task";
 					var product = Singleton<DataManager>.Shared.CreateProduct("Gold", 1, 100);
-					vc0.Add(product);
+					vc.Add(product);
 					GameData.Shared.hero.bag.Add(product);
 					GameData.Save();
 				}

@@ -26,8 +26,7 @@ public class PobaiSkill : Skill
 		{
 			if (target.canTriggerSkill(owner, true, DamageTarget.Type.Physic))
 			{
-				// Bonus grows with current health, the mirror of the missing-health version above
-				// it.
+				// Bonus grows with current health, the mirror of PoMieSkill's missing-health bonus.
 				target.value += target.beCaster.Hp * damagePer[level - 1]/100;
 
 				Debug.Log(string.Format("{0} 对 {1} 施放技能 {2}", target.caster.name, target.beCaster.name, Title()));

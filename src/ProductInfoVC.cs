@@ -50,20 +50,20 @@ public class ProductInfoVC : MonoBehaviour {
     }
 
     private void RefreshView() {
-        var oldInfoPanelName = "ProductInfoPanel";
+        var infoPanelName = "ProductInfoPanel";
         // Only one info panel stays per parent: the previous one is destroyed and this one takes
         // the same name.
-        var oldInfoPanel = this.transform.parent.Find(oldInfoPanelName);
+        var oldInfoPanel = this.transform.parent.Find(infoPanelName);
         if (oldInfoPanel != null) {
             Destroy(oldInfoPanel.gameObject);
         }
-        this.transform.name = oldInfoPanelName;
+        this.transform.name = infoPanelName;
         this.transform.Find("Bg").GetComponent<Image>().color = GameData.QualityColors[product.quality];
         this.transform.Find("Icon").GetComponent<Image>().sprite = Resources.Load<Sprite>("Product/" + product.icon);
         this.transform.Find("Name").GetComponent<Text>().text = product.name;
-        var quality = this.transform.Find("Quality").GetComponent<Text>();
-        quality.color = GameData.QualityColors[product.quality];
-        quality.text = GameData.QualityTexts[product.quality];
+        var qualityText = this.transform.Find("Quality").GetComponent<Text>();
+        qualityText.color = GameData.QualityColors[product.quality];
+        qualityText.text = GameData.QualityTexts[product.quality];
         this.transform.Find("Type").GetComponent<Text>().text = Product.TypeNames[product.type];
         this.transform.Find("Desc").GetComponent<Text>().text = product.desc;
         // The cost shows only in sale mode; a negative cost means the item cannot be sold.
@@ -156,12 +156,12 @@ public class ProductInfoVC : MonoBehaviour {
     }
 
     public void RefreshArmorView() {
-        var oldInfoPanelName = "ProductInfoPanel";
-        var oldInfoPanel = this.transform.parent.Find(oldInfoPanelName);
+        var infoPanelName = "ProductInfoPanel";
+        var oldInfoPanel = this.transform.parent.Find(infoPanelName);
         if (oldInfoPanel != null) {
             Destroy(oldInfoPanel.gameObject);
         }
-        this.transform.name = oldInfoPanelName;
+        this.transform.name = infoPanelName;
         var product = (Armor)this.product;
 
         this.transform.Find("Bg").GetComponent<Image>().color = GameData.QualityColors[product.quality];
@@ -170,9 +170,9 @@ public class ProductInfoVC : MonoBehaviour {
         this.transform.Find("Score").GetComponent<Text>().text = $"评分{product.score}";
         this.transform.Find("Desc").GetComponent<Text>().text = product.desc;
         this.transform.Find("Type").GetComponent<Text>().text = product.isWeapon ? "武器" : "防具";
-        var quality = this.transform.Find("Quality").GetComponent<Text>();
-        quality.color = GameData.QualityColors[product.quality];
-        quality.text = GameData.QualityTexts[product.quality];
+        var qualityText = this.transform.Find("Quality").GetComponent<Text>();
+        qualityText.color = GameData.QualityColors[product.quality];
+        qualityText.text = GameData.QualityTexts[product.quality];
         var att = $"{(product.Hp > 0 ? $"生命 + {product.Hp} " : "")}{(product.Ap > 0 ? $"攻击 + {product.Ap}" : "")}";
         att += $"\n{(product.HpAdd > 0 ? $"生命成长 + {product.HpAdd} " : "")}{(product.ApAdd > 0 ? $"攻击成长 + {product.ApAdd}" : "")}";
         this.transform.Find("Att").GetComponent<Text>().text = att;
@@ -194,8 +194,8 @@ public class ProductInfoVC : MonoBehaviour {
                 AlertUtil.Show(this.transform, "随机", "每次战斗前，该技能效果随机生成！", true);
             });
             node.Find("Desc").GetComponent<Text>().text = skill.Desc();
-            // The unlock hint uses i * 10, matching Armor.SkillActiveLevel.
-            node.Find("Unlock").GetComponent<Text>().text = product.isSkillActive(i) ? "" : $" (锻造{i * 10}级解锁)";
+            // The unlock hint level matches the one Armor.isSkillActive checks.
+            node.Find("Unlock").GetComponent<Text>().text = product.isSkillActive(i) ? "" : $" (锻造{i * Armor.SkillActiveLevel}级解锁)";
         }
 
         var actionNode = this.transform.Find("EquipPanel");

@@ -71,10 +71,10 @@ public class QiongDingSkill : NuJiSkill
 						}
 					}
 
-					DamageTarget targ = battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Hudun, value, name, "Heal", "Attack");
-					// The shield buff takes targ.value, the value as stored on the returned
+					DamageTarget shieldTarget = battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Hudun, value, name, "Heal", "Attack");
+					// The shield buff takes shieldTarget.value, the value as stored on the returned
 					// target, rather than the local value, and lasts two rounds.
-					targ.buff = new HudunBuff(role, targ.value, 2);
+					shieldTarget.buff = new HudunBuff(role, shieldTarget.value, 2);
 				}
 			}
 		}

@@ -36,44 +36,44 @@ class RandomUtil: Singleton<RandomUtil>
     public static void RandItems(string idStr,int minNum,int maxNum,int minIdNum,int maxIdNum,bool unique, RandItemDelegate itemDelegate)
     {
         string[] items = idStr.Split(',');
-        var idm = new List<string>();
-        var pm = new List<float>();
-        float totalper = 0;
+        var ids = new List<string>();
+        var weights = new List<float>();
+        float totalWeight = 0;
         for (int i = 0; i + 1 < items.Length; i += 2)
         {
-            idm.Add(items[i]);
-            float per = float.Parse(items[i + 1]);
-            pm.Add(per);
-            totalper += per;
+            ids.Add(items[i]);
+            float weight = float.Parse(items[i + 1]);
+            weights.Add(weight);
+            totalWeight += weight;
         }
         if (unique)
         {
-            minNum = Math.Min(minNum,idm.Count);
-            maxNum = Math.Min(maxNum,idm.Count);
+            minNum = Math.Min(minNum,ids.Count);
+            maxNum = Math.Min(maxNum,ids.Count);
         }
         int randTime = Rand(minNum,maxNum+1);
         // Stops once no entry with a positive weight is left to draw.
-        while (randTime>0 && pm.Exists(p => p > 0))
+        while (randTime>0 && weights.Exists(p => p > 0))
         {
-            float randf = Rand();
-            // Walks from the last entry, subtracting each share until randf falls inside one; a
+            float roll = Rand();
+            // Walks from the last entry, subtracting each share until roll falls inside one; a
             // draw that hits none is retried, as randTime only drops on a hit.
-            for (int i = pm.Count - 1; i >= 0; i--)
+            for (int i = weights.Count - 1; i >= 0; i--)
             {
-                if (randf < (pm[i] / totalper))
+                if (roll < (weights[i] / totalWeight))
                 {
-                    int num = Rand(minIdNum,maxIdNum+1);
-                    itemDelegate(idm[i], num);
+                    int count = Rand(minIdNum,maxIdNum+1);
+                    itemDelegate(ids[i], count);
                     if (unique)
                     {
-                        totalper -= pm[i];
-                        idm.RemoveAt(i);
-                        pm.RemoveAt(i);
+                        totalWeight -= weights[i];
+                        ids.RemoveAt(i);
+                        weights.RemoveAt(i);
                     }
                     randTime--;
                     break;
                 }
-                randf -= (pm[i] / totalper);
+                roll -= (weights[i] / totalWeight);
             }
 
         }

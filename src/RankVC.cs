@@ -45,11 +45,11 @@ public class RankVC : MonoBehaviour
         var query = new ParseQuery<ParseObject>(item.table)
             .WhereNotEqualTo("IsDebug", true)
             .WhereEqualTo("Server", GameData.Shared.serverId);
-        var query2 = new ParseQuery<ParseObject>(item.table)
+        var npcQuery = new ParseQuery<ParseObject>(item.table)
             .WhereEqualTo("isNpc", true);
-        var bigQuery = query.Or(query2)
-            .OrderByDescending(item.qurey1)
-            .ThenByDescending(item.qurey2)
+        var bigQuery = query.Or(npcQuery)
+            .OrderByDescending(item.orderBy)
+            .ThenByDescending(item.thenBy)
             .Limit(10);
         List<ParseObject> pObjs = null;
         try
@@ -207,21 +207,21 @@ public class RankVC : MonoBehaviour
     }
 
     RankItem[] rankItems = new RankItem[] {
-        new RankItem {title = "王者赛区",content = "Content", tab = ArenaVC.Items[0].name, table = ArenaVC.Items[0].name, qurey1 = "grade", qurey2 = "score", keys = new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
-        new RankItem {title = "策略赛区",content = "Content", tab = ArenaVC.Items[1].name, table = ArenaVC.Items[1].name, qurey1 = "grade", qurey2 = "score", keys =new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
-        new RankItem {title = "1v1赛区",content = "Content", tab = ArenaVC.Items[2].name, table = ArenaVC.Items[2].name, qurey1 = "grade", qurey2 = "score", keys =new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
-        new RankItem {title = "等级",content = "Content2", tab = "Level", table = "GameData", qurey1 = "Level", qurey2 = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
-        new RankItem {title = "战力",content = "Content2", tab = "Power", table = "GameData", qurey1 = "Power", qurey2 = "Level", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
-        new RankItem {title = "城市进度",content = "Content2", tab = "City", table = "GameData", qurey1 = "BattleIndex", qurey2 = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
-        new RankItem {title="通天塔",content = "Content2", tab = "Babel", table = "GameData", qurey1 = "WuDangPaiBabel", qurey2 = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","WuDangPaiBabel","Date"} },
+        new RankItem {title = "王者赛区",content = "Content", tab = ArenaVC.Items[0].name, table = ArenaVC.Items[0].name, orderBy = "grade", thenBy = "score", keys = new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
+        new RankItem {title = "策略赛区",content = "Content", tab = ArenaVC.Items[1].name, table = ArenaVC.Items[1].name, orderBy = "grade", thenBy = "score", keys =new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
+        new RankItem {title = "1v1赛区",content = "Content", tab = ArenaVC.Items[2].name, table = ArenaVC.Items[2].name, orderBy = "grade", thenBy = "score", keys =new List<string> {"rank","heroName","vipLevel","grade","score","winTimes","teamPower"} },
+        new RankItem {title = "等级",content = "Content2", tab = "Level", table = "GameData", orderBy = "Level", thenBy = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
+        new RankItem {title = "战力",content = "Content2", tab = "Power", table = "GameData", orderBy = "Power", thenBy = "Level", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
+        new RankItem {title = "城市进度",content = "Content2", tab = "City", table = "GameData", orderBy = "BattleIndex", thenBy = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","City","Date"} },
+        new RankItem {title="通天塔",content = "Content2", tab = "Babel", table = "GameData", orderBy = "WuDangPaiBabel", thenBy = "Power", keys =new List<string> {"rank","Name","Level","Power","Vip","WuDangPaiBabel","Date"} },
     };
     class RankItem
     {
         public string title;
         public string tab;
         public string table;
-        public string qurey1;
-        public string qurey2;
+        public string orderBy;
+        public string thenBy;
         public List<string> keys;
         public string content;
     }

@@ -113,7 +113,7 @@ public class RecastVC : MonoBehaviour
             node.Find("Quality").gameObject.SetActive(skill is GroupSkill);
             node.Find("Lock").gameObject.SetActive(!skill.canRecast);
             node.Find("Desc").GetComponent<Text>().text = skill.Desc();
-            node.Find("Unlock").GetComponent<Text>().text = selectArmor.isSkillActive(i) ? "" : string.Format(" (锻造{0}级解锁)", i * 10);
+            node.Find("Unlock").GetComponent<Text>().text = selectArmor.isSkillActive(i) ? "" : string.Format(" (锻造{0}级解锁)", i * Armor.SkillActiveLevel);
             var costs = selectArmor.RecastCost(skill.level);
             node.Find("Cost").gameObject.SetActive(selectArmor.RecastTimes < selectArmor.MaxRecastTimes());
             node.Find("Cost").GetComponent<CostVC>().Init(costs[0].id, costs[0].Num, "", 0);
@@ -166,11 +166,11 @@ public class RecastVC : MonoBehaviour
             var panel = transform.Find("PreviewPanel").gameObject;
             panel.SetActive(!panel.activeSelf);
         });
-        var npcList = transform.Find("PreviewPanel/List/Content").GetComponent<AutoListVC>();
-        npcList.Clear();
-        RefreshPreViewList(npcList.BuildNode(), "攻击技能：", 0);
-        RefreshPreViewList(npcList.BuildNode(), "防御技能：", 1);
-        LayoutRebuilder.ForceRebuildLayoutImmediate(npcList.transform as RectTransform);
+        var previewList = transform.Find("PreviewPanel/List/Content").GetComponent<AutoListVC>();
+        previewList.Clear();
+        RefreshPreViewList(previewList.BuildNode(), "攻击技能：", Skill.Type_Attack);
+        RefreshPreViewList(previewList.BuildNode(), "防御技能：", Skill.Type_Defense);
+        LayoutRebuilder.ForceRebuildLayoutImmediate(previewList.transform as RectTransform);
         transform.Find("PreviewPanel").gameObject.SetActive(false);
     }
 
@@ -183,16 +183,16 @@ public class RecastVC : MonoBehaviour
         {
             if (skill.canRecast && skill.type == type)
             {
-                var node2 = skillsList.BuildNode();
+                var skillNode = skillsList.BuildNode();
                 var colors = new List<float> { 1, 0.25f, RandomUtil.Rand(25, 100) / 100.0f };
                 colors = RandomSort(colors);
-                node2.GetComponent<Image>().color = new Color(colors[0], colors[1], colors[2]);
-                node2.Find("Text").GetComponent<Text>().text = skill.name;
-                node2.GetComponent<Toggle>().onValueChanged.AddListener((bool isOn) =>
+                skillNode.GetComponent<Image>().color = new Color(colors[0], colors[1], colors[2]);
+                skillNode.Find("Text").GetComponent<Text>().text = skill.name;
+                skillNode.GetComponent<Toggle>().onValueChanged.AddListener((bool isOn) =>
                 {
                     if (isOn)
                     {
-                        var recastSkill = Singleton<DataManager>.Shared.CreateSkill(skill.id, 10);
+                        var recastSkill = Singleton<DataManager>.Shared.CreateSkill(skill.id, Skill.LevelMax);
                         transform.Find("PreviewPanel/Title").GetComponent<Text>().text = recastSkill.Title();
                         transform.Find("PreviewPanel/Desc").GetComponent<Text>().text = recastSkill.Desc();
                     }
@@ -204,10 +204,10 @@ public class RecastVC : MonoBehaviour
 
     void RecastSkill(int index)
     {
-        var ids = Singleton<DataManager>.Shared.GetSkillIdStr(selectArmor.isWeapon ? 0 : 1, true);
-        foreach (var skill2 in selectArmor.skills)
+        var ids = Singleton<DataManager>.Shared.GetSkillIdStr(selectArmor.isWeapon ? Skill.Type_Attack : Skill.Type_Defense, true);
+        foreach (var ownedSkill in selectArmor.skills)
         {
-            ids = StringUtil.RemoveStr(ids, skill2.dataId + ",1,");
+            ids = StringUtil.RemoveStr(ids, ownedSkill.dataId + ",1,");
         }
         //技能二次确认
         var skill = selectArmor.skills[index];

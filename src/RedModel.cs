@@ -45,18 +45,18 @@ public class RedModel : Singleton<RedModel>
         {
             if (product is Armor)
             {
-                Armor those = (Armor)product;
+                Armor bagArmor = (Armor)product;
                 // Weapons are compared only with the equipped weapon and armour only with the
                 // equipped armour, by score.
                 if ((role.weapon != null) &&
-                    (those.isWeapon == true) &&
-                    (those.score > role.weapon.score))
+                    (bagArmor.isWeapon == true) &&
+                    (bagArmor.score > role.weapon.score))
                 {
                     return true;
                 }
                 if ((role.armor != null) &&
-                    (those.isWeapon == false) &&
-                    (those.score > role.armor.score))
+                    (bagArmor.isWeapon == false) &&
+                    (bagArmor.score > role.armor.score))
                 {
                     return true;
                 }
@@ -75,9 +75,9 @@ public class RedModel : Singleton<RedModel>
         {
             if (product is Armor)
             {
-                Armor those = (Armor)product;
-                if ((curArmor.isWeapon == those.isWeapon) &&
-                    (those.score > curArmor.score))
+                Armor bagArmor = (Armor)product;
+                if ((curArmor.isWeapon == bagArmor.isWeapon) &&
+                    (bagArmor.score > curArmor.score))
                 {
                     return true;
                 }

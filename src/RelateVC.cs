@@ -18,18 +18,18 @@ public class RelateVC : MonoBehaviour
             RelateItem item = Singleton<DataManager>.Shared.RelateById(key);
             ShowItem showItem = new ShowItem();
             showItem.name = item.name;
-            int num = relates[key].Count;
-            showItem.num = string.Format("队伍：{0}", num);
+            int count = relates[key].Count;
+            showItem.num = string.Format("队伍：{0}", count);
             string request = "要求：";
-            int given = 0;
-            // given is the level passed to CreateSkill. When it is 0, no skill text is made and
-            // desc stays "".
-            request += Singleton<DataManager>.Shared.GetRelateRequest(item, num, out given) + " ";
+            int skillLevel = 0;
+            // skillLevel is the level passed to CreateSkill. When it is 0, no skill text is made
+            // and desc stays "".
+            request += Singleton<DataManager>.Shared.GetRelateRequest(item, count, out skillLevel) + " ";
             showItem.request = request;
-            if (given > 0)
+            if (skillLevel > 0)
             {
-                Skill skillGiven = Singleton<DataManager>.Shared.CreateSkill(item.skill, given);
-                showItem.desc = skillGiven.Desc();
+                Skill skill = Singleton<DataManager>.Shared.CreateSkill(item.skill, skillLevel);
+                showItem.desc = skill.Desc();
             }
             showItems.Add(showItem);
         }

@@ -13,16 +13,16 @@ internal class RenBuff : Buff
 
     public override string Desc()
     {
-        var explandStr = "增加";
+        var desc = "增加";
         if (hpPer > 0)
         {
-            explandStr += String.Format("【{0}%生命值】", hpPer);
+            desc += String.Format("【{0}%生命值】", hpPer);
         }
         if (apPer > 0)
         {
-            explandStr += String.Format("【{0}%攻击力】", apPer);
+            desc += String.Format("【{0}%攻击力】", apPer);
         }
-        return explandStr;
+        return desc;
     }
 
     public override string GetEffectId()

@@ -25,11 +25,11 @@ internal class RewardVC : MonoBehaviour
 
         // The panel is placed under the container returned by AlertsVC.Create, not directly under
         // parent.
-        RewardVC alertVC = TransformUtil.BuildPrefab(AlertsVC.Create(parent), "Prefab/RewardPanel", false).GetComponent<RewardVC>();
-        alertVC.title = title;
-        alertVC.msg = msg;
-        alertVC.okDelegate = okDelegate;
-        return alertVC;
+        RewardVC rewardVC = TransformUtil.BuildPrefab(AlertsVC.Create(parent), "Prefab/RewardPanel", false).GetComponent<RewardVC>();
+        rewardVC.title = title;
+        rewardVC.msg = msg;
+        rewardVC.okDelegate = okDelegate;
+        return rewardVC;
     }
 
     /// <summary>
@@ -49,11 +49,11 @@ internal class RewardVC : MonoBehaviour
         // Resources/Audio.
         if (audioName != null && audioName != "")
         {
-            AudioSource bgMusic = GetComponent<AudioSource>();
-            bgMusic.clip = Resources.Load<AudioClip>("Audio/" + audioName);
+            AudioSource audioSource = GetComponent<AudioSource>();
+            audioSource.clip = Resources.Load<AudioClip>("Audio/" + audioName);
             if (GameData.Shared.isPlaySound)
             {
-                bgMusic.Play();
+                audioSource.Play();
             }
         }
         transform.Find("Title/Text").GetComponent<Text>().text = title;

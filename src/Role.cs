@@ -114,32 +114,32 @@ public class Role
 
     public Role Clone()
     {
-        Role obj = (Role)MemberwiseClone();
-        obj.id = Guid.NewGuid().ToString("N");
+        Role clone = (Role)MemberwiseClone();
+        clone.id = Guid.NewGuid().ToString("N");
         if (talentSkill != null)
         {
-            obj.talentSkill = talentSkill.Clone();
+            clone.talentSkill = talentSkill.Clone();
         }
         if (specialSkill != null)
         {
-            obj.specialSkill = specialSkill.Clone();
+            clone.specialSkill = specialSkill.Clone();
         }
         if (weapon != null)
         {
-            obj.weapon = weapon.Clone() as Armor;
+            clone.weapon = weapon.Clone() as Armor;
         }
         if (armor != null)
         {
-            obj.armor = armor.Clone() as Armor;
+            clone.armor = armor.Clone() as Armor;
         }
-        obj.relates = new Dictionary<string, string>(relates);
-        obj.relateSkills = new List<Skill>();
+        clone.relates = new Dictionary<string, string>(relates);
+        clone.relateSkills = new List<Skill>();
         foreach (Skill relateSkill in relateSkills)
         {
-            obj.relateSkills.Add(relateSkill.Clone());
+            clone.relateSkills.Add(relateSkill.Clone());
         }
-        obj.buffs = new List<Buff>();
-        return obj;
+        clone.buffs = new List<Buff>();
+        return clone;
     }
 
     public int Realm
@@ -175,13 +175,13 @@ public class Role
 
     public int TotalRealmExp()
     {
-        int num = RealmExp;
+        int total = RealmExp;
         for (int i = 0; i < Realm; i++)
         {
-            num += (int)(1000.0 * Math.Pow(2.0, i - 1));
+            total += (int)(1000.0 * Math.Pow(2.0, i - 1));
         }
-        num += CoinByWorth() / 100 * 50 / 100;
-        return (num <= 0) ? 1 : num;
+        total += CoinByWorth() / 100 * 50 / 100;
+        return (total <= 0) ? 1 : total;
     }
 
     public int Hp
@@ -304,31 +304,31 @@ public class Role
 
     public int GetTotalHpMax(bool withBuff = true)
     {
-        int num = (int)(HpMax * AttRateByRealm());
+        int total = (int)(HpMax * AttRateByRealm());
         if (weapon != null)
         {
-            num += weapon.Hp;
+            total += weapon.Hp;
         }
         if (armor != null)
         {
-            num += armor.Hp;
+            total += armor.Hp;
         }
         if (withBuff)
         {
-            int num2 = 0;
-            int num3 = 0;
+            int buffHp = 0;
+            int buffHpPer = 0;
             foreach (Buff buff in buffs)
             {
                 if (buff.isActive)
                 {
-                    num2 += buff.hp * buff.layerNum;
-                    num3 += buff.hpPer * buff.layerNum;
+                    buffHp += buff.hp * buff.layerNum;
+                    buffHpPer += buff.hpPer * buff.layerNum;
                 }
             }
-            num += num2;
-            num += num * num3 / 100;
+            total += buffHp;
+            total += total * buffHpPer / 100;
         }
-        return num;
+        return total;
     }
 
     public int GetTotalApAdd()
@@ -338,38 +338,38 @@ public class Role
 
     public int GetTotalAp()
     {
-        int num = (int)(Ap * AttRateByRealm());
+        int total = (int)(Ap * AttRateByRealm());
         if (weapon != null)
         {
-            num += weapon.Ap;
+            total += weapon.Ap;
         }
         if (armor != null)
         {
-            num += armor.Ap;
+            total += armor.Ap;
         }
-        int num2 = 0;
-        int num3 = 0;
+        int buffAp = 0;
+        int buffApPer = 0;
         foreach (Buff buff in buffs)
         {
             if (buff.isActive)
             {
-                num2 += buff.ap * buff.layerNum;
-                num3 += buff.apPer * buff.layerNum;
+                buffAp += buff.ap * buff.layerNum;
+                buffApPer += buff.apPer * buff.layerNum;
             }
         }
-        num += num2;
-        num += num * num3 / 100;
-        return num;
+        total += buffAp;
+        total += total * buffApPer / 100;
+        return total;
     }
 
     public string GetHpText()
     {
         int totalHpMax = GetTotalHpMax();
-        int num = (int)(HpMax * AttRateByRealm());
+        int baseHpMax = (int)(HpMax * AttRateByRealm());
         string text = totalHpMax.ToString();
-        if (totalHpMax > num)
+        if (totalHpMax > baseHpMax)
         {
-            text += string.Format("({0})", totalHpMax - num);
+            text += string.Format("({0})", totalHpMax - baseHpMax);
         }
         return text;
     }
@@ -377,11 +377,11 @@ public class Role
     public string GetApText()
     {
         int totalAp = GetTotalAp();
-        int num = (int)(Ap * AttRateByRealm());
+        int baseAp = (int)(Ap * AttRateByRealm());
         string text = totalAp.ToString();
-        if (totalAp > num)
+        if (totalAp > baseAp)
         {
-            text += string.Format("({0})", totalAp - num);
+            text += string.Format("({0})", totalAp - baseAp);
         }
         return text;
     }
@@ -416,10 +416,10 @@ public class Role
         {
             for (int j = 0; j < armor.skills.Count; j++)
             {
-                Skill skill2 = armor.skills[j];
+                Skill skill = armor.skills[j];
                 if (armor.isSkillActive(j))
                 {
-                    skill2.Action(actionTime, this, battle, target);
+                    skill.Action(actionTime, this, battle, target);
                 }
             }
         }
@@ -446,31 +446,31 @@ public class Role
 
     public void AddBuff(Buff newBuff)
     {
-        Buff buff = null;
-        for (int num = buffs.Count - 1; num >= 0; num--)
+        Buff existing = null;
+        for (int i = buffs.Count - 1; i >= 0; i--)
         {
-            if (!buffs[num].isActive)
+            if (!buffs[i].isActive)
             {
-                buffs.RemoveAt(num);
+                buffs.RemoveAt(i);
             }
         }
-        foreach (Buff buff2 in buffs)
+        foreach (Buff buff in buffs)
         {
-            if (buff2.GetType() == newBuff.GetType())
+            if (buff.GetType() == newBuff.GetType())
             {
-                buff = buff2;
+                existing = buff;
                 break;
             }
         }
-        if (buff != null)
+        if (existing != null)
         {
-            switch (buff.type)
+            switch (existing.type)
             {
                 case Buff.AddType.Overlap:
-                    buff.layerNum++;
+                    existing.layerNum++;
                     break;
                 case Buff.AddType.Update:
-                    buffs.Remove(buff);
+                    buffs.Remove(existing);
                     buffs.Add(newBuff);
                     break;
                 case Buff.AddType.Multiple:
@@ -487,9 +487,9 @@ public class Role
 
     public void RemoveBuff(Type type)
     {
-        for (int num = buffs.Count - 1; num >= 0; num--)
+        for (int i = buffs.Count - 1; i >= 0; i--)
         {
-            Buff buff = buffs[num];
+            Buff buff = buffs[i];
             if (buff.GetType() == type)
             {
                 buffs.Remove(buff);
@@ -519,11 +519,11 @@ public class Role
 
     public int Power()
     {
-        int num = GetTotalHpMax() + GetTotalAp() * 3;
-        int num2 = 100;
+        int basePower = GetTotalHpMax() + GetTotalAp() * 3;
+        int skillPercent = 100;
         if (talentSkill != null)
         {
-            num2 += talentSkill.Score() / 3;
+            skillPercent += talentSkill.Score() / 3;
         }
         if (weapon != null)
         {
@@ -532,7 +532,7 @@ public class Role
                 Skill skill = weapon.skills[i];
                 if (weapon.isSkillActive(i))
                 {
-                    num2 += skill.Score() / 3;
+                    skillPercent += skill.Score() / 3;
                 }
             }
         }
@@ -540,14 +540,14 @@ public class Role
         {
             for (int j = 0; j < armor.skills.Count; j++)
             {
-                Skill skill2 = armor.skills[j];
+                Skill skill = armor.skills[j];
                 if (armor.isSkillActive(j))
                 {
-                    num2 += skill2.Score() / 3;
+                    skillPercent += skill.Score() / 3;
                 }
             }
         }
-        return num * num2 / 100;
+        return basePower * skillPercent / 100;
     }
 
     public int PowerWithoutArmor()
@@ -562,14 +562,14 @@ public class Role
 
     public void UpdateQuality()
     {
-        quality = (Score() - 1 - 60) / 60;
-        if (quality < 0)
+        quality = (Score() - 1 - ScorePerQuality) / ScorePerQuality;
+        if (quality < GameData.Quality_Common)
         {
-            quality = 0;
+            quality = GameData.Quality_Common;
         }
-        else if (quality > 6)
+        else if (quality > GameData.Quality_God)
         {
-            quality = 6;
+            quality = GameData.Quality_God;
         }
     }
 
@@ -580,32 +580,32 @@ public class Role
 
     public void FetchExp(int exp, FetchDelegate fetchDelegate)
     {
-        bool flag = false;
-        bool flag2 = false;
-        string empty = string.Empty;
+        bool isUpgrade = false;
+        bool fetched = false;
+        string message = string.Empty;
         string msg = string.Empty;
         if (!canFetchExp(out msg))
         {
-            empty += msg;
+            message += msg;
         }
         else
         {
-            flag2 = true;
+            fetched = true;
             Exp += exp;
-            int num = GetExpMax();
-            while (Exp >= num)
+            int expMax = GetExpMax();
+            while (Exp >= expMax)
             {
-                Exp -= num;
-                flag = true;
+                Exp -= expMax;
+                isUpgrade = true;
                 string text = string.Format("{0} 等级{1} 生命值{2} 攻击力{3} \n", name, level, HpMax, Ap);
                 UpgradeTo(level + 1);
                 text += string.Format("-> 等级{0} 生命值{1} 攻击力{2}\n", level, HpMax, Ap);
-                empty += text;
+                message += text;
                 if (level >= GameData.LevelLimit)
                 {
-                    empty += string.Format("由于当前世界灵气限制，人物最高等级不能突破{0}级，各位同修请共同努力，开启更多仙界之门吧！（后续版本开放，敬请期待）\n", GameData.LevelLimit);
+                    message += string.Format("由于当前世界灵气限制，人物最高等级不能突破{0}级，各位同修请共同努力，开启更多仙界之门吧！（后续版本开放，敬请期待）\n", GameData.LevelLimit);
                 }
-                num = GetExpMax();
+                expMax = GetExpMax();
                 Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.PlaySound, "Upgrade");
                 if (this is Hero)
                 {
@@ -614,12 +614,11 @@ public class Role
                     {
                         hero.Energy = GameData.Shared.vip.cur.energyMax;
                     }
-                    int[] recruitLimit = GameData.RecruitLimit;
-                    foreach (int num2 in recruitLimit)
+                    foreach (int recruitLevel in GameData.RecruitLimit)
                     {
-                        if (hero.level == num2)
+                        if (hero.level == recruitLevel)
                         {
-                            empty = empty + "恭喜" + StringUtil.ColorStr(name, Color.green) + "升到" + StringUtil.ColorStr(hero.level + "", Color.green) + "级，可上阵新队友了，快去" + StringUtil.ColorStr(CityModel.PlaceNameById("Tavern", null), Color.green) + "招募吧。\n";
+                            message = message + "恭喜" + StringUtil.ColorStr(name, Color.green) + "升到" + StringUtil.ColorStr(hero.level + "", Color.green) + "级，可上阵新队友了，快去" + StringUtil.ColorStr(CityModel.PlaceNameById("Tavern", null), Color.green) + "招募吧。\n";
                             break;
                         }
                     }
@@ -630,13 +629,13 @@ public class Role
                     continue;
                 }
                 Exp = 0;
-                empty += msg;
+                message += msg;
                 break;
             }
         }
         if (fetchDelegate != null)
         {
-            fetchDelegate(flag, flag2, empty);
+            fetchDelegate(isUpgrade, fetched, message);
         }
     }
 
@@ -676,10 +675,10 @@ public class Role
 
     public bool UpgradeScoreTo(int newScore)
     {
-        int hpAdd = newScore * HpAdd / (HpAdd + ApAdd * 3) / 2;
-        int apAdd = newScore * ApAdd / (HpAdd + ApAdd * 3) / 2;
-        HpAdd = hpAdd;
-        ApAdd = apAdd;
+        int newHpAdd = newScore * HpAdd / (HpAdd + ApAdd * 3) / 2;
+        int newApAdd = newScore * ApAdd / (HpAdd + ApAdd * 3) / 2;
+        HpAdd = newHpAdd;
+        ApAdd = newApAdd;
         if (Score() < newScore)
         {
             HpAdd += (newScore - Score()) / 2;
@@ -719,13 +718,11 @@ public class Role
 
     public float AttRateByRealm()
     {
-        return (float)Math.Pow(1.2000000476837158, Realm);
+        return (float)Math.Pow(AttUpPerRealm, Realm);
     }
 
     public int CoinByWorth()
     {
-        int num = (int)(Mathf.Pow(3f, Score() / 60f - 2f) * 3000f);
-        int num2 = 0;
-        return num + num2;
+        return (int)(Mathf.Pow(3f, Score() / 60f - 2f) * 3000f);
     }
 }
