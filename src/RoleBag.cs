@@ -22,22 +22,22 @@ public class RoleBag
     public void Sort()
     {
         roles.Sort(delegate (Role left, Role right) {
-            int num = 0;
-            bool flag = right.weapon != null || right.armor != null;
-            num = flag.CompareTo(left.weapon != null || left.armor != null);
-            if (num == 0)
+            int result = 0;
+            bool rightHasGear = right.weapon != null || right.armor != null;
+            result = rightHasGear.CompareTo(left.weapon != null || left.armor != null);
+            if (result == 0)
             {
-                num = right.Realm.CompareTo(left.Realm);
-                if (num == 0)
+                result = right.Realm.CompareTo(left.Realm);
+                if (result == 0)
                 {
-                    num = right.Score().CompareTo(left.Score());
-                    if (num == 0)
+                    result = right.Score().CompareTo(left.Score());
+                    if (result == 0)
                     {
-                        num = right.level.CompareTo(left.level);
+                        result = right.level.CompareTo(left.level);
                     }
                 }
             }
-            return num;
+            return result;
         });
     }
 }

@@ -25,14 +25,14 @@ class RoleBagVC: MonoBehaviour {
   }
 
   void RefreshFormation() {
-    // Assumes the hero is always in the team, so num is at least 1 and RecruitLimit[num - 1] stays
-    // in range. A full team of 6 skips the lookup entirely.
-    int num = GameData.Shared.GetTeamateNum();
+    // Assumes the hero is always in the team, so teamCount is at least 1 and
+    // RecruitLimit[teamCount - 1] stays in range. A full team of 6 skips the lookup entirely.
+    int teamCount = GameData.Shared.GetTeamateNum();
     // limitLevel stays 0 when the team is full, so the level check in the drop handler never
     // blocks a swap onto an occupied slot.
     var limitLevel = 0;
-    if (num < 6) {
-      limitLevel = GameData.RecruitLimit[num - 1];
+    if (teamCount < GameData.TeamMax) {
+      limitLevel = GameData.RecruitLimit[teamCount - 1];
       if (GameData.Shared.hero.level < limitLevel) {
         transform.Find("Limit").GetComponent<Text>().text = string.Format("主角达到<color=#00ff00ff>{0}级</color>可上阵新队友", limitLevel);
       } else {
@@ -60,20 +60,20 @@ class RoleBagVC: MonoBehaviour {
       };
       node.GetComponent<Droper>().dropDelegate = delegate (GameObject sender, object[] datas) {
         if (sender.name == "TeamImage") {
-          int i2 = (int)datas[0];
-          Role role2 = (Role)datas[1];
+          int fromIndex = (int)datas[0];
+          Role fromRole = (Role)datas[1];
           // Swapping two team slots. Dropping a slot on itself, or two empty slots on each other,
           // does nothing.
-          if (role2 != role) {
-            GameData.Shared.teams[i2] = role;
-            GameData.Shared.teams[index] = role2;
+          if (fromRole != role) {
+            GameData.Shared.teams[fromIndex] = role;
+            GameData.Shared.teams[index] = fromRole;
             // Rebuilt through AsyncTaskUtil rather than directly, because this handler runs inside
             // a node that Clear() is about to destroy.
             AsyncTaskUtil.Run(this, RefreshFormation);
           }
         } else if (sender.name == "RoleImage") {
-          int k = (int)datas[0];
-          Role role3 = (Role)datas[1];
+          int bagIndex = (int)datas[0];
+          Role benchRole = (Role)datas[1];
           if (role == GameData.Shared.hero) {
             ToastUtil.Show(transform, "主角本身不能下阵!");
             return;
@@ -84,14 +84,14 @@ class RoleBagVC: MonoBehaviour {
             ToastUtil.Show(transform, string.Format("主角达到<color=#00ff00ff>{0}级</color>可上阵新队友", limitLevel));
             return;
           }
-          GameData.Shared.teams[index] = role3;
+          GameData.Shared.teams[index] = benchRole;
           AsyncTaskUtil.Run(this, RefreshFormation);
           Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshPower);
           // The bench role leaves the bag first, then the displaced team member is reinserted at
-          // the bench index k it was dragged from.
-          GameData.Shared.hero.roleBag.roles.Remove(role3);
+          // bagIndex, the bench index it was dragged from.
+          GameData.Shared.hero.roleBag.roles.Remove(benchRole);
           if (role != null) {
-            GameData.Shared.hero.roleBag.Add(role, k);
+            GameData.Shared.hero.roleBag.Add(role, bagIndex);
           }
           AsyncTaskUtil.Run(this, RefreshList);
         }
@@ -117,12 +117,12 @@ class RoleBagVC: MonoBehaviour {
         }
       } else {
         node.Find("Name").GetComponent<Text>().text = string.Format("{0} Lv{1}", role.name, role.level);
-        string str = "";
+        string relatesText = "";
         foreach (string item in role.relates.Values) {
           RelateItem relateItem = Singleton<DataManager>.Shared.RelateById(item);
-          str = str + relateItem.name + "\n";
+          relatesText = relatesText + relateItem.name + "\n";
         }
-        node.Find("Relate").GetComponent<Text>().text = str;
+        node.Find("Relate").GetComponent<Text>().text = relatesText;
         // Realm 0 shows nothing. Higher values index RealmTexts directly.
         node.Find("Realm").GetComponent<Text>().text = ((role.Realm > 0) ? GameData.RealmTexts[role.Realm] : "");
         node.Find("HP").GetComponent<Text>().text = "生命值：" + role.GetHpText();
@@ -150,8 +150,8 @@ class RoleBagVC: MonoBehaviour {
       RelateItem relateMsg = Singleton<DataManager>.Shared.RelateById(key);
       var count = relates[key].Count;
       txt += string.Format("{0}({1})", relateMsg.name, count);
-      var index = 0;
-      txt += Singleton<DataManager>.Shared.GetRelateRequest(relateMsg, count, out index) + " ";
+      var relateLevel = 0;
+      txt += Singleton<DataManager>.Shared.GetRelateRequest(relateMsg, count, out relateLevel) + " ";
     }
     transform.Find("RelateDesc/Text").GetComponent<Text>().text = txt;
     // The panel button survives refreshes, so old listeners are cleared first or each refresh
@@ -170,7 +170,7 @@ class RoleBagVC: MonoBehaviour {
     Transform list = transform.Find("List");
     // One handler shared by the list background and every bench node, so dropping anywhere on the
     // bench benches a team member.
-    Droper.DropDelegate delegate3 = delegate (GameObject sender, object[] datas) {
+    Droper.DropDelegate benchDrop = delegate (GameObject sender, object[] datas) {
       if (sender.name == "TeamImage") {
         int i = (int)datas[0];
         Role role = (Role)datas[1];
@@ -189,7 +189,7 @@ class RoleBagVC: MonoBehaviour {
         }
       }
     };
-    list.GetComponent<Droper>().dropDelegate = delegate3;
+    list.GetComponent<Droper>().dropDelegate = benchDrop;
     Transform content = list.Find("Content");
     content.GetComponent<AutoListVC>().Clear();
     for (int i = 0; i < bag.roles.Count; i++) {
@@ -200,15 +200,15 @@ class RoleBagVC: MonoBehaviour {
       if (role != null) {
         Transform node = content.GetComponent<AutoListVC>().BuildNode();
         node.name = "RoleNode";
-        node.GetComponent<Droper>().dropDelegate = delegate3;
+        node.GetComponent<Droper>().dropDelegate = benchDrop;
         node.GetComponent<Image>().color = GameData.QualityColors[role.quality];
         node.Find("Name").GetComponent<Text>().text = string.Format("{0} Lv{1}", role.name, role.level);
-        string str = "";
+        string relatesText = "";
         foreach (string item in role.relates.Values) {
           RelateItem relateItem = Singleton<DataManager>.Shared.RelateById(item);
-          str = str + relateItem.name + "\n";
+          relatesText = relatesText + relateItem.name + "\n";
         }
-        node.Find("Relate").GetComponent<Text>().text = str;
+        node.Find("Relate").GetComponent<Text>().text = relatesText;
         node.Find("Realm").GetComponent<Text>().text = ((role.Realm > 0) ? GameData.RealmTexts[role.Realm] : "");
         node.Find("HP").GetComponent<Text>().text = "生命值：" + role.GetHpText();
         node.Find("AP").GetComponent<Text>().text = "攻击力：" + role.GetApText();

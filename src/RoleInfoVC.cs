@@ -255,7 +255,7 @@ class RoleInfoVC: MonoBehaviour
                         if (action == ProductInfoVC.Action.Replace) {
                             BagVC bag = TransformUtil.BuildPrefab(transform.root, "Prefab/BagPanel").GetComponent<BagVC>();
                             bag.setActionProduct(oldPro);
-                            bag.Init(isWeapon? BagFilterVC.Filter.Weapon : BagFilterVC.Filter.Armor, ProductInfoVC.Action.Replace, delegate(ProductInfoVC.Action action2, Product newPro) {
+                            bag.Init(isWeapon? BagFilterVC.Filter.Weapon : BagFilterVC.Filter.Armor, ProductInfoVC.Action.Replace, delegate(ProductInfoVC.Action bagAction, Product newPro) {
                                 // Swap order: take one of the new item out of the bag, put the old
                                 // item back, then assign. Each step keeps the item in exactly one
                                 // place.

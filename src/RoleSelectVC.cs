@@ -6,7 +6,7 @@ using static WantedModel.QuestItem;
 // 选择已转职角色弹窗
 public class RoleSelectVC : MonoBehaviour
 {
-    private List<RequestItem> requets;
+    private List<RequestItem> requests;
     private HashSet<Role> selects = new HashSet<Role>();
 
     // 已占用的队员
@@ -23,13 +23,13 @@ public class RoleSelectVC : MonoBehaviour
         AddAction();
     }
 
-    public static void Create(Transform parent, string title, List<RequestItem> requets, HashSet<string> usedRoles, ResultDelegate resultDelegate)
+    public static void Create(Transform parent, string title, List<RequestItem> requests, HashSet<string> usedRoles, ResultDelegate resultDelegate)
     {
-        RoleSelectVC alertVC = TransformUtil.BuildPrefab(parent, "Prefab/RoleSelectPanel", true).GetComponent<RoleSelectVC>();
-        alertVC.title = title;
-        alertVC.requets = requets;
-        alertVC.usedRoles = usedRoles;
-        alertVC.resultDelegate = resultDelegate;
+        RoleSelectVC roleSelectVC = TransformUtil.BuildPrefab(parent, "Prefab/RoleSelectPanel", true).GetComponent<RoleSelectVC>();
+        roleSelectVC.title = title;
+        roleSelectVC.requests = requests;
+        roleSelectVC.usedRoles = usedRoles;
+        roleSelectVC.resultDelegate = resultDelegate;
     }
 
     private void RefreshView()
@@ -47,7 +47,7 @@ public class RoleSelectVC : MonoBehaviour
             if (item != null && !usedRoles.Contains(item.id))
             {
                 bool found = false;
-                foreach (RequestItem request in requets)
+                foreach (RequestItem request in requests)
                 {
                     // A role is listed if it meets any one of the requests: its quality is at
                     // least the request's quality and it has that request's relate.
@@ -71,7 +71,7 @@ public class RoleSelectVC : MonoBehaviour
             if (item != null && !usedRoles.Contains(item.id))
             {
                 bool found = false;
-                foreach (RequestItem request in requets)
+                foreach (RequestItem request in requests)
                 {
                     if (item.quality >= request.quality && item.relates.ContainsValue(request.relateId))
                     {
@@ -110,7 +110,7 @@ public class RoleSelectVC : MonoBehaviour
             if (isOn)
             {
                 // The number of selections is capped at the number of requests.
-                if (selects.Count >= requets.Count)
+                if (selects.Count >= requests.Count)
                 {
                     ToastUtil.Show(transform, "派遣伙伴数量已满");
                     // Switching the toggle back off calls this handler again with isOn false. That
@@ -142,7 +142,7 @@ public class RoleSelectVC : MonoBehaviour
         // Each selected role is counted for at most one request. Requests are filled in list
         // order, and each takes the first unused role that qualifies.
         HashSet<Role> checks = new HashSet<Role>();
-        foreach (RequestItem request in requets)
+        foreach (RequestItem request in requests)
         {
             Transform node = autoList.BuildNode();
             RelateItem relate = Singleton<DataManager>.Shared.RelateById(request.relateId);
@@ -159,13 +159,13 @@ public class RoleSelectVC : MonoBehaviour
             }
         }
         // The button is green only when every request has a matching role; otherwise it is grey.
-        transform.Find("Ok").GetComponent<Image>().color = checks.Count == requets.Count ? ColorUtil.HexToColor("#82B72B") : Color.grey;
+        transform.Find("Ok").GetComponent<Image>().color = checks.Count == requests.Count ? ColorUtil.HexToColor("#82B72B") : Color.grey;
         // This view is rebuilt on every change of selection. Clearing the listeners keeps exactly
         // one Ok handler, which holds the current checks set.
         transform.Find("Ok").GetComponent<Button>().onClick.RemoveAllListeners();
         transform.Find("Ok").GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            if (checks.Count == requets.Count)
+            if (checks.Count == requests.Count)
             {
                 resultDelegate?.Invoke(true, selects);
                 Destroy(gameObject);

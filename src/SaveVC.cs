@@ -27,14 +27,14 @@ public class SaveVC : MonoBehaviour
         string savePath = Application.persistentDataPath + "/Save";
         if (Directory.Exists(savePath))
         {
-            DirectoryInfo direction = new DirectoryInfo(savePath);
-            List<DirectoryInfo> dutils = new List<DirectoryInfo>(direction.GetDirectories());
+            DirectoryInfo saveDir = new DirectoryInfo(savePath);
+            List<DirectoryInfo> saveDirs = new List<DirectoryInfo>(saveDir.GetDirectories());
             // Sorted by folder write time, newest first.
-            dutils.Sort(new System.Comparison<DirectoryInfo>((left, right) =>
+            saveDirs.Sort(new System.Comparison<DirectoryInfo>((left, right) =>
             {
                 return right.LastWriteTime.CompareTo(left.LastWriteTime);
             }));
-            foreach (DirectoryInfo di in dutils)
+            foreach (DirectoryInfo di in saveDirs)
             {
                 // Substring(8) assumes folder names are at least eight characters long; a shorter
                 // name throws here.
@@ -71,11 +71,11 @@ public class SaveVC : MonoBehaviour
             {
                 // One fetch per save; rows are added as replies arrive, so the final order can
                 // differ from the sorted order.
-                OnlineModel.FetchGameData(data.hero.id, delegate (Exception ex2, Parse.ParseObject pObj)
+                OnlineModel.FetchGameData(data.hero.id, delegate (Exception fetchEx, Parse.ParseObject pObj)
                 {
-                    if (ex2 != null)
+                    if (fetchEx != null)
                     {
-                        AlertUtil.Show(transform, "错误", "如未加载出已有角色，请重新打开此界面进行尝试！" + ex2.Message);
+                        AlertUtil.Show(transform, "错误", "如未加载出已有角色，请重新打开此界面进行尝试！" + fetchEx.Message);
                         return;
                     }
                     string blackReason = "";
@@ -150,9 +150,9 @@ public class SaveVC : MonoBehaviour
                             };
                         });
                     }
-                    catch (Exception tmp)
+                    catch (Exception e)
                     {
-                        LogVC.Log(tmp.Message);
+                        LogVC.Log(e.Message);
                     }
                 });
             }

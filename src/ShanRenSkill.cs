@@ -36,7 +36,7 @@ public class ShanRenSkill : NuJiSkill {
             owner.Mp = 0;
             foreach (var enemy in battle.GetConeEnemys(owner))
             {
-                var value = (int)(owner.GetTotalAp() * damagePer[level - 1] / 100);
+                var value = owner.GetTotalAp() * damagePer[level - 1] / 100;
                 if (enemy.GetActiveBuff(typeof(LiuXueBuff)) != null)
                 {
                     // Bleeding targets take double damage before the new bleed is made from the

@@ -6,14 +6,14 @@ class TavernVC : MonoBehaviour
 {
     public CityModel city;
 
-    TavenSale tavenSale;
+    TavenSale tavernSale;
     TavernRecruit2 tavernRecruit;
 
     public string tabId;
 
     void Start()
     {
-        tavenSale = new TavenSale(this, city);
+        tavernSale = new TavenSale(this, city);
         tavernRecruit = new TavernRecruit2(this, city);
 
         if (tabId?.Length > 0)
@@ -89,9 +89,9 @@ class TavenSale
 
     void RefreshSale()
     {
-        RefreshVC refesh = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
-        refesh.RefreshView(city.tavern.sale.refreshDate);
-        refesh.AddWatchAd(() =>
+        RefreshVC refreshVC = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
+        refreshVC.RefreshView(city.tavern.sale.refreshDate);
+        refreshVC.AddWatchAd(() =>
         {
             city.tavern.sale.Refresh();
             RefreshSale();
@@ -117,9 +117,9 @@ class TavenSale
                     product.Num--;
                     RefreshSale();
 
-                    Product getProduct = product.Clone();
-                    getProduct.Num = 1;
-                    GameData.Shared.hero.bag.Add(getProduct);
+                    Product boughtProduct = product.Clone();
+                    boughtProduct.Num = 1;
+                    GameData.Shared.hero.bag.Add(boughtProduct);
                 }
                 else
                 {
@@ -139,7 +139,7 @@ class TavenSale
         {
             if (targetAction == ProductInfoVC.Action.Sale)
             {
-                bool isFind = false;
+                bool found = false;
                 // Products with an empty id never merge with a stack and are always added as a new
                 // entry.
                 if (saleProduct.id != "")
@@ -151,13 +151,13 @@ class TavenSale
                         if (saleProduct.isSameAndCost(p))
                         {
                             p.Num += saleProduct.Num;
-                            isFind = true;
+                            found = true;
                             break;
                         }
                     }
                 }
 
-                if (!isFind)
+                if (!found)
                 {
                     Product p = saleProduct.Clone();
                     city.tavern.sale.products.Add(p);
@@ -192,9 +192,9 @@ class TavernRecruit
 
     public void RefreshRecruit()
     {
-        RefreshVC refesh = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
-        refesh.RefreshView(city.tavern.recruit.refreshDate);
-        refesh.AddAction(city.tavern.recruit.costId, city.tavern.recruit.costNum, () =>
+        RefreshVC refreshVC = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
+        refreshVC.RefreshView(city.tavern.recruit.refreshDate);
+        refreshVC.AddAction(city.tavern.recruit.costId, city.tavern.recruit.costNum, () =>
         {
             city.tavern.recruit.Refresh();
             RefreshRecruit();
@@ -340,12 +340,12 @@ class TavernRecruit2
     }
 
 
-    void Init(Transform trans, bool isHigh, int requsetNum)
+    void Init(Transform trans, bool isHigh, int requestNum)
     {
         // Ten at once costs 28/30 of the full price: low 300 becomes 280, high 3000 becomes 2800.
         int costPerNum = isHigh ? 300 : 30;//每份成本
         int costTotalNum = costPerNum;//消耗成本
-        if (requsetNum == 10) costTotalNum = (costPerNum * requsetNum) * 28 / 30;
+        if (requestNum == 10) costTotalNum = (costPerNum * requestNum) * 28 / 30;
 
         trans.Find("Cost").GetComponent<CostVC>().Init("Gold", costTotalNum);
 
@@ -354,7 +354,7 @@ class TavernRecruit2
         // redraw.
         int curNum = GameData.Shared.hero.bag.GetNum(productId);
         Product product = Singleton<DataManager>.Shared.CreateProduct(productId); ;
-        trans.Find("Use/Name").GetComponent<Text>().text = string.Format("{0}({1}/{2})", product.name, GameData.Shared.hero.bag.GetNum(productId), requsetNum);
+        trans.Find("Use/Name").GetComponent<Text>().text = string.Format("{0}({1}/{2})", product.name, GameData.Shared.hero.bag.GetNum(productId), requestNum);
 
         // Init runs again on every redraw, so the old listeners are removed first to stop one
         // click from recruiting several times.
@@ -365,29 +365,29 @@ class TavernRecruit2
             // The party size is checked only once per click, even for ten recruits.
             if (GameData.Shared.hero.roleBag.CheckSize())
             {
-                if (curNum >= requsetNum)
+                if (curNum >= requestNum)
                 {
-                    GameData.Shared.hero.bag.Remove(product, requsetNum);
-                    Recruit(isHigh, requsetNum);
+                    GameData.Shared.hero.bag.Remove(product, requestNum);
+                    Recruit(isHigh, requestNum);
                 }
                 else
                 {
                     // Only the missing items are charged at the full unit price: holding 3 of 10
                     // low items costs 7 × 30 = 210. The ten-item discount applies only when none
                     // are held, giving 280.
-                    int costNum = (requsetNum - curNum) * costPerNum;
+                    int costNum = (requestNum - curNum) * costPerNum;
                     if (curNum == 0)
                     {
                         costNum = costTotalNum;
                     }
-                    string title = isHigh ? requsetNum == 1 ? "举办小型酒会" : "举办大型酒会" : requsetNum == 1 ? "举办小型茶会" : "举办大型茶会";
-                    AlertUtil.Show(transform, title, string.Format("【{0}】不足，是否花费【水晶x{1}】购买【{2}份】并举办？", product.name, costNum, requsetNum - curNum)).okDelegate = () =>
+                    string title = isHigh ? requestNum == 1 ? "举办小型酒会" : "举办大型酒会" : requestNum == 1 ? "举办小型茶会" : "举办大型茶会";
+                    AlertUtil.Show(transform, title, string.Format("【{0}】不足，是否花费【水晶x{1}】购买【{2}份】并举办？", product.name, costNum, requestNum - curNum)).okDelegate = () =>
                     {
                         if (GameData.Shared.hero.Cost("Gold", costNum))
                         {
                             // The items the player does hold are used up along with the gold.
                             GameData.Shared.hero.bag.Remove(product, curNum);
-                            Recruit(isHigh, requsetNum);
+                            Recruit(isHigh, requestNum);
                         }
                         else
                         {
@@ -405,15 +405,15 @@ class TavernRecruit2
 
     void Recruit(bool isHigh, int num)
     {
-        string lowRandTask = "0,27,1,9,2,3,3,1";
-        string highRandTask = "2,27,3,9,4,3,5,1";
-        string task = lowRandTask;
-        if (isHigh) task = highRandTask;
+        string lowQualityWeights = "0,27,1,9,2,3,3,1";
+        string highQualityWeights = "2,27,3,9,4,3,5,1";
+        string qualityWeights = lowQualityWeights;
+        if (isHigh) qualityWeights = highQualityWeights;
         string msg = "";
-        RandomUtil.RandItems(task, num, num, 1, 1, false, (string id, int _) =>
+        RandomUtil.RandItems(qualityWeights, num, num, 1, 1, false, (string id, int _) =>
         {
-            // Each of the num draws yields one quality id from the weighted task string.
-            int rand = int.Parse(id);
+            // Each of the num draws yields one quality id from the weighted quality string.
+            int quality = int.Parse(id);
 
             if (!isHigh)
             {
@@ -421,14 +421,14 @@ class TavernRecruit2
                 // (low) or 5 (high).
                 if (GameData.Shared.lowLuck.FetchOneExp())
                 {
-                    rand = 3;
+                    quality = GameData.Quality_Better;
                 }
             }
             else
             {
                 if (GameData.Shared.highLuck.FetchOneExp())
                 {
-                    rand = 5;
+                    quality = GameData.Quality_Legend;
                 }
             }
 
@@ -436,7 +436,7 @@ class TavernRecruit2
             // level 25 gives 5 to 25, and hero level 12 gives 1 to 12.
             int level = RandomUtil.Rand((GameData.Shared.hero.level <= 20 ? 1 : GameData.Shared.hero.level - 20), GameData.Shared.hero.level);
             // Only quality 5 can become a special role, with a roll under 20 out of 100.
-            if (rand == 5 && RandomUtil.Rand(0, 100) < 20)//稀有
+            if (quality == GameData.Quality_Legend && RandomUtil.Rand(0, 100) < 20)//稀有
             {
                 Role role = Singleton<DataManager>.Shared.RandomSpecialRole(level);
                 GameData.Shared.hero.roleBag.Add(role);
@@ -445,7 +445,7 @@ class TavernRecruit2
             }
             else
             {
-                Role role = Singleton<DataManager>.Shared.RandomRole(rand, level);
+                Role role = Singleton<DataManager>.Shared.RandomRole(quality, level);
                 GameData.Shared.hero.roleBag.Add(role);
                 msg += "恭喜，招募到" + StringUtil.ColorStr(GameData.QualityTexts[role.quality], GameData.QualityColors[role.quality])
                     + "品质伙伴【" + StringUtil.ColorStr(role.name, GameData.QualityColors[role.quality]) + "】\n";

@@ -5,7 +5,7 @@ public class ThreadUtil : Singleton<ThreadUtil>
 {
     private readonly System.Collections.Concurrent.ConcurrentQueue<System.Action>
         queue = new System.Collections.Concurrent.ConcurrentQueue<System.Action>();
-    private System.Action a;
+    private System.Action nextAction;
     /// <summary>
     /// Captured when the instance is built, so Shared must first be used on the main thread.
     /// </summary>
@@ -32,9 +32,9 @@ public class ThreadUtil : Singleton<ThreadUtil>
     {
         while (true)
         {
-            if (!queue.TryDequeue(out a))
+            if (!queue.TryDequeue(out nextAction))
                 return;
-            a();
+            nextAction();
         }
     }
 }
