@@ -13,15 +13,15 @@ public class TongJiSkill : Skill {
         // level 3 (15) with 3 debuffs that is +45, so UpdateValue(145).
         if (actionTime == ActionTime.ACrit || actionTime == ActionTime.BCrit) {
             if (target.canTriggerSkill(owner, true, DamageTarget.Type.Magic)) {
-                int num = 0;
+                int debuffCount = 0;
                 foreach (var item in target.beCaster.buffs) {
                     if (item.isActive && !item.isPositive) {
-                        num++;
+                        debuffCount++;
                     }
                 }
                 // With no debuffs the value is left unchanged.
-                if (num > 0) {
-                    int per = Math.Min(damagePer[(level - 1)] * num, 100);
+                if (debuffCount > 0) {
+                    int per = Math.Min(damagePer[(level - 1)] * debuffCount, 100);
                     target.UpdateValue(100 + per);
                     UnityEngine.Debug.Log(String.Format("{0} 对 {1} 施放技能 {2}", target.caster.name, target.beCaster.name, Title()));
                 }

@@ -12,7 +12,7 @@ public class TowerVC : MonoBehaviour
     Role selectRole = null;
     Armor selectArmor = null;
 
-    Role trailRole;
+    Role trialRole;
 
     /// <summary>
     /// One opponent id per floor, indexed by curStayLayer, so the tower must have no more floors
@@ -56,14 +56,14 @@ public class TowerVC : MonoBehaviour
     public void RefreshView()
     {
         // 当前层级 角色
-        trailRole = Singleton<DataManager>.Shared.CreateRole(RoleDatas[city.tower.curStayLayer], "30 30 30");
+        trialRole = Singleton<DataManager>.Shared.CreateRole(RoleDatas[city.tower.curStayLayer], "30 30 30");
 
         RoleInfoVC roleVC = transform.Find("RoleInfo").GetComponent<RoleInfoVC>();
-        roleVC.Init(transform, trailRole, false, false);
+        roleVC.Init(transform, trialRole, false, false);
         roleVC.RefreshView();
 
         //  名字
-        transform.Find("Name").GetComponent<Text>().text = string.Format("第{0}层：{1}", (city.tower.curStayLayer + 1), trailRole.name);
+        transform.Find("Name").GetComponent<Text>().text = string.Format("第{0}层：{1}", (city.tower.curStayLayer + 1), trialRole.name);
         // 是否通过
         transform.Find("Finish").gameObject.SetActive(city.tower.CurLayer().hadWin);
         // 体力消耗
@@ -71,13 +71,13 @@ public class TowerVC : MonoBehaviour
         // 奖励
         transform.Find("Reward").GetComponent<CostVC>().Init("Gold", GetRewardGold(city.tower.curStayLayer), "");
         // 挑战
-        GameObject go1 = transform.Find("Action").Find("Fight").gameObject;
+        GameObject fightObject = transform.Find("Action").Find("Fight").gameObject;
         // Energy is only checked here; it is charged in the battle callback and only on a win, so
         // a lost fight costs nothing.
-        go1.GetComponent<Button>().onClick.RemoveAllListeners();
-        go1.GetComponent<Button>().onClick.AddListener(delegate ()
+        fightObject.GetComponent<Button>().onClick.RemoveAllListeners();
+        fightObject.GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            int limitLevl = GameData.TrialLimit[0];
+            int limitLevel = GameData.TrialLimit[0];
 
             if (selectRole == null)
             {
@@ -85,7 +85,7 @@ public class TowerVC : MonoBehaviour
                 return;
             }
 
-            if (selectRole.level < limitLevl)
+            if (selectRole.level < limitLevel)
             {
                 AlertUtil.Show(transform, "提示", "角色未达到等级要求，请先提升等级。");
                 return;
@@ -102,14 +102,14 @@ public class TowerVC : MonoBehaviour
         });
 
         // 再次挑战
-        GameObject go2 = transform.Find("Action").Find("ReFight").gameObject;
+        GameObject reFightObject = transform.Find("Action").Find("ReFight").gameObject;
         // Retry reuses the gear saved for this floor, so it is shown only once both a weapon and
         // an armor have been chosen here.
-        go2.SetActive(city.tower.CurLayer().lastWeapon != null && city.tower.CurLayer().lastArmor != null);
-        go2.GetComponent<Button>().onClick.RemoveAllListeners();
-        go2.GetComponent<Button>().onClick.AddListener(delegate ()
+        reFightObject.SetActive(city.tower.CurLayer().lastWeapon != null && city.tower.CurLayer().lastArmor != null);
+        reFightObject.GetComponent<Button>().onClick.RemoveAllListeners();
+        reFightObject.GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            int limitLevl = GameData.TrialLimit[0];
+            int limitLevel = GameData.TrialLimit[0];
 
             if (selectRole == null)
             {
@@ -117,7 +117,7 @@ public class TowerVC : MonoBehaviour
                 return;
             }
 
-            if (selectRole.level < limitLevl)
+            if (selectRole.level < limitLevel)
             {
                 AlertUtil.Show(transform, "提示", "角色未达到等级要求，请先提升等级。");
                 return;
@@ -133,7 +133,7 @@ public class TowerVC : MonoBehaviour
                 copyFriend.weapon.UpgradeTo(30);
                 copyFriend.armor = city.tower.CurLayer().lastArmor.Clone() as Armor;
                 copyFriend.armor.UpgradeTo(30);
-                OpenBattle(copyFriend, trailRole);
+                OpenBattle(copyFriend, trialRole);
             }
             else
             {
@@ -201,9 +201,9 @@ public class TowerVC : MonoBehaviour
                     {
                         selectRole = role;
 
-                        int limitLevl = GameData.TrialLimit[0];
-                        transform.Find("Request").GetComponent<Text>().text = string.Format("要求：角色等级达到{0}级", limitLevl);
-                        transform.Find("Request").GetComponent<Text>().color = role.level >= limitLevl ? ColorUtil.HexToColor("#90FF7E") : ColorUtil.HexToColor("#FF9B9B");
+                        int limitLevel = GameData.TrialLimit[0];
+                        transform.Find("Request").GetComponent<Text>().text = string.Format("要求：角色等级达到{0}级", limitLevel);
+                        transform.Find("Request").GetComponent<Text>().color = role.level >= limitLevel ? ColorUtil.HexToColor("#90FF7E") : ColorUtil.HexToColor("#FF9B9B");
                     }
                     else
                     {
@@ -283,7 +283,7 @@ public class TowerVC : MonoBehaviour
                     copyFriend.weapon.UpgradeTo(30);
                     copyFriend.armor = city.tower.CurLayer().lastArmor.Clone() as Armor;
                     copyFriend.armor.UpgradeTo(30);
-                    OpenBattle(copyFriend, trailRole);
+                    OpenBattle(copyFriend, trialRole);
                     node.gameObject.SetActive(false);
                 }
             }
@@ -339,12 +339,12 @@ public class TowerVC : MonoBehaviour
 
                     RefreshView();
 
-                    bool flag = true;
+                    bool allWon = true;
                     foreach (var layer in city.tower.layers)
                     {
                         if (!layer.hadWin)
                         {
-                            flag = false;
+                            allWon = false;
                             break;
                         }
                     }
@@ -352,7 +352,7 @@ public class TowerVC : MonoBehaviour
                     // Once every floor has been won, the hero's trial level rises by one. Because
                     // this only happens on a first win, it can fire at most once per set of
                     // floors.
-                    if (flag)
+                    if (allWon)
                     {
                         alertText += "恭喜！已完成天师塔所有试炼，可以去继续升级冒险了！\n";
                         GameData.Shared.hero.curTrialLevel++;

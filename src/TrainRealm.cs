@@ -84,16 +84,16 @@ class TrainRealm
             }
         });
 
-        // The breakthrough closure works on role0, the role passed in. role1 below is a clone, so
-        // previewing the next realm leaves the real role unchanged.
+        // The breakthrough closure works on role0, the role passed in. previewRole below is a clone,
+        // so previewing the next realm leaves the real role unchanged.
         var role0 = role;
 
         RefreshPreview(transform.Find("Old"), role, false);
-        var role1 = role.Clone();
+        var previewRole = role.Clone();
         // At the top realm UpgradeRealmTo refuses, so the preview keeps the realm, a valid index
         // into RealmTexts.
-        role1.UpgradeRealmTo(role.Realm + 1);
-        RefreshPreview(transform.Find("New"), role1, true);
+        previewRole.UpgradeRealmTo(role.Realm + 1);
+        RefreshPreview(transform.Find("New"), previewRole, true);
 
         var autoListVC = transform.Find("RealmPro").GetComponent<AutoListVC>();
         autoListVC.Clear();
@@ -118,11 +118,11 @@ class TrainRealm
         // RealmLimits is indexed by the current realm; the top realm, which has no breakthrough,
         // shows the last entry. Example: realm 2 requires level 30.
         var realmLimit = RealmLimits[Math.Min(role.Realm, RealmLimits.Length - 1)];
-        string request1 = StringUtil.ColorStr($"突破条件：", Color.white);
-        request1 += StringUtil.ColorStr($"角色等级达到{realmLimit}级\n", role.level < realmLimit ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
-        request1 += StringUtil.ColorStr($"当前境界修为圆满", role.RealmExp < role.GetRealmExpMax() ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
+        string breakRequest = StringUtil.ColorStr($"突破条件：", Color.white);
+        breakRequest += StringUtil.ColorStr($"角色等级达到{realmLimit}级\n", role.level < realmLimit ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
+        breakRequest += StringUtil.ColorStr($"当前境界修为圆满", role.RealmExp < role.GetRealmExpMax() ? "#FF9B9B".HexToColor() : "#90FF7E".HexToColor());
 
-        transform.Find("Request").GetComponent<Text>().text = request1;
+        transform.Find("Request").GetComponent<Text>().text = breakRequest;
 
         var addRealm = transform.Find("AddRealm");
         // A full realm bar turns the button into breakthrough; otherwise the same button opens the
@@ -248,19 +248,19 @@ class TrainRealm
     {
         SaleVC.Open(transform, "传功", "所有未穿装备、没有修为且评分低于或等于{0}的未上阵伙伴进行传功。传功后他们将离开队伍并退隐山林！", GetRoleScore(true), GetRoleScore(false), (score) =>
         {
-            int num = 0;
+            int totalExp = 0;
             foreach (var role in GameData.Shared.hero.roleBag.roles)
             {
                 // The preview sum and the removal loop below must use the same filter. Otherwise
                 // the experience granted would not match the companions removed.
                 if (role.Realm == 0 && role.RealmExp == 0 && role.Score() <= score && role.weapon == null && role.armor == null)
                 {
-                    num += (int)role.TotalRealmExp();
+                    totalExp += role.TotalRealmExp();
                 }
             }
             List<Product> pros = new List<Product>();
-            var withdrawal = DataManager.Shared.CreateProduct("XiuWei", 1, num);
-            pros.Add(withdrawal);
+            var xiuWeiProduct = DataManager.Shared.CreateProduct("XiuWei", 1, totalExp);
+            pros.Add(xiuWeiProduct);
             return pros;
         }, (score, pros) =>
         {

@@ -38,11 +38,11 @@ class TrainRelate
         string relateDesc = "羁绊：";
         foreach (var relateId in relates.Keys)
         {
-            var realte = DataManager.Shared.RelateById(relateId);
-            var num = relates[relateId].Count;
-            relateDesc += string.Format("{0}({1})", realte.name, num);
+            var relate = DataManager.Shared.RelateById(relateId);
+            var count = relates[relateId].Count;
+            relateDesc += string.Format("{0}({1})", relate.name, count);
             int next;
-            relateDesc += DataManager.Shared.GetRelateRequest(realte, num, out next) + " ";
+            relateDesc += DataManager.Shared.GetRelateRequest(relate, count, out next) + " ";
         }
         transform.Find("RelateDesc/Text").GetComponent<Text>().text = relateDesc;
         transform.Find("RelateDesc").GetComponent<Button>().onClick.RemoveAllListeners();
@@ -134,8 +134,8 @@ class TrainRelate
                     AlertUtil.Show(transform, typeItem.changeName, $"请选择其他要{typeItem.changeName}的{typeItem.name}！");
                     return;
                 }
-                var panel1 = AlertUtil.Show(transform, typeItem.changeName, $"确认{typeItem.changeName}为{selectItem.name}吗？");
-                panel1.okDelegate = () =>
+                var confirmPanel = AlertUtil.Show(transform, typeItem.changeName, $"确认{typeItem.changeName}为{selectItem.name}吗？");
+                confirmPanel.okDelegate = () =>
                 {
                     // The item is consumed only when the player confirms, not when the dialog
                     // opens.

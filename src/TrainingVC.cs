@@ -119,9 +119,9 @@ internal class TrainQuality
         RefreshPreview(transform.Find("New"), newRole);
 
         // 要求
-        var limitLevl = GameData.QualityLimit[role.quality];
-        transform.Find("Request").GetComponent<Text>().text = string.Format("要求：角色等级达到{0}级", limitLevl);
-        transform.Find("Request").GetComponent<Text>().color = role.level >= limitLevl ? ColorUtil.HexToColor("#90FF7E") : ColorUtil.HexToColor("#FF9B9B");
+        var limitLevel = GameData.QualityLimit[role.quality];
+        transform.Find("Request").GetComponent<Text>().text = string.Format("要求：角色等级达到{0}级", limitLevel);
+        transform.Find("Request").GetComponent<Text>().color = role.level >= limitLevel ? ColorUtil.HexToColor("#90FF7E") : ColorUtil.HexToColor("#FF9B9B");
 
         // 挑战
         bool hadWon = winRoles.Contains(role);
@@ -156,7 +156,7 @@ internal class TrainQuality
         go.GetComponent<Button>().onClick.RemoveAllListeners();
         go.GetComponent<Button>().onClick.AddListener(delegate ()
         {
-            if (role.level < limitLevl)
+            if (role.level < limitLevel)
             {
                 AlertUtil.Show(transform, "提示", "角色未达到指定等级，请先提升等级。");
                 return;
@@ -231,38 +231,38 @@ internal class TrainQuality
         }
         else if (friend.quality == (int)Quality.灵异)
         {
-            Role em2 = enemy.Clone();
+            Role opponent = enemy.Clone();
             // Moves attack into health (HpMax plus three times Ap) and then sets attack to zero.
-            em2.HpMax += em2.Ap * 3;
-            em2.Ap = 0;
-            em2.weapon = (Armor)Singleton<DataManager>.Shared.CreateProduct("32B", em2.level, 1);
-            em2.armor = (Armor)Singleton<DataManager>.Shared.CreateProduct("32A", em2.level, 1);
-            emTeam[1] = em2;
+            opponent.HpMax += opponent.Ap * 3;
+            opponent.Ap = 0;
+            opponent.weapon = (Armor)Singleton<DataManager>.Shared.CreateProduct("32B", opponent.level, 1);
+            opponent.armor = (Armor)Singleton<DataManager>.Shared.CreateProduct("32A", opponent.level, 1);
+            emTeam[1] = opponent;
         }
         else if (friend.quality == (int)Quality.延展)
         {
             // Three copies of the member itself, each with the same swapped armor, fill enemy
             // slots 0 to 2.
-            Role em2 = friend.Clone();
-            em2.armor = (Armor)Singleton<DataManager>.Shared.CreateProduct("54B", em2.level, 1);
-            emTeam[0] = em2.Clone();
-            emTeam[1] = em2.Clone();
-            emTeam[2] = em2.Clone();
+            Role opponent = friend.Clone();
+            opponent.armor = (Armor)Singleton<DataManager>.Shared.CreateProduct("54B", opponent.level, 1);
+            emTeam[0] = opponent.Clone();
+            emTeam[1] = opponent.Clone();
+            emTeam[2] = opponent.Clone();
         }
         else if (friend.quality == (int)Quality.精良)
         {
-            Role em2 = enemy.Clone();
-            em2.UpgradeRealmTo(5);
-            emTeam[1] = em2;
+            Role opponent = enemy.Clone();
+            opponent.UpgradeRealmTo(5);
+            emTeam[1] = opponent;
         }
         else if (friend.quality == (int)Quality.超凡)
         {
-            Role em2 = friend.Clone();
-            em2.UpdateRelate("Career", "Taoist");
-            emTeam[0] = em2.Clone();
-            emTeam[1] = em2.Clone();
-            emTeam[2] = em2.Clone();
-            emTeam[4] = em2.Clone();
+            Role opponent = friend.Clone();
+            opponent.UpdateRelate("Career", "Taoist");
+            emTeam[0] = opponent.Clone();
+            emTeam[1] = opponent.Clone();
+            emTeam[2] = opponent.Clone();
+            emTeam[4] = opponent.Clone();
         }
         battleVC.Init(myTeam, emTeam);
         battleVC.battleDelegate = delegate (BattleVC vc2)

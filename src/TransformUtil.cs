@@ -10,9 +10,9 @@ public static class TransformUtil
     /// </summary>
     public static Transform BuildPrefab(this Transform parent, string path, bool full = true)
     {
-        GameObject obj = Object.Instantiate(Resources.Load<GameObject>(path));
-        obj.transform.SetParent(parent, false);
-        return obj.transform;
+        GameObject instance = Object.Instantiate(Resources.Load<GameObject>(path));
+        instance.transform.SetParent(parent, false);
+        return instance.transform;
     }
 
     //头像居中裁剪，填满节点

@@ -82,26 +82,26 @@ public class VipVC : MonoBehaviour
             clone.Find("State").gameObject.SetActive(vip.level >= i);
 
             var desc = "";
-            var new_flag = " " + StringUtil.ColorStr("New!", "#FFFC4E") + "\n";
+            var newTag = " " + StringUtil.ColorStr("New!", "#FFFC4E") + "\n";
             if (item.desc != null)
             {
-                desc += item.desc + new_flag;
+                desc += item.desc + newTag;
             }
             if (item.rewardRole != null)
             {
                 switch (item.rewardRole)
                 {
                     case "3":
-                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("精良", GameData.QualityColors[3])) + new_flag;
+                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("精良", GameData.QualityColors[GameData.Quality_Better])) + newTag;
                         break;
                     case "4":
-                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("史诗", GameData.QualityColors[4])) + new_flag;
+                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("史诗", GameData.QualityColors[GameData.Quality_Best])) + newTag;
                         break;
                     case "5":
-                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("传说", GameData.QualityColors[5])) + new_flag;
+                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("传说", GameData.QualityColors[GameData.Quality_Legend])) + newTag;
                         break;
                     case "5s":
-                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("稀有传说", GameData.QualityColors[5])) + new_flag;
+                        desc += string.Format(vip.desc.role, StringUtil.ColorStr("稀有传说", GameData.QualityColors[GameData.Quality_Legend])) + newTag;
                         break;
                 }
             }
@@ -109,23 +109,23 @@ public class VipVC : MonoBehaviour
             {
                 if (item.fightSpeedMax > vip.items[i - 1].fightSpeedMax)
                 {
-                    desc += string.Format(vip.desc.fightSpeed, item.fightSpeedMax) + new_flag;
+                    desc += string.Format(vip.desc.fightSpeed, item.fightSpeedMax) + newTag;
                 }
                 if (item.carSpeedPer > vip.items[i - 1].carSpeedPer)
                 {
-                    desc += string.Format(vip.desc.car, item.carName,  item.carSpeedPer) + new_flag;
+                    desc += string.Format(vip.desc.car, item.carName,  item.carSpeedPer) + newTag;
                 }
                 if (item.cocDiscount < vip.items[i - 1].cocDiscount)
                 {
-                    desc += string.Format(vip.desc.coc, item.cocDiscount) + new_flag;
+                    desc += string.Format(vip.desc.coc, item.cocDiscount) + newTag;
                 }
                 if (item.wantedMax > vip.items[i - 1].wantedMax)
                 {
-                    desc += string.Format(vip.desc.wantedMax, item.wantedMax) + new_flag;
+                    desc += string.Format(vip.desc.wantedMax, item.wantedMax) + newTag;
                 }
                 if (item.energyMax > vip.items[i - 1].energyMax)
                 {
-                    desc += string.Format(vip.desc.energyMax, item.energyMax) + new_flag;
+                    desc += string.Format(vip.desc.energyMax, item.energyMax) + newTag;
                 }
             }
             desc += string.Format(vip.desc.cleanTimes, item.cleanTimesMax) + "\n";

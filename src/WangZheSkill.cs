@@ -45,12 +45,12 @@ public class WangZheSkill : NuJiSkill
 				owner.Mp = 0;
 				// Amount is a share of the owner's max health; at level 1 with 2000 max health,
 				// 2000 * 30 / 100 = 600 healed on every ally.
-				int hudunValue = owner.GetTotalHpMax(true) * perValues[level - 1] / 100;
+				int healValue = owner.GetTotalHpMax(true) * perValues[level - 1] / 100;
 				List<Role> targets = battle.GetAllFriends(owner);
 				foreach (var role in targets)
 				{
 					// Every ally also receives an invincibility buff with the heal.
-					battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Heal, hudunValue, name, "Heal", "Attack").buff = new WudiBuff(role);
+					battle.GetDamage(owner).AddTarget(role, DamageTarget.Type.Heal, healValue, name, "Heal", "Attack").buff = new WudiBuff(role);
 				}
 			}
 		}

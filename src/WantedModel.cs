@@ -57,8 +57,7 @@ public class WantedModel
                 taskUsedNum++;
             }
         }
-        var taskNum = GameData.Shared.vip.cur.wantedMax - taskUsedNum;
-        return taskNum;
+        return GameData.Shared.vip.cur.wantedMax - taskUsedNum;
     }
 
     public void Refresh(bool refreshByTime, DateTime nowTime)
@@ -119,9 +118,9 @@ public class WantedModel
             }
             
             RandomUtil.RandItems(Singleton<DataManager>.Shared.wantedData.rewards[item.quality], 1, 1, 1, 1, false,
-            (string id2, int num2) =>
+            (string rewardId, int rewardNum) =>
             {
-                var product = Singleton<DataManager>.Shared.CreateProduct(id2, 1, 1);
+                var product = Singleton<DataManager>.Shared.CreateProduct(rewardId, 1, 1);
                 item.rewards.Add(product);
             });
             questItems.Add(item);

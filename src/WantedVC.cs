@@ -18,9 +18,9 @@ public class WantedVC
         wantedModel = GameData.Shared.wantedModel;
         // The first countdown callback supplies nowTime, so the first RefreshView runs after that
         // and never before it.
-        RefrshTime();
+        RefreshTime();
     }
-    private void RefrshTime()
+    private void RefreshTime()
     {
         RefreshVC refreshVC = transform.Find("RefreshPanel").GetComponent<RefreshVC>();
         // When the countdown reaches its reset time, the model refreshes for free and the
@@ -31,7 +31,7 @@ public class WantedVC
             if (isReady)
             {
                 wantedModel.Refresh(true, nowTime);
-                RefrshTime();
+                RefreshTime();
                 RefreshView();
             }
             else
@@ -47,12 +47,12 @@ public class WantedVC
             RefreshView();
         }, () =>
         {
-            int num = wantedModel.CanRefreshNum(nowTime);
-            if (num <= 0)
+            int canRefreshNum = wantedModel.CanRefreshNum(nowTime);
+            if (canRefreshNum <= 0)
             {
                 AlertUtil.Show(transform, "悬赏任务", "当前无新悬赏任务可发布，请待其他任务完成后再试。");
             }
-            return num > 0;
+            return canRefreshNum > 0;
         });
     }
     private void RefreshTab()
@@ -87,11 +87,11 @@ public class WantedVC
             expVC.Refresh("悬赏经验", wantedModel.exp, wantedModel.GetExpMax());
         }
         transform.Find("Max").GetComponent<Text>().text = string.Format("最多发布{0}个任务（可由VIP等级提升）", GameData.Shared.vip.cur.wantedMax);
-        AutoListVC component = transform.Find("List/Content").GetComponent<AutoListVC>();
-        component.Clear();
+        AutoListVC listVC = transform.Find("List/Content").GetComponent<AutoListVC>();
+        listVC.Clear();
         foreach (WantedModel.QuestItem task in wantedModel.questItems)
         {
-            RefreshNode(component.BuildNode(), task);
+            RefreshNode(listVC.BuildNode(), task);
         }
     }
     private void RefreshNode(Transform node, WantedModel.QuestItem task)
@@ -101,32 +101,32 @@ public class WantedVC
         node.Find("Desc").GetComponent<Text>().text = task.desc;
         // Example: 2h05m left shows as 2 hours 5 minutes; TotalHours is truncated, not rounded.
         TimeSpan timeSpan = task.finishTime - nowTime;
-        string text = (timeSpan.TotalMinutes > 0.0) ? string.Format("剩余时间：{0}小时{1}分钟", (int)timeSpan.TotalHours, timeSpan.Minutes) : "剩余时间：已完成";
-        node.Find("Time").GetComponent<Text>().text = (task.isAccept ? text : string.Format("花费时间：{0}小时", task.needTimeHour));
-        AutoListVC component = node.Find("Request/Content").GetComponent<AutoListVC>();
-        component.Clear();
+        string timeText = (timeSpan.TotalMinutes > 0.0) ? string.Format("剩余时间：{0}小时{1}分钟", (int)timeSpan.TotalHours, timeSpan.Minutes) : "剩余时间：已完成";
+        node.Find("Time").GetComponent<Text>().text = (task.isAccept ? timeText : string.Format("花费时间：{0}小时", task.needTimeHour));
+        AutoListVC requestListVC = node.Find("Request/Content").GetComponent<AutoListVC>();
+        requestListVC.Clear();
         foreach (WantedModel.QuestItem.RequestItem requestItem in task.requestItems)
         {
-            Transform transform = component.BuildNode();
+            Transform requestNode = requestListVC.BuildNode();
             RelateItem relateItem = Singleton<DataManager>.Shared.RelateById(requestItem.relateId);
-            transform.Find("Name").GetComponent<Text>().text = StringUtil.ColorStr(GameData.QualityTexts[requestItem.quality] + "品质" + relateItem.name, GameData.QualityColors[requestItem.quality]) + " x 1";
+            requestNode.Find("Name").GetComponent<Text>().text = StringUtil.ColorStr(GameData.QualityTexts[requestItem.quality] + "品质" + relateItem.name, GameData.QualityColors[requestItem.quality]) + " x 1";
         }
-        AutoListVC component2 = node.Find("Reward/Content").GetComponent<AutoListVC>();
-        component2.Clear();
+        AutoListVC rewardListVC = node.Find("Reward/Content").GetComponent<AutoListVC>();
+        rewardListVC.Clear();
         using (List<Product>.Enumerator enumerator = task.rewards.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
                 Product pro = enumerator.Current;
-                Transform node2 = component2.BuildNode();
+                Transform rewardNode = rewardListVC.BuildNode();
                 // pro is a fresh local on each loop pass, so each button captures its own product.
-                node2.GetComponent<Button>().onClick.AddListener(delegate
+                rewardNode.GetComponent<Button>().onClick.AddListener(delegate
                 {
                     ProductInfoVC.Create(transform.parent, pro);
                 });
-                node2.Find("Icon").GetComponent<Image>().sprite = Resources.Load<Sprite>("Product/" + pro.icon);
-                node2.Find("Name").GetComponent<Text>().text = pro.name + ((pro.Num > 1) ? string.Format(" x {0}", pro.Num) : "");
-                node2.Find("Name").GetComponent<Text>().color = GameData.QualityColors[pro.quality];
+                rewardNode.Find("Icon").GetComponent<Image>().sprite = Resources.Load<Sprite>("Product/" + pro.icon);
+                rewardNode.Find("Name").GetComponent<Text>().text = pro.name + ((pro.Num > 1) ? string.Format(" x {0}", pro.Num) : "");
+                rewardNode.Find("Name").GetComponent<Text>().color = GameData.QualityColors[pro.quality];
             }
         }
         node.Find("Action/Send").gameObject.SetActive(!task.isAccept);

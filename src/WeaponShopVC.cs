@@ -104,15 +104,15 @@ class WeaponShopVC :MonoBehaviour
 				return;
 			}
 			// Forges up to 5 levels, stopping at the hero's level. For example, armor at 8 with
-			// the hero at 10 gives upInt 2; armor at 3 with the hero at 20 gives 5.
-			int upInt = selectArmor.level + 5 > GameData.Shared.hero.level
+			// the hero at 10 gives upLevel 2; armor at 3 with the hero at 20 gives 5.
+			int upLevel = selectArmor.level + 5 > GameData.Shared.hero.level
 				? GameData.Shared.hero.level - selectArmor.level
 				: 5;
-			int cost = selectArmor.GetForgeCoin(upInt);
+			int cost = selectArmor.GetForgeCoin(upLevel);
 			if (GameData.Shared.hero.Cost("Coin", cost))
 			{
-				selectArmor.UpgradeTo(selectArmor.level + upInt);
-				GameData.Shared.curDate = GameData.Shared.curDate.AddHours(upInt*2);
+				selectArmor.UpgradeTo(selectArmor.level + upLevel);
+				GameData.Shared.curDate = GameData.Shared.curDate.AddHours(upLevel*2);
 				Singleton<NotificationCenter>.Shared.PostNotification(NotifyType.RefreshTime);
 				//更新列表
 				if (isSelectEquip)
@@ -129,7 +129,7 @@ class WeaponShopVC :MonoBehaviour
 			}
 			else
 			{
-				AlertUtil.Show(transform, "锻造", "金钱不足！锻造"+upInt+"级，总共需要"+cost+"钻石。");
+				AlertUtil.Show(transform, "锻造", "金钱不足！锻造"+upLevel+"级，总共需要"+cost+"钻石。");
 			}
 		}); 
 		
@@ -239,8 +239,8 @@ class WeaponShopVC :MonoBehaviour
 						} 
 					}
 					List<Product> pros = new List<Product>();
-					var product2 = Singleton<DataManager>.Shared.CreateProduct("Coin", 1, price);
-					pros.Add(product2);
+					var coinProduct = Singleton<DataManager>.Shared.CreateProduct("Coin", 1, price);
+					pros.Add(coinProduct);
 					// Iron is listed only when some armor matched and produced a positive count.
 					// Coin is always listed, even when it is 0.
 					if (iron?.Num>0)

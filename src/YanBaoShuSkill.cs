@@ -35,7 +35,7 @@ public class YanBaoShuSkill : NuJiSkill {
         ) {
             owner.Mp = 0;
             var enemy = target.beCaster;
-            var value = (int)(owner.GetTotalAp() * damagePer[level - 1] / 100);
+            var value = owner.GetTotalAp() * damagePer[level - 1] / 100;
             // Only a higher realm scales damage. A gap of 2 multiplies it by 4. Equal or lower
             // realm leaves it unchanged.
             if (owner.Realm > enemy.Realm)

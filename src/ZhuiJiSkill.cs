@@ -2,12 +2,12 @@ using System;
 
 class ZhuiJiSkill : Skill {
     private int[] perValue = new int[] { 10, 20, 30, 40, 50, 60, 70, 80, 90, 100 };
-    private bool hadTriggle;
+    private bool hadTrigger;
 
     public ZhuiJiSkill(int level) : base(level) { }
 
     public override void Init() {
-        this.hadTriggle = false;
+        this.hadTrigger = false;
     }
     public override String Desc() {
         return String.Format(desc, perValue[(level - 1)]);
@@ -19,13 +19,13 @@ class ZhuiJiSkill : Skill {
     /// </summary>
     public override void Action(ActionTime actionTime, Role owner, BattleModel battle, DamageTarget target) {
         if (actionTime == ActionTime.Xixue) {
-            if (!hadTriggle) {
+            if (!hadTrigger) {
                 if (target.canTriggerSkill(owner, true, DamageTarget.Type.Magic)) {
                     // Lethal when damage is at least the remaining HP.
                     if (target.beCaster.Hp <= target.value) {
                         if (RandomUtil.Rand(0, 100) < perValue[(level - 1)]) {
                             battle.attackTimes++;
-                            hadTriggle = true;
+                            hadTrigger = true;
                             UnityEngine.Debug.Log(String.Format("{0} 对 {1} 施放技能 {2}", target.caster.name, target.beCaster.name, Title()));
                         }
                     }
@@ -33,8 +33,8 @@ class ZhuiJiSkill : Skill {
             }
         }
         else if (actionTime == ActionTime.ACrit) {
-            if (hadTriggle) {
-                hadTriggle = false;
+            if (hadTrigger) {
+                hadTrigger = false;
                 battle.GetDamage(owner).AddTipTarget(owner, name);
             }
         }
