@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 class ArenaParseItem
 {
-    public string avObjId;
+    public string objectId;
     public string tableName;
     public int grade;
     public int maxGrade;
@@ -103,21 +103,21 @@ class ArenaParseItem
     /// Reads a stored record. The fields read with Get must be present, while streakWinTimes and
     /// teamPower use TryGetValue so records without them still load.
     /// </summary>
-    public void Load(ParseObject avObj)
+    public void Load(ParseObject parseObject)
     {
-        isNpc = avObj.Get<bool>("isNpc");
-        grade = avObj.Get<int>("grade");
-        maxGrade = avObj.Get<int>("maxGrade");
-        score = avObj.Get<int>("score");
+        isNpc = parseObject.Get<bool>("isNpc");
+        grade = parseObject.Get<int>("grade");
+        maxGrade = parseObject.Get<int>("maxGrade");
+        score = parseObject.Get<int>("score");
 
-        winTimes = avObj.Get<int>("winTimes");
+        winTimes = parseObject.Get<int>("winTimes");
 
-        avObj.TryGetValue<int>("streakWinTimes", out streakWinTimes);
+        parseObject.TryGetValue<int>("streakWinTimes", out streakWinTimes);
 
-        totalTimes = avObj.Get<int>("totalTimes");
-        avObj.TryGetValue<int>("teamPower", out teamPower);
-        string heroId = avObj.Get<string>("heroId");
-        string data = avObj.Get<string>("teamData");
+        totalTimes = parseObject.Get<int>("totalTimes");
+        parseObject.TryGetValue<int>("teamPower", out teamPower);
+        string heroId = parseObject.Get<string>("heroId");
+        string data = parseObject.Get<string>("teamData");
         // Team data is checked before it is deserialized with TypeNameHandling.Auto, so a "$type"
         // naming anything outside the accepted set throws instead of being built.
         CheckTeamTypes(data);
@@ -136,7 +136,7 @@ class ArenaParseItem
                 break;
             }
         }
-        avObjId = avObj.ObjectId;
+        objectId = parseObject.ObjectId;
     }
 
     /// <summary>
@@ -186,65 +186,65 @@ class ArenaParseItem
     /// Writes fields onto the Parse object. The name and level of the hero at heroIndex are stored
     /// so a list can show them without decoding teamData.
     /// </summary>
-    void Save(ParseObject avObj)
+    void Save(ParseObject parseObject)
     {
-        avObj["Server"] = GameData.Shared.serverId;
-        avObj["isNpc"] = isNpc;
-        avObj["grade"] = grade;
-        avObj["maxGrade"] = maxGrade;
-        avObj["score"] = score;
+        parseObject["Server"] = GameData.Shared.serverId;
+        parseObject["isNpc"] = isNpc;
+        parseObject["grade"] = grade;
+        parseObject["maxGrade"] = maxGrade;
+        parseObject["score"] = score;
 
-        avObj["winTimes"] = winTimes;
-        avObj["streakWinTimes"] = streakWinTimes;
-        avObj["totalTimes"] = totalTimes;
-        avObj["heroId"] = roles[heroIndex].id;
-        avObj["heroName"] = roles[heroIndex].name;
-        avObj["heroLevel"] = roles[heroIndex].level;
+        parseObject["winTimes"] = winTimes;
+        parseObject["streakWinTimes"] = streakWinTimes;
+        parseObject["totalTimes"] = totalTimes;
+        parseObject["heroId"] = roles[heroIndex].id;
+        parseObject["heroName"] = roles[heroIndex].name;
+        parseObject["heroLevel"] = roles[heroIndex].level;
 
         string data = JsonConvert.SerializeObject(roles, Formatting.Indented, new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto
         });
-        avObj["teamData"] = data;
+        parseObject["teamData"] = data;
         // teamPower is recomputed from roles on every save, so the stored value always matches the
         // team data written with it.
         teamPower = GameData.GetRolesPower(roles);
-        avObj["teamPower"] = teamPower;
+        parseObject["teamPower"] = teamPower;
 
         // Wealth, city, VIP and date fields are written only when the captain is a Hero.
         if (captain is Hero)
         {
             Hero hero = captain as Hero;
-            avObj["gold"] = hero.Gold;
-            avObj["coin"] = hero.Coin;
-            avObj["city"] = DataManager.Shared.getCityByIndex(hero.curFightCityIndex).name;
-            avObj["vipLevel"] = GameData.Shared.vip.level;
-            avObj["vipExp"] = GameData.Shared.vip.Exp;
-            avObj["date"] = GameData.Shared.curDate;
+            parseObject["gold"] = hero.Gold;
+            parseObject["coin"] = hero.Coin;
+            parseObject["city"] = DataManager.Shared.getCityByIndex(hero.curFightCityIndex).name;
+            parseObject["vipLevel"] = GameData.Shared.vip.level;
+            parseObject["vipExp"] = GameData.Shared.vip.Exp;
+            parseObject["date"] = GameData.Shared.curDate;
         }
     }
 
     /// <summary>
-    /// Updates the existing row when avObjId is set and creates a new one otherwise, whose id is kept
-    /// in avObjId, so calling this again updates that row.
+    /// Updates the existing row when objectId is set and creates a new one otherwise, whose id is kept
+    /// in objectId, so calling this again updates that row.
     /// </summary>
     public async Task SaveAsync(OnlineModel.ResultDelegate resultDelegate)
     {
-        ParseObject avObj;
-        if (!string.IsNullOrEmpty(avObjId))
+        ParseObject parseObject;
+        if (!string.IsNullOrEmpty(objectId))
         {
-            avObj = ParseObject.CreateWithoutData(tableName, avObjId);
+            parseObject = ParseObject.CreateWithoutData(tableName, objectId);
         }
         else
         {
-            avObj = new ParseObject(tableName);
+            parseObject = new ParseObject(tableName);
         }
-        Save(avObj);
-        await avObj.SaveAsync();
-        avObjId = avObj.ObjectId;
+        Save(parseObject);
+        await parseObject.SaveAsync();
+        objectId = parseObject.ObjectId;
         string result = "";
         {
-            result = string.Format("数据更新成功!{0}", avObj.UpdatedAt);
+            result = string.Format("数据更新成功!{0}", parseObject.UpdatedAt);
             Debug.Log(result);
             if (resultDelegate != null)
             {
@@ -254,17 +254,17 @@ class ArenaParseItem
     }
 
     /// <summary>
-    /// Always creates new rows and ignores each item's avObjId.
+    /// Always creates new rows and ignores each item's objectId.
     /// </summary>
     public static async Task SaveAllAsync(List<ArenaParseItem> items)
     {
-        List<ParseObject> avObjs = new List<ParseObject>();
+        List<ParseObject> parseObjects = new List<ParseObject>();
         foreach (ArenaParseItem item in items)
         {
-            var avObj = new ParseObject(item.tableName);
-            item.Save(avObj);
-            avObjs.Add(avObj);
+            var parseObject = new ParseObject(item.tableName);
+            item.Save(parseObject);
+            parseObjects.Add(parseObject);
         }
-        await ParseObject.SaveAllAsync(avObjs);
+        await ParseObject.SaveAllAsync(parseObjects);
     }
 }

@@ -510,7 +510,7 @@ public class CityModel
     {
         public float curTime;
         public int hours;
-        public float totlaTime = 0.1f;
+        public float totalTime = 0.1f;
         public int energyPerHour = 1;
         public string desc = "";
     }

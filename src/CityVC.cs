@@ -132,11 +132,11 @@ public class CityVC : MonoBehaviour
         if (city.animHour.hours > 0)
         {
             city.animHour.curTime += Time.deltaTime;
-            if (city.animHour.curTime >= city.animHour.totlaTime)
+            if (city.animHour.curTime >= city.animHour.totalTime)
             {
                 // Subtracting instead of zeroing carries the leftover time into the next hour, so
                 // a long frame does not lose time. Only one hour is processed per frame, though.
-                city.animHour.curTime -= city.animHour.totlaTime;
+                city.animHour.curTime -= city.animHour.totalTime;
                 GameData.Shared.curDate = GameData.Shared.curDate.AddHours(1);
                 hero.Energy += city.animHour.energyPerHour;
                 city.animHour.hours--;

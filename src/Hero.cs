@@ -258,7 +258,7 @@ public class Hero :Role
 	} 
 
 	//私密主题
-	public const int Trail_TianShi = 0;
+	public const int Trial_TianShi = 0;
 
 	public int curTrialLevel = 0;
 }

@@ -6,14 +6,14 @@ class TavernVC : MonoBehaviour
 {
     public CityModel city;
 
-    TavenSale tavernSale;
+    TavernSale tavernSale;
     TavernRecruit2 tavernRecruit;
 
     public string tabId;
 
     void Start()
     {
-        tavernSale = new TavenSale(this, city);
+        tavernSale = new TavernSale(this, city);
         tavernRecruit = new TavernRecruit2(this, city);
 
         if (tabId?.Length > 0)
@@ -42,12 +42,12 @@ class TavernVC : MonoBehaviour
     }
 }
 
-class TavenSale
+class TavernSale
 {
     Transform transform;
     CityModel city;
 
-    public TavenSale(TavernVC vc, CityModel city)
+    public TavernSale(TavernVC vc, CityModel city)
     {
         transform = vc.transform.Find("Sale");
         this.city = city;
