@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class JiHuoSkill : Skill {
     /// <summary>
     /// Countdown toward the trigger. It fires only when it equals countRound, so starting at

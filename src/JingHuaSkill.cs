@@ -1,5 +1,3 @@
-using UnityEngine;
-
 class JingHuaSkill : Skill {
     int[] hpPer = new int[]{
         5, 10, 15, 20, 25, 30, 35, 40, 45, 50

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class JujiSkill : Skill {
     int[] damagePer = new int[]{
         99, 108, 117, 126, 135, 144, 153, 162, 171, 180

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 class MiYanBuff : Buff
 {
     int missPer;

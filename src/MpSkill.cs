@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class MpSkill : Skill {
     int attack = 10;
     int beAttackMin = 4, beAttackMax = 50;

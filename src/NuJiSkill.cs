@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class NuJiSkill : Skill {
     public NuJiSkill(int level) : base(level) { }
 

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class ShanRenSkill : NuJiSkill {
     int[] damagePer = new int[]{
         70, 80, 90, 100, 110, 120, 130, 140, 150, 160

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Same stacking rule as ZhanYiBuff, with its own name so the two stack separately.
 /// </summary>

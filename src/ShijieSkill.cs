@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Newtonsoft.Json;
 
 /// <summary>
 /// 被动技能 c61 陷阵

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Absorbs exactly one damage event, then deactivates; round -1 means it never expires by round
 /// count.

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class YanBaoShuSkill : NuJiSkill {
     int[] damagePer = new int[]{
         180, 200, 220, 240, 260, 280, 300, 320, 340, 360

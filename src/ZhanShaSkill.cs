@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class ZhanShaSkill : NuJiSkill {
     int[] damagePer = new int[]{
         37, 44, 51, 58, 65, 72, 79, 86, 93, 100

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Stacking attack buff: Overlap raises layerNum, and the description multiplies ap and apPer by
 /// it, e.g. ap 5 with 3 layers shows 15.

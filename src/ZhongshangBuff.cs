@@ -1,5 +1,3 @@
-using UnityEngine;
-
 class ZhongshangBuff : Buff
 {
     int addDamagePer;

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class ZhuanZhuSkill : NuJiSkill {
     int[] perValue = new int[]{
         30, 35, 40, 45, 50, 55, 60, 65, 70, 75

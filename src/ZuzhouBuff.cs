@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Cuts the owner's next attack to damagePer percent, then deactivates at the first later action
 /// time.
